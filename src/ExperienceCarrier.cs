@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carrier type with no extra members of its own.
+/// </summary>
+public class ExperienceCarrier : ValueCarrier
+{
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class ExplorationModeButton : MainMenuButton
+{
+    [SerializeField] private GameObject m_lock;
+    
+    #region Virtuals
+
+    public override void Toggle(bool enable, bool forceHide = false)
+    {
+        // Unlocked once any GreatWhite collect best time has been recorded, that is, once it is
+        // below int.MaxValue. A locked button stays disabled whatever enable is.
+        bool unlocked = SaveData.Instance.GetBestTimes(Shark.SharkType.GreatWhite).collectBestTime < int.MaxValue;
+
+        m_lock.SetActive(!unlocked);
+
+        m_collider.enabled = unlocked && enable;
+        enabled = unlocked && enable;
+
+        if (forceHide)
+            m_buttonGroup.alpha = 0f;
+    }
+
+    #endregion
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode and has no members.
+/// </summary>
+[ExecuteInEditMode]
+public class GizmosDisplayer : MonoBehaviour 
+{
+
+}

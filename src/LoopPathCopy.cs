@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class LoopPathCopy : MonoBehaviour {
+
+    public Vector3[] points;
+}

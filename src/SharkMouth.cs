@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Trigger on the mouth collider that hands edible objects to the parent shark.
+/// </summary>
+public class SharkMouth : MonoBehaviour
+{
+    [SerializeField]
+    private Shark m_parentShark;
+
+    void OnTriggerEnter(Collider other)
+    {
+        if (m_parentShark == null)
+        {
+            return;
+        }
+
+        Edible shit = other.GetComponent<Edible>();
+        // The shark decides through CanBeEaten, so an object it refuses passes through untouched.
+        if(shit && shit.CanBeEaten(m_parentShark))
+        {
+            // Shrinking to zero and disabling the collider keeps a single object from being eaten
+            // again on a later trigger.
+            shit.transform.localScale = Vector3.zero;
+            other.enabled = false;
+            m_parentShark.Eat(shit.Values,transform.position, shit.edible);
+        }
+    }
+}
