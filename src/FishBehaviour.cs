@@ -80,11 +80,11 @@ public class FishBehaviour<TBehaviour> : IFishBehaviour where TBehaviour : IFish
 	//	These need to be non-private so they can be set by the FishLogic and Unity need them to be Serialised so it
 	//	can load them in
 	[SerializeField]
-	protected float gf;
+	protected float m_turnSpeed;
 	/// <summary>
-	/// gg counts down to the next direction change; at zero or below a new direction is picked.
+	/// m_timeToChangeDirection counts down to the next direction change; at zero or below a new direction is picked.
 	/// </summary>
-	protected float gg;
+	protected float m_timeToChangeDirection;
 	protected float m_rotationLerpTime;
 	//	local fields to store current state
 	protected Quaternion m_targetRotation = Quaternion.identity;
@@ -100,8 +100,8 @@ public class FishBehaviour<TBehaviour> : IFishBehaviour where TBehaviour : IFish
 	{
 		Quaternion targetRotation = m_targetRotation;
 		// Checked before decrementing, so the turn ends on the frame after the timer crosses zero.
-		bool finishedTurn = gg <= 0.0f;
-		gg -= dt;
+		bool finishedTurn = m_timeToChangeDirection <= 0.0f;
+		m_timeToChangeDirection -= dt;
 		bool isInsideGroup = IsInsideGroup();
 		// Leaving the group area overrides the timer once; the flag prevents re-aiming every frame
 		// while still outside.
@@ -116,17 +116,17 @@ public class FishBehaviour<TBehaviour> : IFishBehaviour where TBehaviour : IFish
 		{
 			//we've timed out so we need to head in a new direction
 			m_targetRotation = CalculateDirection();
-			gg = CalculateTimeToChangeDirection();
+			m_timeToChangeDirection = CalculateTimeToChangeDirection();
 			m_rotationLerpTime = 0.0f;
 			m_isReturningToGroup = false; 
 		}
 
-		// Slerp runs until gf times elapsed time passes 1, e.g. gf 2 finishes the turn after about
+		// Slerp runs until m_turnSpeed times elapsed time passes 1, e.g. m_turnSpeed 2 finishes the turn after about
 		// 0.5 seconds; after that the rotation stays unchanged.
-		if (m_rotationLerpTime * gf <= 1.0f)
+		if (m_rotationLerpTime * m_turnSpeed <= 1.0f)
 		{
 			m_rotationLerpTime += dt;
-			targetRotation = Quaternion.Slerp(transform.rotation, m_targetRotation, gf * m_rotationLerpTime);
+			targetRotation = Quaternion.Slerp(transform.rotation, m_targetRotation, m_turnSpeed * m_rotationLerpTime);
 		}
 
 		transform.rotation = targetRotation;

@@ -35,7 +35,7 @@ public class FramerateChecker : MonoBehaviour
 
     private void LateUpdate()
     {
-        if (MainGame.Instance.CurrentState == MainGame.ExecutionState.FrontEnd)
+        if (MainGame.Instance.CurrentState == MainGame.GameState.Frontend)
         {
             return;
         }

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using MT;
 using UnityEngine;
 using Stopwatch = System.Diagnostics.Stopwatch;
+using JobResult = OBTARIX.Multithread.Multithread.JobResult;
 
 /// <summary>
 /// Test scene. A worker builds a grid mesh, then the vertex heights are animated either on the main

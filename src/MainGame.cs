@@ -223,7 +223,7 @@ public class MainGame : GameSingleton<MainGame>
         if ( FadeManager.Instance.FinishedFading() )
         {
           MessageSystem.Send( Message.ID.EndGame );
-          if ( Gameplay.Instance.CurrentGameType == Gameplay.GameType.Arcade ) ResultsManager.Instance.ShowResults();
+          if ( Gameplay.Instance.CurrentGameType == OptionSelection.SelectionType.Arcade ) ResultsManager.Instance.ShowResults();
           else
           {
             MessageSystem.Send( Message.ID.EndSession );

@@ -148,6 +148,17 @@ public class MessageSystem
             StopReceivingCoroutineInternal(message, reciever as Message.Coroutine);
     }
 
+    // Calls without a type argument bind here, so a handler method is registered as a Message.Action
+    public static void Receive(Message.ID message, Message.Action reciever)
+    {
+        ReceiveActionInternal(message, reciever);
+    }
+
+    public static void StopReceiving(Message.ID message, Message.Action reciever)
+    {
+        StopReceivingActionInternal(message, reciever);
+    }
+
     // Actual send message
     // Now with an optional paramater for alwaysNeedsReceivers, default to true for backward compatibility sake, but this will make my logs gooder
     // By default it'll spit out a warning if there's no one waiting to receive a given message

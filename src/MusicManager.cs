@@ -1,4 +1,3 @@
-using Message = MessageSystem.IdAndPayload<MusicManager.Tracks, MusicManager.Stings>;
 
 /// <summary>
 /// Needs a VolumeFader on the same object; fades drive the AudioSource volume through it, so

@@ -60,7 +60,7 @@ public class SaveData : EncryptedFile
 
     private object m_lock = new object();
     /// <summary>
-    /// One slot per shark type from BabyOrca up to Max, so those types must number at most 5.
+    /// One slot per shark type from START up to MAX, so those types must number at most 5.
     /// </summary>
     private bool[] m_unlockedSharks = new bool[5];
     private bool m_hasUnlocked;
@@ -126,38 +126,38 @@ public class SaveData : EncryptedFile
 
     public bool IsSharkUnlocked(Shark.SharkType type)
     {
-        if (type < Shark.SharkType.BabyOrca || type >= Shark.SharkType.Max)
+        if (type < Shark.SharkType.START || type >= Shark.SharkType.MAX)
         {
             return false;
         }
-        // The enum is offset so BabyOrca maps to slot 0.
-        return m_unlockedSharks[type - Shark.SharkType.BabyOrca];
+        // The enum is offset so START maps to slot 0.
+        return m_unlockedSharks[type - Shark.SharkType.START];
 
     }
 
     public void UnlockShark(Shark.SharkType type)
     {
-        if (type >= Shark.SharkType.BabyOrca && type < Shark.SharkType.Max)
+        if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_unlockedSharks[type - Shark.SharkType.BabyOrca] = true;
+            m_unlockedSharks[type - Shark.SharkType.START] = true;
             FlagDirty();
         }
     }
 
     public void LockShark(Shark.SharkType type)
     {
-        if (type >= Shark.SharkType.BabyOrca && type < Shark.SharkType.Max)
+        if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_unlockedSharks[type - Shark.SharkType.BabyOrca] = false;
+            m_unlockedSharks[type - Shark.SharkType.START] = false;
             FlagDirty();
         }
     }
 
     public MissionBestTimes GetBestTimes(Shark.SharkType type)
     {
-        if (type >= Shark.SharkType.BabyOrca && type < Shark.SharkType.Max && m_bestTimes[type - Shark.SharkType.BabyOrca] != null)
+        if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX && m_bestTimes[type - Shark.SharkType.START] != null)
         {
-            return m_bestTimes[type - Shark.SharkType.BabyOrca];
+            return m_bestTimes[type - Shark.SharkType.START];
         }
         else
         {
@@ -167,9 +167,9 @@ public class SaveData : EncryptedFile
 
     public int GetHighscore(Shark.SharkType type)
     {
-        if (type >= Shark.SharkType.BabyOrca && type < Shark.SharkType.Max)
+        if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            return m_highscores[type - Shark.SharkType.BabyOrca];
+            return m_highscores[type - Shark.SharkType.START];
         }
         else
         {
@@ -179,18 +179,18 @@ public class SaveData : EncryptedFile
 
     public void SetBestTimes(Shark.SharkType type, MissionBestTimes times)
     {
-        if (type >= Shark.SharkType.BabyOrca && type < Shark.SharkType.Max)
+        if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_bestTimes[type - Shark.SharkType.BabyOrca] = times;
+            m_bestTimes[type - Shark.SharkType.START] = times;
             FlagDirty();
         }
     }
 
     public void SetHighscore(Shark.SharkType type, int highscore)
     {
-        if (type >= Shark.SharkType.BabyOrca && type < Shark.SharkType.Max)
+        if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_highscores[type - Shark.SharkType.BabyOrca] = highscore;
+            m_highscores[type - Shark.SharkType.START] = highscore;
             FlagDirty();
         }
     }

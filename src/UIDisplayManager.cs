@@ -218,7 +218,7 @@ public class UIDisplayManager : GameSingleton<UIDisplayManager>
    void Update()
    {
       // Only update displays if in time attack mode
-      if (GameSingleton<Gameplay>.Instance.CurrentGameType == GameType.TimeAttack)
+      if (GameSingleton<Gameplay>.Instance.CurrentGameType == OptionSelection.SelectionType.Arcade)
       {
          // Outside time attack the timer is never faded, so its alpha stays wherever Reset or the
          // last fade left it.

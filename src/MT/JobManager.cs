@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Collections.Generic;
 using UnityEngine;
+using JobResult = OBTARIX.Multithread.Multithread.JobResult;
 
 namespace MT
 {

@@ -1,0 +1,192 @@
+// The host: registers the scenes built in Scenes/, boots the game at GameEntry and runs frames from an input script.
+//
+// Script (a file given as argument, else stdin), one command per line, '#' starts a comment:
+//   frames N          run N frames (1/60 s each)
+//   key K             press key K (a KeyCode name) for one frame: down, then up on the next
+//   hold K / release K
+//   click             the front-end select for one frame: PlayerInput's select key and mouse button 0
+//   head YAW PITCH    turn the head (degrees)
+//   look NAME         turn the head to face the named object
+//   screen [all]      print the game state and the texts that show (all: also those at alpha 0)
+//   pause / resume    send OnApplicationPause
+//   quit
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            TextReader script = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+            Console.OutputEncoding = new System.Text.UTF8Encoding(false);
+            Start();
+            string line;
+            while ((line = script.ReadLine()) != null)
+            {
+                Command(line);
+            }
+            // The game's save thread never ends by itself.
+            Environment.Exit(0);
+        }
+
+        /// <summary>Registers every scene file's builders and boots the game at the boot scene, as Unity starts.</summary>
+        public static void Start()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            // Each scene file has a static Register method.
+            foreach (Type t in typeof(Program).Assembly.GetTypes())
+            {
+                MethodInfo register = t.GetMethod("Register", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+                if (register != null)
+                {
+                    register.Invoke(null, null);
+                }
+            }
+
+            Engine.Boot(Boot.SceneName);
+        }
+
+        /// <summary>Runs one line of an input script.</summary>
+        public static void Command(string line)
+        {
+            int comment = line.IndexOf('#');
+            string[] w = (comment >= 0 ? line.Substring(0, comment) : line).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0)
+            {
+                return;
+            }
+            switch (w[0])
+            {
+                case "frames":
+                    Engine.Run(int.Parse(w[1]));
+                    break;
+                case "key":
+                    Input.SetKey(Key(w[1]), true);
+                    Engine.Step();
+                    Input.SetKey(Key(w[1]), false);
+                    break;
+                case "hold":
+                case "release":
+                    Input.SetKey(Key(w[1]), w[0] == "hold");
+                    break;
+                case "click":
+                    Input.SetKey(Boot.SelectKey, true);
+                    Input.SetMouseButton(0, true);
+                    Engine.Step();
+                    Input.SetKey(Boot.SelectKey, false);
+                    Input.SetMouseButton(0, false);
+                    break;
+                case "head":
+                    Engine.HeadRotation = Quaternion.Euler(float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), 0f);
+                    break;
+                case "look":
+                    Look(string.Join(" ", w.Skip(1)));
+                    break;
+                case "screen":
+                    Screen(w.Length > 1 && w[1] == "all");
+                    break;
+                case "pause":
+                case "resume":
+                    Engine.Pause(w[0] == "pause");
+                    break;
+                case "quit":
+                    Environment.Exit(0);
+                    break;
+                default:
+                    Console.WriteLine("[example] unknown command: " + line);
+                    break;
+            }
+        }
+
+        static KeyCode Key(string name)
+        {
+            return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+        }
+
+        // The head rotation (local to the camera's parent) that points the main camera at the object.
+        static void Look(string name)
+        {
+            GameObject target = GameObject.Find(name);
+            Camera camera = Camera.main;
+            if (target == null || camera == null)
+            {
+                Console.WriteLine("[example] look: no " + (target == null ? "object " + name : "main camera"));
+                return;
+            }
+            Transform head = camera.transform;
+            Quaternion world = Quaternion.LookRotation(target.transform.position - head.position);
+            Engine.HeadRotation = head.parent != null ? Quaternion.Inverse(head.parent.rotation) * world : world;
+        }
+
+        static void Screen(bool all)
+        {
+            MainGame game = GameSingleton<MainGame>.Instance;
+            Console.WriteLine(Format("== screen at frame {0}, {1:F2} s", Time.frameCount, Time.time));
+            if (game != null)
+            {
+                Console.WriteLine("state: {0} (previous {1})", game.CurrentState, game.PreviousState);
+            }
+            Console.WriteLine("scenes: " + string.Join(", ", Build.SceneOrder.Where(s => Build.SceneRoots[s].Any(r => r != null))));
+            Console.WriteLine("language: " + LocalisationSystem.CurrentLanguage);
+            if (FadeManager.Instance != null)
+            {
+                Console.WriteLine(Format("fade: {0} alpha {1:F2}", FadeManager.Instance.GetFadeState(), FadeManager.Instance.GetFadeAlpha()));
+            }
+            foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null))
+            {
+                Console.WriteLine(Format("audio: {0} volume {1:F2} ({2})", audio.clip.name, audio.volume, Path(audio.transform)));
+            }
+            var lines = new List<string>();
+            int hidden = 0;
+            foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+            {
+                if (!all && Alpha(text) <= 0f)
+                {
+                    hidden++;
+                    continue;
+                }
+                lines.Add(Format("text: {0} \"{1}\" alpha {2:F2}", Path(text.transform), text.text, Alpha(text)));
+            }
+            foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)))
+            {
+                lines.Add(Format("text: {0} \"{1}\"", Path(text.transform), text.text));
+            }
+            lines.Sort(StringComparer.Ordinal);
+            lines.ForEach(Console.WriteLine);
+            if (hidden > 0)
+            {
+                Console.WriteLine("(" + hidden + " texts at alpha 0 not shown)");
+            }
+        }
+
+        // What shows of a text: its alpha times the canvas groups' above it, 0 under a disabled canvas.
+        static float Alpha(Text text)
+        {
+            float alpha = text.enabled ? text.color.a : 0f;
+            for (Transform t = text.transform; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                Canvas canvas = t.GetComponent<Canvas>();
+                alpha *= (group != null ? group.alpha : 1f) * (canvas != null && !canvas.enabled ? 0f : 1f);
+            }
+            return Mathf.Max(alpha, 0f);
+        }
+
+        static string Format(string format, params object[] args)
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, format, args);
+        }
+
+        static string Path(Transform t)
+        {
+            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        }
+    }
+}

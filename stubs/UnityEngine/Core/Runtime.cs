@@ -1,0 +1,259 @@
+// Stand-in for Unity's Time, Input, Debug, Application, PlayerPrefs, SystemInfo, QualitySettings and attributes (engine not available here).
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        static float s_timeScale = 1f;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static int frameCount { get; private set; }
+        public static float fixedDeltaTime { get { return Engine.FrameTime; } }
+        public static float timeScale { get { return s_timeScale; } set { s_timeScale = value; } }
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            realtimeSinceStartup += dt;
+            deltaTime = dt * s_timeScale;
+            time += deltaTime;
+        }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+            frameCount = 0;
+            s_timeScale = 1f;
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 deltaPosition { get; set; }
+    }
+
+    public static class Input
+    {
+        static HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_lastKeys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
+        static HashSet<string> s_buttons = new HashSet<string>();
+        static Dictionary<string, float> s_axes = new Dictionary<string, float>();
+        static Touch[] s_touches = new Touch[0];
+
+        public static Vector3 mousePosition { get; private set; }
+        public static Touch[] touches { get { return s_touches; } }
+
+        // Host side: what the player does between frames.
+        public static void SetKey(KeyCode key, bool down) { if (down) s_keys.Add(key); else s_keys.Remove(key); }
+        public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
+        public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
+        public static void SetButton(string buttonName, bool down) { if (down) s_buttons.Add(buttonName); else s_buttons.Remove(buttonName); }
+        public static void SetMousePosition(Vector3 position) { mousePosition = position; }
+        public static void SetTouches(Touch[] value) { s_touches = value; }
+
+        internal static void NextFrame()
+        {
+            s_keysDown = new HashSet<KeyCode>(s_keys);
+            s_keysDown.ExceptWith(s_lastKeys);
+            s_keysUp = new HashSet<KeyCode>(s_lastKeys);
+            s_keysUp.ExceptWith(s_keys);
+            s_lastKeys = new HashSet<KeyCode>(s_keys);
+        }
+
+        internal static void Reset()
+        {
+            s_keys.Clear();
+            s_lastKeys.Clear();
+            s_keysDown.Clear();
+            s_keysUp.Clear();
+            s_buttons.Clear();
+            s_axes.Clear();
+            s_touches = new Touch[0];
+            mousePosition = Vector3.zero;
+        }
+
+        public static bool GetKey(KeyCode key) { return s_lastKeys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static bool GetButton(string buttonName) { return s_buttons.Contains(buttonName); }
+
+        public static float GetAxis(string axisName)
+        {
+            float v;
+            return s_axes.TryGetValue(axisName, out v) ? v : 0f;
+        }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return false; } }
+
+        public static void Log(object message) { Write(LogType.Log, message, null); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
+        public static void LogError(object message) { Write(LogType.Error, message, null); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
+        public static void Break() { }
+
+        static void Write(LogType type, object message, string stackTrace)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            if (Engine.LogToConsole)
+            {
+                string prefix = type == LogType.Log ? "[log] " : type == LogType.Warning ? "[warning] " : "[error] ";
+                string where = "";
+                if (stackTrace != null)
+                {
+                    string[] lines = stackTrace.Split('\n');
+                    where = " | " + lines[0].Trim();
+                }
+                Console.WriteLine(prefix + text.Replace("\n", " ") + where);
+            }
+            if (System.Threading.Thread.CurrentThread.ManagedThreadId == Engine.s_mainThread)
+            {
+                Application.LogCallback handler = Application.s_logHandler;
+                if (handler != null) handler(text, stackTrace ?? "", type);
+            }
+        }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        internal static LogCallback s_logHandler;
+
+        public static event LogCallback logMessageReceived { add { s_logHandler += value; } remove { s_logHandler -= value; } }
+
+        public static string persistentDataPath { get { Directory.CreateDirectory(Engine.PersistentDataPath); return Engine.PersistentDataPath; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static string bundleIdentifier { get { return ""; } }
+        public static bool runInBackground { get; set; }
+        public static int targetFrameRate { get; set; }
+
+        public static void CaptureScreenshot(string filename, int superSize) { Debug.Log("Screenshot: " + filename); }
+
+        public static void Quit()
+        {
+            if (Engine.OnQuit != null) Engine.OnQuit();
+            else Environment.Exit(0);
+        }
+    }
+
+    public static class PlayerPrefs
+    {
+        internal static Dictionary<string, string> s_values = new Dictionary<string, string>();
+
+        public static bool HasKey(string key) { return s_values.ContainsKey(key); }
+
+        public static int GetInt(string key, int defaultValue)
+        {
+            string v;
+            int r;
+            return s_values.TryGetValue(key, out v) && int.TryParse(v, out r) ? r : defaultValue;
+        }
+
+        public static void SetInt(string key, int value) { s_values[key] = value.ToString(); }
+        public static void DeleteAll() { s_values.Clear(); }
+
+        public static void Save()
+        {
+            if (Engine.PlayerPrefsFile == null) return;
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, string> kv in s_values) lines.Add(kv.Key + "=" + kv.Value);
+            File.WriteAllLines(Engine.PlayerPrefsFile, lines.ToArray());
+        }
+    }
+
+    public static class SystemInfo
+    {
+        public static int processorCount { get { return Environment.ProcessorCount; } }
+        public static string deviceUniqueIdentifier { get { return "0"; } }
+    }
+
+    public static class QualitySettings
+    {
+        public static int vSyncCount { get; set; }
+    }
+
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteInEditMode : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : Attribute
+    {
+        public readonly string tooltip;
+        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+    }
+
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute
+    {
+        public readonly string header;
+        public HeaderAttribute(string header) { this.header = header; }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
+    {
+        public readonly float min;
+        public readonly float max;
+        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute
+    {
+        public string menuName { get; set; }
+        public string fileName { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+        public Type m_Type1;
+        public Type m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
+    }
+}

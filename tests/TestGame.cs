@@ -1,0 +1,51 @@
+// Starts the game as the example does, with a clean engine and a save folder of its own.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame
+{
+    /// <summary>Resets the engine, then registers the example's scenes and boots at GameEntry.</summary>
+    public static void Start()
+    {
+        Reset();
+        Example.Program.Start();
+    }
+
+    /// <summary>A clean engine with no scene; the log stays off the console.</summary>
+    public static void Reset()
+    {
+        Engine.Reset();
+        Engine.LogToConsole = false;
+        Engine.OnQuit = () => { };
+        Engine.HeadRotation = Quaternion.identity;
+    }
+
+    /// <summary>Runs frames until the condition holds; false if it never did within maxFrames.</summary>
+    public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+    {
+        for (int i = 0; i < maxFrames; i++)
+        {
+            if (condition())
+            {
+                return true;
+            }
+            Engine.Step();
+        }
+        return condition();
+    }
+
+    /// <summary>Presses a key for one frame.</summary>
+    public static void Press(KeyCode key)
+    {
+        Example.Program.Command("key " + key);
+    }
+
+    public static MainGame.GameState State
+    {
+        get { return GameSingleton<MainGame>.Instance.CurrentState; }
+    }
+}
