@@ -9,6 +9,21 @@
 //   look NAME         turn the head to face the named object
 //   screen [all]      print the game state and the texts that show (all: also those at alpha 0)
 //   pause / resume    send OnApplicationPause
+//   features F...     the build's input features (Features.Feature names), e.g. MenuPointerHighlight MenuPointerClickSelect
+//   point NAME        the Daydream controller (connected) points at the named object
+//   gvr click|app     press the controller's click or app button for one frame
+//   frametime S       the wall-clock length of a frame from now on (default 1/60 s)
+//   sharks            print the sharks in the scene (tint), the selected shark, the game type and the game mode
+//   fish [FLOCK]      print the flocks and their fish (state, position, heading)
+//   shark             print the player's shark and rig (type, position, health, boost, score, experience)
+//   missions          print the mission markers, the description panel, the mission HUD and the saved best times
+//   besttimes SHARK EAT RACE COLLECT  put mission best times (seconds, 6000 = never played) in the save, as earlier play would
+//   swipe DX DY       drag the mouse (button 0) by DX, DY pixels over three frames
+//   button NAME on|off  hold or release a virtual button (Input.GetButton, e.g. Cancel)
+//   scene NAME        start afresh with only the scene NAME, as the editor plays one open scene
+//   send OBJECT METHOD [N]  SendMessage(METHOD[, N]) to the named object (private methods too, as Unity's)
+//   call TYPE.METHOD  call a public static method of the game or the example (e.g. DebugManager.TakeScreenshot)
+//   sleep MS          wait MS real milliseconds (for worker threads)
 //   quit
 using System;
 using System.Collections.Generic;
@@ -36,8 +51,8 @@ namespace Example
             Environment.Exit(0);
         }
 
-        /// <summary>Registers every scene file's builders and boots the game at the boot scene, as Unity starts.</summary>
-        public static void Start()
+        /// <summary>Registers every scene file's builders and boots the game at the boot scene (or the scene named), as Unity starts.</summary>
+        public static void Start(string scene = Boot.SceneName)
         {
             Directory.CreateDirectory(Application.persistentDataPath);
             // Each scene file has a static Register method.
@@ -50,7 +65,7 @@ namespace Example
                 }
             }
 
-            Engine.Boot(Boot.SceneName);
+            Engine.Boot(scene);
         }
 
         /// <summary>Runs one line of an input script.</summary>
@@ -96,6 +111,64 @@ namespace Example
                 case "resume":
                     Engine.Pause(w[0] == "pause");
                     break;
+                case "features":
+                    Boot.SetFeatures(w.Skip(1).Select(f => (Features.Feature)Enum.Parse(typeof(Features.Feature), f)).ToArray());
+                    break;
+                case "point":
+                    Point(string.Join(" ", w.Skip(1)));
+                    break;
+                case "gvr":
+                    Gvr(w[1], true);
+                    Engine.Step();
+                    Gvr(w[1], false);
+                    break;
+                case "sharks":
+                    Frontend.PrintSharks();
+                    break;
+                case "frametime":
+                    Engine.FrameTime = float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture);
+                    break;
+                case "swipe":
+                    Input.SetMousePosition(new Vector3(400f, 300f, 0f));
+                    Input.SetMouseButton(0, true);
+                    Engine.Step();
+                    Input.SetMousePosition(new Vector3(400f + float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), 300f + float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture), 0f));
+                    Engine.Step();
+                    Input.SetMouseButton(0, false);
+                    Engine.Step();
+                    break;
+                case "button":
+                    Input.SetButton(w[1], w[2] == "on");
+                    break;
+                case "shark":
+                    MainLevel.PrintShark();
+                    break;
+                case "missions":
+                    MainLevel.PrintMissions();
+                    break;
+                case "besttimes":
+                    SaveData.Instance.SetBestTimes((Shark.SharkType)Enum.Parse(typeof(Shark.SharkType), w[1]), new MissionBestTimes(int.Parse(w[4]), int.Parse(w[2]), int.Parse(w[3])));
+                    break;
+                case "fish":
+                    MainLevel.PrintFish(w.Length > 1 ? w[1] : null);
+                    break;
+                case "scene":
+                    Engine.Reset();
+                    Start(w[1]);
+                    break;
+                case "send":
+                    GameObject target = GameObject.Find(w[1]);
+                    if (w.Length > 3) target.SendMessage(w[2], int.Parse(w[3]));
+                    else target.SendMessage(w[2]);
+                    break;
+                case "call":
+                    int dot = w[1].LastIndexOf('.');
+                    Type type = typeof(Program).Assembly.GetType(w[1].Substring(0, dot)) ?? typeof(MainGame).Assembly.GetType(w[1].Substring(0, dot));
+                    type.GetMethod(w[1].Substring(dot + 1)).Invoke(null, null);
+                    break;
+                case "sleep":
+                    System.Threading.Thread.Sleep(int.Parse(w[1]));
+                    break;
                 case "quit":
                     Environment.Exit(0);
                     break;
@@ -125,6 +198,34 @@ namespace Example
             Engine.HeadRotation = head.parent != null ? Quaternion.Inverse(head.parent.rotation) * world : world;
         }
 
+        // The Daydream controller, connected, turned so that its pointer faces the named object.
+        static void Point(string name)
+        {
+            GameObject target = GameObject.Find(name);
+            DayDreamController controller = UnityEngine.Object.FindObjectOfType<DayDreamController>();
+            if (target == null || controller == null)
+            {
+                Console.WriteLine("[example] point: no " + (target == null ? "object " + name : "controller shown"));
+                return;
+            }
+            Transform t = controller.transform;
+            Quaternion world = Quaternion.LookRotation(target.transform.position - t.position);
+            GvrController.State = GvrConnectionState.Connected;
+            GvrController.Orientation = t.parent != null ? Quaternion.Inverse(t.parent.rotation) * world : world;
+        }
+
+        static void Gvr(string button, bool down)
+        {
+            if (button == "app")
+            {
+                GvrController.SetAppButton(down);
+            }
+            else
+            {
+                GvrController.SetClickButton(down);
+            }
+        }
+
         static void Screen(bool all)
         {
             MainGame game = GameSingleton<MainGame>.Instance;
@@ -135,6 +236,10 @@ namespace Example
             }
             Console.WriteLine("scenes: " + string.Join(", ", Build.SceneOrder.Where(s => Build.SceneRoots[s].Any(r => r != null))));
             Console.WriteLine("language: " + LocalisationSystem.CurrentLanguage);
+            if (Time.timeScale == 0f || AudioListener.pause)
+            {
+                Console.WriteLine(Format("paused: time scale {0}, audio {1}", Time.timeScale, AudioListener.pause ? "paused" : "on"));
+            }
             if (FadeManager.Instance != null)
             {
                 Console.WriteLine(Format("fade: {0} alpha {1:F2}", FadeManager.Instance.GetFadeState(), FadeManager.Instance.GetFadeAlpha()));
@@ -166,10 +271,15 @@ namespace Example
             }
         }
 
-        // What shows of a text: its alpha times the canvas groups' above it, 0 under a disabled canvas.
+        // What shows of a text: its alpha times the canvas groups' above it, 0 under a disabled canvas or beyond the camera's far plane.
         static float Alpha(Text text)
         {
             float alpha = text.enabled ? text.color.a : 0f;
+            Camera camera = Camera.main;
+            if (camera != null && Vector3.Distance(camera.transform.position, text.transform.position) > camera.farClipPlane)
+            {
+                return 0f;
+            }
             for (Transform t = text.transform; t != null; t = t.parent)
             {
                 CanvasGroup group = t.GetComponent<CanvasGroup>();

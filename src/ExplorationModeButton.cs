@@ -9,8 +9,8 @@ public class ExplorationModeButton : MainMenuButton
     public override void Toggle(bool enable, bool forceHide = false)
     {
         // Unlocked once any GreatWhite collect best time has been recorded, that is, once it is
-        // below int.MaxValue. A locked button stays disabled whatever enable is.
-        bool unlocked = SaveData.Instance.GetBestTimes(Shark.SharkType.GreatWhite).collectBestTime < int.MaxValue;
+        // below the never-played time. A locked button stays disabled whatever enable is.
+        bool unlocked = SaveData.Instance.GetBestTimes(Shark.SharkType.GreatWhite).collectBestTime < MissionBestTimes.NeverPlayedTime;
 
         m_lock.SetActive(!unlocked);
 

@@ -128,13 +128,11 @@ public class FGOLHUDManager : GameSingleton<FGOLHUDManager>
 
     private void OnSharkDeath(Message.ID message, Message.Payload payload)
     {
-        // The game over message is shown before hiding. Hide force-hides the game over message,
-        // which only clears the message's own state and fader value, so Show's fade and coroutine
-        // started just before it are cut off.
-        ShowMessage(HUDMessageData.Types.GameOver);
-
+        // Hide force-hides the game over message, so the message is shown after hiding.
         Hide();
         ResetScore();
+
+        ShowMessage(HUDMessageData.Types.GameOver);
     }
 
 

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Switches to Fleeing when a shark whose type level meets the fish's flee level comes within
-/// m_distance.
+/// Switches to Attacking (or else Fleeing) when a shark whose type level meets the fish's attack
+/// (or flee) level comes within m_distance.
 /// </summary>
 [FishBehaviour(IFishBehaviour.BehaviourType.Transition)]
 public class Flee : FishBehaviour<Flee>
@@ -36,8 +36,12 @@ public class Flee : FishBehaviour<Flee>
 			var offset   = fishPos - sharkPos;
 
 			// The range test and the level test must both pass. The level is the shark type cast
-			// to int.
-			if (m_sqrDistance > offset.sqrMagnitude && fish.Data.ShouldFlee((int)fish.CurrentShark.Type))
+			// to int. A fish that should attack that level turns on the shark instead of fleeing.
+			if (m_sqrDistance > offset.sqrMagnitude && fish.Data.ShouldAttack((int)fish.CurrentShark.Type))
+			{
+				fish.SetState(Fish.State.Attacking);
+			}
+			else if (m_sqrDistance > offset.sqrMagnitude && fish.Data.ShouldFlee((int)fish.CurrentShark.Type))
 			{
 				fish.SetState(Fish.State.Fleeing);
 			}

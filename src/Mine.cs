@@ -17,11 +17,13 @@ public class Mine : MonoBehaviour
     // The EndGame subscription restores a mine that was deactivated by a hit, ready for the next
     // round.
     MessageSystem.Receive<Message.Action>( Message.ID.EndGame, OnEndGame );
+    MessageSystem.Receive<Message.Action>( Message.ID.Explosion, OnExplosion );
   }
   
   private void OnDestroy()
   {
     MessageSystem.StopReceiving<Message.Action>( Message.ID.EndGame, OnEndGame );
+    MessageSystem.StopReceiving<Message.Action>( Message.ID.Explosion, OnExplosion );
   }
 
   protected void OnCollisionEnter( Collision coll )

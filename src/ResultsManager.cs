@@ -294,6 +294,7 @@ public class ResultsManager : GameSingleton<ResultsManager>
     {
         MessageSystem.Receive<Message.Action>(Message.ID.TriggerExploreMode, OnHUDDisable);
         MessageSystem.Receive<Message.Action>(Message.ID.StartGame, OnStartGame);
+        MessageSystem.Receive<Message.Action>(Message.ID.EndGame, OnEndGame);
 
         m_resultsRoot.SetActive(false);
     }

@@ -42,11 +42,10 @@ internal class RuleCountScore : Rule<RuleCountScore>
     private void OnNewShark(Message.ID message, Message.Payload payload)
     {
         Shark.SharkType type = GameSingleton<Gameplay>.Instance.currentShark;
-        // Highscores are indexed by shark type minus one, so the first shark type maps to slot 0.
-        int highscore = SaveData.Instance.GetHighscore(type - 1);
+        int highscore = SaveData.Instance.GetHighscore(type);
         if (m_score.Value > highscore)
         {
-            SaveData.Instance.SetHighscore(type - 1, m_score.Value);
+            SaveData.Instance.SetHighscore(type, m_score.Value);
         }
 
         // The score restarts at zero for each spawned shark, so results only report the score

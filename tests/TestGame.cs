@@ -22,6 +22,13 @@ public static class TestGame
         Engine.LogToConsole = false;
         Engine.OnQuit = () => { };
         Engine.HeadRotation = Quaternion.identity;
+        // The published shark is a static of the game's: one left by an earlier test went with its scene.
+        DataProvider.Provide<Shark>(null);
+        // A new process starts with no receivers; some are only removed when a game ends.
+        foreach (string map in new[] { "s_receivers", "s_coroutineReceivers" })
+        {
+            ((System.Collections.IDictionary)typeof(MessageSystem).GetField(map, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        }
     }
 
     /// <summary>Runs frames until the condition holds; false if it never did within maxFrames.</summary>

@@ -1,5 +1,6 @@
 // The boot scene "Game": one object holding GameEntry and the singletons that live for the whole run.
 using UnityEngine;
+using UnityEngine.UI;
 using static Example.Build;
 
 namespace Example
@@ -16,13 +17,24 @@ namespace Example
             Scene(SceneName, BuildScene);
 
             // Resources/Features: the input features of the build (gaze to highlight, click to select).
+            SetFeatures(Features.Feature.MenuGazeHighlight, Features.Feature.MenuClickSelect);
+        }
+
+        /// <summary>The "Features" resource of a build made with these features (the game reads it once, so its cached mask is cleared).</summary>
+        public static void SetFeatures(params Features.Feature[] features)
+        {
             Engine.RegisterResource("Features", Engine.Asset(() =>
             {
                 var go = new GameObject("Features");
-                Set(go.AddComponent<Features>(), "m_daydreamFeatures",
-                    new[] { Features.Feature.MenuGazeHighlight, Features.Feature.MenuClickSelect });
+                Set(go.AddComponent<Features>(), "m_daydreamFeatures", features);
                 return go;
             }));
+            typeof(Features).GetField("s_featureMask", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, uint.MaxValue);
+        }
+
+        static object Key(KeyCode key, PlayerInput.Command command)
+        {
+            return New(typeof(PlayerInput), "Mapping", "m_keycode", key, "m_mode", "Down", "m_name", command.ToString(), "m_command", command);
         }
 
         static void BuildScene()
@@ -36,10 +48,27 @@ namespace Example
             {
                 New(typeof(PlayerInput), "Mapping", "m_keycode", SelectKey, "m_mode", "Down",
                     "m_name", "FrontendSelect", "m_command", PlayerInput.Command.FrontendSelect),
+                // The debug menu: F1 opens, F2 closes, arrows move, Return selects, Left goes back.
+                Key(KeyCode.F1, PlayerInput.Command.DebugMenuOpen), Key(KeyCode.F2, PlayerInput.Command.DebugMenuClose),
+                Key(KeyCode.UpArrow, PlayerInput.Command.DebugMenuUp), Key(KeyCode.DownArrow, PlayerInput.Command.DebugMenuDown),
+                Key(KeyCode.Return, PlayerInput.Command.DebugMenuSelect), Key(KeyCode.LeftArrow, PlayerInput.Command.DebugMenuBack),
+                // The on-screen debug log (MainLevel.Debug.cs): F3 switches it on and off.
+                Key(KeyCode.F3, PlayerInput.Command.DebugToggleLog),
             });
             Set(Add<LocalisationSystem>(root), "m_localisationDataFilename", "Localisation", "m_fieldDelimiter", "\\t");
             Add<GameAnalytics>(root);
             Add<SuspendResume>(root);
+
+            // The debug menu: a canvas whose item list is filled from the item prefab while it is open.
+            var debug = Child(root, "DebugMenu");
+            Add<Canvas>(debug);
+            Set(Add<DebugMenu>(debug), "m_menuRoot", Child(debug, "Items").transform, "m_menuItemPrefab", Engine.Asset(() =>
+            {
+                var item = new GameObject("DebugMenuItem");
+                Set(Add<DebugMenuItem>(item), "m_highlight", Add<Image>(Child(item, "Highlight")), "m_select", Add<Image>(Child(item, "Select")),
+                    "m_textField", Label(item, "Text", "", false));
+                return item;
+            }));
 
             // The fade canvas in front of the eyes, with its loading spinner and bubbles.
             var fade = Child(root, "FadeManager");

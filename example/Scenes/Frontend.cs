@@ -32,7 +32,7 @@ namespace Example
                     foreach (HUDMessageData.Types t in Enum.GetValues(typeof(HUDMessageData.Types)))
                     {
                         hud.Add(Set(new HUDMessageData(), "name", t.ToString(), "m_type", t, "m_messageID", "STR_HUD_" + t,
-                            "m_timeOnScreen", 3f, "m_fadeOutDuration", 0.5f, "m_color", Color.white));
+                            "m_fadeInDuration", 0.25f, "m_timeOnScreen", 3f, "m_fadeOutDuration", 0.5f, "m_color", Color.white));
                     }
                     var panels = new System.Collections.Generic.List<MissionPanelData>();
                     foreach (MissionPanelData.Types t in Enum.GetValues(typeof(MissionPanelData.Types)))
@@ -61,8 +61,7 @@ namespace Example
             var main = Menu(root, "MainMenu");
             Label(main, "Title", "STR_MainMenu_Title", true, 0f, 3f);
             var explore = Button<ExplorationModeButton>(main, "ExploreButton", 0f, "STR_MainMenu_Explore", "STR_MainMenu_Explore_Description");
-            var exploreLock = Child(explore.gameObject, "Lock");
-            Add<Image>(exploreLock);
+            var exploreLock = Label(explore.gameObject, "Lock", "(lock)", false, 0f, 1f).gameObject;
             Set(explore, "m_type", OptionSelection.SelectionType.Explore, "m_lock", exploreLock);
             var mainMenu = Set(Add<UIMainMenu>(main), "m_buttons", new MainMenuButton[]
             {
@@ -71,6 +70,8 @@ namespace Example
                 Set(Button<MainMenuButton>(main, "HelpButton", 3f, "STR_MainMenu_Help", "STR_MainMenu_Help_Description"), "m_type", OptionSelection.SelectionType.Settings),
             });
             Link(main, mainMenu);
+            // Shown only in the demo (DemoModeEnable).
+            Add<DemoModeEnable>(Label(main, "DemoBanner", "STR_MainMenu_Demo", true, 0f, 4f).gameObject);
 
             // Shark select: Back, Play, the five tiers, the shark's name and description and its mission status.
             var select = Menu(root, "SharkSelectMenu");
@@ -89,10 +90,10 @@ namespace Example
                 "m_buttons", selectButtons, "m_playButton", selectButtons[1],
                 "m_sharkNameLabel", Add<LocaliseText>(Label(select, "SharkName", "STR_Shark_Bull_Name", true, -4f, 0f).gameObject),
                 "m_sharkDescriptionLabel", Add<LocaliseText>(Label(select, "SharkDescription", "STR_Shark_Bull_Description", true, -4f, -1f).gameObject),
-                "m_lock", Child(select, "Lock"),
+                "m_lock", Label(select, "Lock", "(lock)", false, -4f, 1f).gameObject,
                 "m_lockedSharkMessage", Label(select, "LockedMessage", "STR_SharkSelect_Locked", true, 4f, 0f).gameObject,
                 "m_missionStatusPanel", status,
-                "m_missionHuntLock", Child(status, "HuntLock"),
+                "m_missionHuntLock", Label(status, "HuntLock", "(lock)", false, 2f, -3f).gameObject,
                 "m_missionEatCompleted", Label(status, "EatCompleted", "STR_Help_EatCaption", true, 0f, -1f).gameObject,
                 "m_missionRaceCompleted", Label(status, "RaceCompleted", "STR_Help_RaceCaption", true, 0f, -2f).gameObject,
                 "m_missionHuntCompleted", Label(status, "HuntCompleted", "STR_Help_TreasureCaption", true, 0f, -3f).gameObject,
@@ -123,6 +124,37 @@ namespace Example
 
             Set(Add<OBROFENFrontEndManager>(root), "m_camStartPoint", camStart.transform, "m_mainMenu", mainMenu,
                 "m_sharkSelectMenu", selectMenu, "m_helpMenu", helpMenu);
+
+            // The Daydream controller in the player's hand at the camera's start point; its reticle is the pointer ray.
+            var controller = Child(camStart, "DaydreamController", 0f, -0.3f, 0f);
+            Add<DayDreamController>(controller);
+            Set(Add<DaydreamControllerManager>(controller), "m_reticleTransform", Child(controller, "Reticle").transform);
+
+            // The slow-framerate warning in front of the eyes, and the checker that shows it.
+            var slow = Child(camStart, "BadFrameratePanel", 0f, 0f, 2f);
+            Add<Canvas>(slow);
+            Label(slow, "Message", "STR_BadFramerate_Message");
+            var checker = Set(Add<BadFrameratePanel>(slow), "m_dismissMessage", Label(slow, "Dismiss", "STR_BadFramerate_Dismiss", true, 0f, -1f));
+            Set(Add<FramerateChecker>(root), "m_badFrameratePanel", checker);
+        }
+
+        /// <summary>Prints every shark in the scene (name, position, colour), then the selected shark, the game type and the game mode.</summary>
+        public static void PrintSharks()
+        {
+            var inv = System.Globalization.CultureInfo.InvariantCulture;
+            foreach (Shark shark in UnityEngine.Object.FindObjectsOfType<Shark>())
+            {
+                var skin = shark.GetComponentInChildren<SkinnedMeshRenderer>();
+                Vector3 p = shark.transform.position;
+                Console.WriteLine(string.Format(inv, "shark: {0} at ({1:F1}, {2:F1}, {3:F1}) colour {4}", shark.Type, p.x, p.y, p.z, skin != null ? skin.material.color.ToString() : "-"));
+            }
+            Gameplay play = Gameplay.Instance;
+            if (play != null)
+            {
+                var mode = (GameMode)typeof(Gameplay).GetField("m_currentGameMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(play);
+                Console.WriteLine("selected: {0}; game type {1}; game mode {2}", play.selectedShark != null ? play.selectedShark.Type.ToString() : "none",
+                    play.CurrentGameType, mode != null ? mode.name : "none");
+            }
         }
 
         // A menu object: a canvas whose group alpha its fader drives.

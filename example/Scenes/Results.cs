@@ -34,6 +34,23 @@ namespace Example
                     ResultsObject(score.gameObject, false), ResultsObject(highscore.gameObject, false),
                     ResultsObject(time.gameObject, true), ResultsObject(fish.gameObject, true),
                 });
+
+            // The demo's upsell, out of sight of the rest (beyond the far plane): Buy goes to the store, No thanks (or Backspace) declines.
+            var upsell = Child(root, "Upsell", 5000f, 0f, 0f);
+            Label(upsell, "Title", "STR_Upsell_Title", true, 0f, 2f).transform.localPosition += new Vector3(0f, 0f, 8f);
+            Set(Add<NetworkIAP>(upsell), "m_fullGameProductID", "full_game");
+            Set(Add<Upsell>(upsell), "m_buyButton", UpsellButton(upsell, "BuyButton", "STR_Upsell_Buy", -2f),
+                "m_restartButton", UpsellButton(upsell, "NoThanksButton", "STR_Upsell_NoThanks", 2f),
+                "m_cameraTransform", Child(upsell, "CameraPoint").transform);
+        }
+
+        static Collider UpsellButton(GameObject upsell, string name, string labelId, float x)
+        {
+            var go = Child(upsell, name, x, 0f, 8f);
+            go.layer = LayerMask.NameToLayer("FrontendSelection");
+            Set(Add<UISelectable>(go), "m_scale", 1.2f, "m_growTime", 0.2f, "m_resetTime", 0.2f);
+            Label(go, "Label", labelId);
+            return Add<BoxCollider>(go);
         }
 
         // One results line: a caption and the value text the item counts up.

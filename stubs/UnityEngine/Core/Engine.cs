@@ -22,6 +22,7 @@ namespace UnityEngine
         internal static Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
         internal static int s_mainThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
         static Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
+        static Dictionary<Type, int> s_executionOrder = new Dictionary<Type, int>();
         static List<KeyValuePair<string, AsyncOperation>> s_loads = new List<KeyValuePair<string, AsyncOperation>>();
         static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
         static List<GameObject> s_buildList;
@@ -36,6 +37,9 @@ namespace UnityEngine
         public static void SetLayer(int layer, string name) { LayerMask.SetName(layer, name); }
 
         public static void RegisterResource(string path, Object asset) { s_resources[path] = asset; }
+
+        /// <summary>The project's Script Execution Order for a script type (Unity's default is 0).</summary>
+        public static void SetExecutionOrder(Type script, int order) { s_executionOrder[script] = order; }
 
         public static T Asset<T>(Func<T> build)
         {
@@ -68,19 +72,23 @@ namespace UnityEngine
             {
                 if (!go.m_deferred && go.activeInHierarchy) comps.AddRange(go.m_components);
             }
-            if (Time.deltaTime > 0f)
-            {
-                Phase(comps, "FixedUpdate");
-                Physics.Simulate(Time.deltaTime);
-            }
+            // Unity's Script Execution Order setting: a lower order runs first (stable, default 0).
+            if (s_executionOrder.Count > 0) comps = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(comps, c => s_executionOrder.ContainsKey(c.GetType()) ? s_executionOrder[c.GetType()] : 0));
+            // Start before the physics step, as Unity does.
             foreach (Component c in comps)
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && !mb.m_started && Runs(mb))
+                // One destroyed before its first frame (e.g. in Awake) never starts.
+                if (mb != null && !mb.m_started && Runs(mb) && !s_destroys.Exists(d => d.Value <= Time.time && (d.Key == mb || d.Key == mb.m_gameObject)))
                 {
                     mb.m_started = true;
                     SendMessage(mb, "Start", null);
                 }
+            }
+            if (Time.deltaTime > 0f)
+            {
+                Phase(comps, "FixedUpdate");
+                Physics.Simulate(Time.deltaTime);
             }
             Phase(comps, "Update");
             RunCoroutines(false);
@@ -123,6 +131,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_resources.Clear();
             s_scenes.Clear();
+            s_executionOrder.Clear();
             s_loads.Clear();
             s_destroys.Clear();
             s_buildList = null;

@@ -181,7 +181,16 @@ namespace UnityEngine
             public bool trigger;
         }
 
-        internal static void Reset() { s_contacts.Clear(); }
+        // The project's layer collision matrix: pairs of layers whose colliders never touch.
+        static HashSet<int> s_ignoredLayers = new HashSet<int>();
+
+        internal static void Reset() { s_contacts.Clear(); s_ignoredLayers.Clear(); }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { s_ignoredLayers.Add(layer1 * 32 + layer2); s_ignoredLayers.Add(layer2 * 32 + layer1); }
+            else { s_ignoredLayers.Remove(layer1 * 32 + layer2); s_ignoredLayers.Remove(layer2 * 32 + layer1); }
+        }
 
         // ---- Raycast ----
 
@@ -332,6 +341,7 @@ namespace UnityEngine
                 for (int j = 0; j < n; j++)
                 {
                     if (j == i || (bodies[j] != null && (j < i || bodies[j] == bodies[i] || !bodies[j].detectCollisions))) continue;
+                    if (s_ignoredLayers.Contains(cols[i].gameObject.layer * 32 + cols[j].gameObject.layer)) continue;
                     if (!bounds[i].Intersects(bounds[j]) || !Overlap(shapes[i], shapes[j])) continue;
                     bool trigger = cols[i].isTrigger || cols[j].isTrigger;
                     if (!trigger && bodies[i].isKinematic && (bodies[j] == null || bodies[j].isKinematic)) continue;

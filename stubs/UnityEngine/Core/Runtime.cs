@@ -162,7 +162,52 @@ namespace UnityEngine
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; }
 
-        public static void CaptureScreenshot(string filename, int superSize) { Debug.Log("Screenshot: " + filename); }
+        // Nothing is rendered here: the file is a blank (black) PNG of the stand-in's screen size.
+        public static void CaptureScreenshot(string filename, int superSize)
+        {
+            const int width = 1920, height = 1080;
+            MemoryStream raw = new MemoryStream();
+            using (var deflate = new System.IO.Compression.DeflateStream(raw, System.IO.Compression.CompressionMode.Compress, true))
+            {
+                byte[] row = new byte[1 + width * 3];
+                for (int y = 0; y < height; y++) deflate.Write(row, 0, row.Length);
+            }
+            uint adler = ((uint)(height * (1 + width * 3) % 65521) << 16) | 1;
+            MemoryStream idat = new MemoryStream();
+            idat.WriteByte(0x78); idat.WriteByte(0x01);
+            raw.WriteTo(idat);
+            idat.Write(BigEndian(adler), 0, 4);
+            byte[] ihdr = new byte[13];
+            Array.Copy(BigEndian(width), 0, ihdr, 0, 4);
+            Array.Copy(BigEndian(height), 0, ihdr, 4, 4);
+            ihdr[8] = 8; ihdr[9] = 2;
+            using (FileStream file = File.Create(filename))
+            {
+                file.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+                PngChunk(file, "IHDR", ihdr);
+                PngChunk(file, "IDAT", idat.ToArray());
+                PngChunk(file, "IEND", new byte[0]);
+            }
+        }
+
+        static byte[] BigEndian(uint v) { return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
+        static byte[] BigEndian(int v) { return BigEndian((uint)v); }
+
+        static void PngChunk(Stream s, string type, byte[] data)
+        {
+            byte[] body = new byte[4 + data.Length];
+            for (int i = 0; i < 4; i++) body[i] = (byte)type[i];
+            Array.Copy(data, 0, body, 4, data.Length);
+            uint crc = 0xffffffff;
+            foreach (byte b in body)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xedb88320 ^ (crc >> 1) : crc >> 1;
+            }
+            s.Write(BigEndian(data.Length), 0, 4);
+            s.Write(body, 0, body.Length);
+            s.Write(BigEndian(~crc), 0, 4);
+        }
 
         public static void Quit()
         {

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using JobResult = OBTARIX.Multithread.Multithread.JobResult;
+
+public class DebugTests
+{
+    static void StartAtFrontend()
+    {
+        TestGame.Start();
+        Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Frontend && UnityEngine.Object.FindObjectOfType<CheatManager>() != null));
+        Engine.Run(10);
+    }
+
+    // The titles of the open debug menu page, top to bottom.
+    static List<string> MenuItems()
+    {
+        Transform items = UnityEngine.Object.FindObjectOfType<DebugMenu>().transform.Find("Items");
+        return items.Cast<Transform>().Select(t => t.GetComponentInChildren<Text>().text).ToList();
+    }
+
+    static void Choose(string title)
+    {
+        for (int i = MenuItems().IndexOf(title); i > 0; i--)
+        {
+            TestGame.Press(KeyCode.DownArrow);
+            Engine.Step();
+        }
+        TestGame.Press(KeyCode.Return);
+        Engine.Step();
+    }
+
+    [Fact]
+    public void TheDebugMenuOpensOnItsKeyAndLeadsToTheCheatsAndTeleportPoints()
+    {
+        StartAtFrontend();
+        TestGame.Press(KeyCode.F1);
+        Engine.Step();
+        Assert.Contains("Cheats", MenuItems());
+
+        Choose("Cheats");
+        Assert.Subset(new HashSet<string> { "Teleport", "Respawn", "Spawn", "Toggle Shark", "Toggle movement" }, new HashSet<string>(MenuItems()));
+        Choose("Teleport");
+        Assert.Equal(new[] { "Reef", "Wreck", "Trench" }, MenuItems());
+        // The highlight moves with the arrow keys and wraps round.
+        TestGame.Press(KeyCode.UpArrow);
+        var highlighted = UnityEngine.Object.FindObjectsOfType<DebugMenuItem>().Where(i => i.GetComponentsInChildren<Image>().Any(g => g.name == "Highlight" && g.enabled));
+        Assert.Equal("Trench", highlighted.Single().Text);
+        TestGame.Press(KeyCode.LeftArrow);
+        Engine.Step();
+        Assert.Contains("Toggle movement", MenuItems());
+    }
+
+    [Fact]
+    public void TheOnScreenLogShowsLogLinesExceptTheIgnoredMessages()
+    {
+        StartAtFrontend();
+        Func<string, Text> entry = line => UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == line && t.transform.parent != null && t.transform.parent.name == "Entries");
+        Debug.Log("before the toggle");
+        Assert.False(entry("before the toggle").enabled);
+
+        TestGame.Press(KeyCode.F3);
+        Debug.Log("after the toggle");
+        Assert.True(entry("after the toggle").enabled);
+        // IgnoreMessageLog gives the level's unanswered ResetToStartPosition a silent receiver.
+        Assert.Null(entry("No recipient registered for message (ResetToStartPosition)"));
+        MessageSystem.Send((Message.ID)(-5), null);
+        Assert.NotNull(entry("No recipient registered for message (-5)"));
+        Engine.Run(610);
+        Assert.Null(entry("after the toggle"));
+    }
+
+    [Fact]
+    public void TheDebugScreenshotIsABlankImageOfTheScreenUnderThePersistentFolder()
+    {
+        TestGame.Reset();
+        string folder = Path.Combine(Path.GetTempPath(), "debug-screenshot");
+        Engine.PersistentDataPath = folder;
+        Directory.CreateDirectory(folder);
+        foreach (string old in Directory.GetFiles(folder))
+        {
+            File.Delete(old);
+        }
+        DebugManager.TakeScreenshot();
+        byte[] png = File.ReadAllBytes(Directory.GetFiles(folder, "*.png").Single());
+        Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
+        Assert.Equal(new byte[] { 0, 0, 7, 128, 0, 0, 4, 56 }, png.Skip(16).Take(8));
+    }
+
+    [Fact]
+    public void TheToolsGridIsBuiltOnAWorkerAndAnimatedOnTheMainThreadThenThroughJobs()
+    {
+        TestGame.Reset();
+        Example.Program.Start(Example.Tools.SceneName);
+        Mesh mesh = GameObject.Find("Grid").GetComponent<MeshFilter>().mesh;
+        Assert.True(TestGame.RunUntil(() => mesh.vertices.Length == 9, 200));
+        float y = mesh.vertices[0].y;
+        Engine.Run(10);
+        Assert.NotEqual(y, mesh.vertices[0].y);
+
+        TestGame.Press(KeyCode.Space);
+        y = mesh.vertices[0].y;
+        Assert.True(TestGame.RunUntil(() => mesh.vertices[0].y != y, 200));
+    }
+
+    [Fact]
+    public void JobManagerRunsJobsOnWorkersAndCallsBackOnTheMainThreadWithSuccessOrFailure()
+    {
+        TestGame.Reset();
+        new GameObject("Jobs").AddComponent<Multithread2>();
+        var results = new Dictionary<int, JobResult>();
+        var callbackThreads = new List<int>();
+        int worker = 0;
+        Action<int, JobResult> done = (id, result) => { results[id] = result; callbackThreads.Add(Thread.CurrentThread.ManagedThreadId); };
+        int good = MT.JobManager.AddJob("good", () => worker = Thread.CurrentThread.ManagedThreadId, done);
+        int bad = MT.JobManager.AddJob("bad", () => { throw new InvalidOperationException(); }, done);
+        Thread.Sleep(200);
+        Assert.Empty(results);
+
+        Engine.Step();
+        Assert.Equal(JobResult.Success, results[good]);
+        Assert.Equal(JobResult.Failure, results[bad]);
+        Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, worker);
+        Assert.All(callbackThreads, t => Assert.Equal(Thread.CurrentThread.ManagedThreadId, t));
+        // Only the main thread may add jobs.
+        int fromWorker = 0;
+        var thread = new Thread(() => fromWorker = MT.JobManager.AddJob("late", () => { }));
+        thread.Start();
+        thread.Join();
+        Assert.Equal(-1, fromWorker);
+    }
+
+    [Fact]
+    public void TheJobQueueRunsNoMoreThreadsThanItsCapAndCallsEachJobBack()
+    {
+        TestGame.Reset();
+        var queue = new GameObject("Multithread").AddComponent<OBTARIX.Multithread.Multithread>();
+        int cap = Math.Max(1, SystemInfo.processorCount - 2);
+        int running = 0, most = 0;
+        var release = new ManualResetEvent(false);
+        var results = new List<JobResult>();
+        for (int i = 0; i < cap + 2; i++)
+        {
+            queue.AddJob(() =>
+            {
+                int now = Interlocked.Increment(ref running);
+                lock (results) most = Math.Max(most, now);
+                release.WaitOne();
+                Interlocked.Decrement(ref running);
+            }, (id, result) => results.Add(result));
+        }
+        queue.AddJob(() => { throw new InvalidOperationException(); }, (id, result) => results.Add(result));
+        Thread.Sleep(200);
+        Engine.Step();
+        Assert.Equal(cap, running);
+
+        release.Set();
+        Assert.True(TestGame.RunUntil(() => { Thread.Sleep(1); return results.Count == cap + 3; }, 2000));
+        Assert.Equal(cap, most);
+        Assert.Equal(cap + 2, results.Count(r => r == JobResult.Success));
+        Assert.Single(results, JobResult.Failure);
+    }
+
+    [Fact]
+    public void MTRandomAndTimeAnswerFromAnyThread()
+    {
+        TestGame.Reset();
+        new GameObject("Jobs").AddComponent<Multithread2>();
+        Engine.Run(30);
+        var shared = new MT.Random();
+        var values = new List<float>();
+        float time = -1f;
+        var threads = Enumerable.Range(0, 4).Select(i => new Thread(() =>
+        {
+            for (int k = 0; k < 1000; k++)
+            {
+                float a = MT.Rand.Range(2f, 3f), b = shared.Range(5, 7), c = MT.Rand.Value;
+                lock (values) values.AddRange(new[] { a, b, c });
+            }
+            time = MT.Time.time;
+        })).ToList();
+        threads.ForEach(t => t.Start());
+        threads.ForEach(t => t.Join());
+        Assert.All(values.Where((v, i) => i % 3 == 0), v => Assert.InRange(v, 2f, 3f));
+        Assert.Equal(new[] { 5f, 6f }, values.Where((v, i) => i % 3 == 1).Distinct().OrderBy(v => v));
+        Assert.All(values.Where((v, i) => i % 3 == 2), v => Assert.InRange(v, 0f, 1f));
+        Assert.Equal(Time.time, time);
+    }
+
+    static bool Shows(string chunk)
+    {
+        return Example.Build.SceneRoots[Example.MainLevel.SceneName].Single(r => r.name == "World").transform.Find(chunk).gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void OcclusionShowsTheWorldChunksAroundTheCameraAsItMoves()
+    {
+        StartAtFrontend();
+        Transform camera = Camera.main.transform;
+        Assert.True(Shows("Kelp Forest"));
+        Assert.False(Shows("Shipwreck") || Shows("Deep Trench"));
+        Assert.False(GameObject.Find("Seabed Far").GetComponent<MeshRenderer>().enabled);
+
+        // At the front end Gameplay pins the player (and the camera on it) to a point: move that point.
+        var pin = (Transform)typeof(Gameplay).GetField("m_pointToForce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(UnityEngine.Object.FindObjectOfType<Gameplay>());
+        pin.position = new Vector3(-250f, 0f, 300f);
+        Engine.Run(4);
+        Assert.Equal(-250f, camera.position.x, 1);
+        Assert.True(Shows("Shipwreck"));
+        Assert.False(Shows("Kelp Forest"));
+        Assert.True(GameObject.Find("Seabed Far").GetComponent<MeshRenderer>().enabled);
+        Assert.False(GameObject.Find("Seabed Near").GetComponent<MeshRenderer>().enabled);
+    }
+
+    [Fact]
+    public void AnOcclusionRootGoesToTheCellWhoseTriggerHoldsIt()
+    {
+        StartAtFrontend();
+        var manager = GameSingleton<OcclusionManager>.Instance;
+        Assert.NotNull(manager);
+        var triggers = manager.GetComponentsInChildren<OcclusionTrigger>(true);
+        Assert.Equal(8 * 4 * 8, triggers.Length);
+        var cells = typeof(OcclusionManager).GetField("m_occlusionData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        foreach (Vector3 p in new[] { new Vector3(-399f, -199f, -399f), new Vector3(150f, 20f, -30f), new Vector3(399f, 199f, 399f) })
+        {
+            var root = new GameObject("Root");
+            root.transform.position = p;
+            manager.AddOcclusionRoot(ref root);
+            var holding = triggers.Single(t => t.GetComponent<BoxCollider>().bounds.Contains(p));
+            var lists = ((Array)cells.GetValue(manager)).Cast<object>().Select(d => (List<GameObject>)d.GetType().GetField("m_objectList").GetValue(d)).ToList();
+            Assert.Contains(root, lists[holding.Index]);
+        }
+    }
+
+    [Fact]
+    public void JsonMeshHandlerMergesEqualVerticesAndKeepsTheirFrames()
+    {
+        JsonMeshHandler mesh = Example.Tools.ReadJsonMesh("JsonMesh");
+        Assert.Equal(new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(1f, 1f, 0f), new Vector3(0f, 1f, 0f) }, mesh.Vertices);
+        Assert.Equal(2, mesh.GetUniqueIndexFromInitial(new Vector3(1f, 1f, 0f)));
+        var placed = new Vector3[5];
+        mesh.UpdateVertices(ref placed, 1, 0, Matrix4x4.TRS(new Vector3(0f, 10f, 0f), Quaternion.identity, Vector3.one));
+        Assert.Equal(new Vector3(1f, 11f, 0.2f), placed[3]);
+    }
+
+    [Fact]
+    public void TheToolsScenePrototypeFliesWhereTheHeadLooksAndTheSharkFollowsWithItsTail()
+    {
+        TestGame.Reset();
+        Example.Program.Start(Example.Tools.SceneName);
+        Transform player = GameObject.Find("Player").transform, shark = GameObject.Find("Shark").transform, tail = shark.Find("Tail");
+        Engine.HeadRotation = Quaternion.Euler(0f, 90f, 0f);
+        Input.SetAxis("Vertical", 1f);
+        var swing = new List<float>();
+        for (int i = 0; i < 60; i++)
+        {
+            Engine.Step();
+            swing.Add(tail.localEulerAngles.y > 180f ? tail.localEulerAngles.y - 360f : tail.localEulerAngles.y);
+        }
+        Assert.Equal(15f, player.GetComponent<HSVR.CameraController>().NormalSpeed);
+        Assert.InRange(player.position.x, 14f, 15.5f);
+        Assert.InRange(Mathf.Abs(player.position.z), 0f, 0.01f);
+        Assert.InRange(Vector3.Distance(shark.position, GameObject.FindWithTag("SharkTargetTransform").transform.position), 0f, 2f);
+        Assert.True(swing.Max() > 10f && swing.Min() < -10f);
+
+        // The mesh tools' objects: bounds from the bones, saved lightmap indices, merged probes.
+        Bounds bounds = GameObject.Find("School").GetComponent<SkinnedMeshRenderer>().localBounds;
+        Assert.Equal(4f, bounds.size.x, 3);
+        Assert.Equal(3, GameObject.Find("Rock").GetComponent<Renderer>().lightmapIndex);
+        GameObject.Find("LightProbeMerge").SendMessage("MergeProbeGroups");
+        Assert.Equal("(5.0, 0.0, -1.0) (5.0, 1.0, 0.0) (0.0, 0.0, 11.0)",
+            string.Join(" ", GameObject.Find("Merged Probes").GetComponent<LightProbeGroup>().probePositions));
+    }
+}

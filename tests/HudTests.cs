@@ -1,0 +1,223 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Example.Build;
+
+public class HudTests
+{
+    /// <summary>Starts an Arcade game as the player does (example/scripts/play-start.txt).</summary>
+    static Shark StartArcade()
+    {
+        TestGame.Start();
+        foreach (string line in new[] { "frames 700", "key Space", "frames 400", "look ArcadeButton", "frames 60", "click", "frames 120", "look PlayButton", "frames 60", "click", "head 0 0" })
+        {
+            Example.Program.Command(line);
+        }
+        Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.InGame && Object.FindObjectOfType<Shark>() != null, 600));
+        return Object.FindObjectOfType<Shark>();
+    }
+
+    static Transform Hud(string path)
+    {
+        return GameSingleton<FGOLHUDManager>.Instance.transform.Find(path);
+    }
+
+    static float Alpha(string path)
+    {
+        return Hud(path).GetComponent<CanvasGroup>().alpha;
+    }
+
+    static HUDItem Overlay(string name)
+    {
+        return Hud("Overlays/" + name).GetComponent<HUDItem>();
+    }
+
+    static bool Playing(string clip)
+    {
+        return Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip);
+    }
+
+    [Fact]
+    public void TheHudShowsInAGameFollowsHealthAndShowsGameOverOnDeath()
+    {
+        Shark shark = StartArcade();
+        Assert.True(TestGame.RunUntil(() => Alpha("Panel") == 1f, 120));
+        PlayerHealth health = PlayerHealth.Get(shark);
+        health.Subtract(health.Data.Value - 0.4f * health.Data.Max);
+        Engine.Step();
+        Assert.Equal(health.Data.Fraction, Hud("Panel/HealthFill").GetComponent<Image>().fillAmount, 3);
+
+        health.Subtract(health.Data.Max);
+        Engine.Run(90);
+        Assert.Equal(0f, Alpha("Panel"));
+        Assert.Equal(1f, Alpha("GameOverMessage"));
+        Assert.Equal("Game over", Hud("GameOverMessage/Text").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void AHudMessageFadesInHoldsThenFadesOut()
+    {
+        TestGame.Start();
+        Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<FGOLHUDManager>() != null));
+        Engine.Run(10);
+        // ExitExplorationMode: fade in 0.25 s, 3 s on screen, fade out 0.5 s (Frontend.StringData).
+        GameSingleton<FGOLHUDManager>.Instance.ShowMessage(HUDMessageData.Types.ExitExplorationMode);
+        Engine.Run(8);
+        Assert.InRange(Alpha("ExitExploreMessage"), 0.4f, 0.7f);
+        Engine.Run(170);
+        Assert.Equal(1f, Alpha("ExitExploreMessage"));
+        Engine.Run(20);
+        Assert.InRange(Alpha("ExitExploreMessage"), 0.2f, 0.8f);
+        Engine.Run(30);
+        Assert.Equal(0f, Alpha("ExitExploreMessage"));
+    }
+
+    [Fact]
+    public void TheOverlaysActivateInAGameAndFollowHealthDamageAndDeath()
+    {
+        Shark shark = StartArcade();
+        PlayerHealth health = PlayerHealth.Get(shark);
+        Engine.Run(5);
+        health.Subtract(0.3f * health.Data.Max);
+        Engine.Run(2);
+        Assert.Equal(health.Data.Fraction, Overlay("HealthBar").GetComponent<Image>().fillAmount, 3);
+
+        MessageSystem.Send(Message.ID.DisplayDamage);
+        Assert.True(TestGame.RunUntil(() => Overlay("DamageOverlay").OverlayStatePublic == HUDItem.OverlayState.active, 60));
+
+        health.Subtract(health.Data.Max);
+        Engine.Run(100);
+        Assert.Equal(HUDItem.OverlayState.inactive, Overlay("HealthBar").OverlayStatePublic);
+        Assert.True(TestGame.RunUntil(() => Overlay("GameOverHUD").OverlayStatePublic == HUDItem.OverlayState.active, 60));
+        Assert.Equal(1f, Overlay("GameOverHUD").GetComponentInChildren<Text>().color.a);
+    }
+
+    [Fact]
+    public void AnOverlayFadesInStaysItsDurationFadesOutAndRests()
+    {
+        StartArcade();
+        Engine.Run(5);
+        HUDItem overlay = Overlay("DamageOverlay");
+        Image image = overlay.GetComponent<Image>();
+        // Fade in 0.5 s, 2 s on screen, fade out 0.5 s (HudOverlay).
+        MessageSystem.Send(Message.ID.DisplayDamage);
+        Engine.Run(5);
+        Assert.Equal(HUDItem.OverlayState.fadeIn, overlay.OverlayStatePublic);
+        Assert.InRange(image.color.a, 0.2f, 0.8f);
+        Engine.Run(40);
+        Assert.Equal(HUDItem.OverlayState.active, overlay.OverlayStatePublic);
+        Assert.Equal(1f, image.color.a);
+        Engine.Run(120);
+        Assert.Equal(HUDItem.OverlayState.fadeOut, overlay.OverlayStatePublic);
+        Engine.Run(40);
+        Assert.Equal(HUDItem.OverlayState.inactive, overlay.OverlayStatePublic);
+        Assert.Equal(0f, image.color.a);
+        Assert.False(overlay.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ALevelUpShowsThePooledTextOverTheSharkThenReturnsIt()
+    {
+        Shark shark = StartArcade();
+        MessageSystem.Send(Message.ID.TriggerLevelUpFanfare);
+        FeedbackTextItem item = Object.FindObjectsOfType<FeedbackTextItem>().Single();
+        Engine.Run(60);
+        Text text = item.GetComponent<Text>();
+        Assert.Equal("Level up!", text.text);
+        Assert.Equal(1f, text.color.a);
+        Assert.InRange(Vector3.Distance(item.transform.position, shark.transform.position), 1.4f, 1.6f);
+        Engine.Run(130);
+        Assert.False(item.gameObject.activeSelf);
+
+        MessageSystem.Send(Message.ID.TriggerLevelUpFanfare);
+        Assert.Same(item, Object.FindObjectsOfType<FeedbackTextItem>().Single());
+    }
+
+    [Fact]
+    public void MusicFollowsTheStateAndSfxCuesPlayFromThePool()
+    {
+        Shark shark = StartArcade();
+        Assert.True(TestGame.RunUntil(() => Playing("InGameMusic"), 200));
+        Assert.False(Playing("FrontEndMusic"));
+
+        SFXSystem.Send(SFXSystem.AudioCue.LevelUp);
+        Assert.Contains(Object.FindObjectOfType<SFXSystem>().GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "LevelUp");
+
+        // Death stops the track and the sfx; the stings (one-shots of 3 s and 2 s) play on.
+        PlayerHealth.Get(shark).Subtract(1000f);
+        Engine.Run(70);
+        Assert.False(Playing("LevelUp"));
+        Assert.True(Playing("InGameMusic"));
+        Engine.Run(150);
+        Assert.False(Playing("InGameMusic"));
+    }
+
+    [Fact]
+    public void ABusyPoolReplacesOnlyALowerPrioritySound()
+    {
+        TestGame.Reset();
+        var go = new GameObject("SFX");
+        Set(go.AddComponent<SFXSystem>(), "m_numberAudioSources", 2);
+        Engine.Step();
+        var sfx = go.GetComponent<SFXSystem>();
+        AudioClip low = Clip("Low", 5f), medium = Clip("Medium", 5f), high = Clip("High", 5f), other = Clip("Other", 5f);
+        sfx.Play(low, 0f, 1f, SFXSystem.Priority.Low);
+        sfx.Play(medium, 0f, 1f, SFXSystem.Priority.Medium);
+        sfx.Play(other, 0f, 1f, SFXSystem.Priority.Low);
+        Assert.Equal(new[] { "Low", "Medium" }, go.GetComponents<AudioSource>().Select(a => a.clip.name));
+        sfx.Play(high, 0f, 1f, SFXSystem.Priority.High);
+        sfx.Play(other, 0f, 1f, SFXSystem.Priority.High);
+        Assert.Equal(new[] { "High", "Other" }, go.GetComponents<AudioSource>().Select(a => a.clip.name));
+    }
+
+    [Fact]
+    public void EnteringAZoneBlendsTheFogToItAndLeavingReturnsToTheGlobalZone()
+    {
+        StartArcade();
+        var locations = new System.Collections.Generic.List<string>();
+        Message.Action receiver = (id, payload) => locations.Add(((Message.Payload.EnterLocation)payload).Location);
+        MessageSystem.Receive(Message.ID.EnterLocation, receiver);
+        CameraFog fog = Camera.main.GetComponent<CameraFog>();
+        ZoneDetector detector = Object.FindObjectOfType<ZoneDetector>();
+        Assert.True(TestGame.RunUntil(() => detector.CurrentZone.Name == "KelpForest", 900));
+        Engine.Run(30);
+        Assert.InRange(fog.Density, 0.021f, 0.049f);
+        Engine.Run(100);
+        MessageSystem.StopReceiving(Message.ID.EnterLocation, receiver);
+        Assert.Equal(new[] { "KelpForest" }, locations);
+        Assert.Equal(0.05f, fog.Density, 4);
+        Assert.Equal(2f, fog.StartDistance, 3);
+        Assert.Equal(80f, Camera.main.farClipPlane, 2);
+        Assert.Equal(0.8f, HSVR.CausticManager.CausticBlendFactor, 3);
+        Assert.True(TestGame.RunUntil(() => detector.CurrentZone.Name == "Ocean", 900));
+    }
+
+    [Fact]
+    public void TurningTheHeadMovesTheMotionOverlayAndKeypad2TogglesTheFirstPersonCamera()
+    {
+        StartArcade();
+        MotionOverlay overlay = Object.FindObjectOfType<MotionOverlay>();
+        Example.Program.Command("head 30 0");
+        Engine.Run(3);
+        Assert.True(overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Right) > 0.1f);
+        Assert.Equal(0f, overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Left));
+
+        TestGame.Press(KeyCode.Keypad2);
+        Assert.NotNull(Camera.main.GetComponent<CameraFirstPerson>());
+        Engine.Step();
+        TestGame.Press(KeyCode.Keypad2);
+        Assert.Null(Camera.main.GetComponent<CameraFirstPerson>());
+    }
+
+    [Fact]
+    public void DivingSwitchesTheAmbientDepthLoop()
+    {
+        StartArcade();
+        Engine.Run(10);
+        Assert.True(Playing("Depth1"));
+        Example.Program.Command("head 0 70");
+        Assert.True(TestGame.RunUntil(() => Playing("Depth3"), 1200));
+        Assert.True(Camera.main.transform.position.y < -75f);
+    }
+}
