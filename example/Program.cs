@@ -244,9 +244,12 @@ namespace Example
             {
                 Console.WriteLine(Format("fade: {0} alpha {1:F2}", FadeManager.Instance.GetFadeState(), FadeManager.Instance.GetFadeAlpha()));
             }
-            foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null))
+            foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && (a.clip != null || a.oneShotClip != null)))
             {
-                Console.WriteLine(Format("audio: {0} volume {1:F2} ({2})", audio.clip.name, audio.volume, Path(audio.transform)));
+                // The clip plays when its time has run (Stop sets it to 0); a one-shot (a sting) is named beside it.
+                string clips = audio.clip != null && (audio.time > 0f || audio.oneShotClip == null) ? audio.clip.name : "";
+                clips += audio.oneShotClip == null ? "" : (clips.Length > 0 ? " + " : "") + "one-shot " + audio.oneShotClip.name;
+                Console.WriteLine(Format("audio: {0} volume {1:F2} ({2})", clips, audio.volume, Path(audio.transform)));
             }
             var lines = new List<string>();
             int hidden = 0;

@@ -311,6 +311,7 @@ public class Shark : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        m_distanceOverFrame = (this.transform.position - m_currentPosition).magnitude;
         m_currentPosition = this.transform.position;
         m_forward = this.transform.forward;
 

@@ -94,7 +94,10 @@ public class SharkSpawner : MonoBehaviour
         CheatMenu.AddOption(() => 
         {
             if (m_currentType != Shark.SharkType.MAX)
-	            Spawn(m_currentType);
+            {
+	            m_shark = Spawn(m_currentType);
+	            PublishShark();
+            }
         }, "Respawn");
         CheatMenu.AddOption(new DebugMenu.Menu.OptionMenu(m_menuOption));
 
@@ -346,6 +349,7 @@ public class SharkSpawner : MonoBehaviour
         if (relinkRequest != null)
         {
             m_shark = relinkRequest.Shark;
+            m_currentType = m_shark.Type;
             PublishShark();
         }
     }

@@ -46,14 +46,53 @@ public class DebugTests
         Choose("Cheats");
         Assert.Subset(new HashSet<string> { "Teleport", "Respawn", "Spawn", "Toggle Shark", "Toggle movement" }, new HashSet<string>(MenuItems()));
         Choose("Teleport");
-        Assert.Equal(new[] { "Reef", "Wreck", "Trench" }, MenuItems());
+        Assert.Equal(new[] { "Reef", "Wreck", "Trench", "Reef Edge" }, MenuItems());
         // The highlight moves with the arrow keys and wraps round.
         TestGame.Press(KeyCode.UpArrow);
         var highlighted = UnityEngine.Object.FindObjectsOfType<DebugMenuItem>().Where(i => i.GetComponentsInChildren<Image>().Any(g => g.name == "Highlight" && g.enabled));
-        Assert.Equal("Trench", highlighted.Single().Text);
+        Assert.Equal("Reef Edge", highlighted.Single().Text);
         TestGame.Press(KeyCode.LeftArrow);
         Engine.Step();
         Assert.Contains("Toggle movement", MenuItems());
+    }
+
+    /// <summary>Starts an Arcade game as debug-cheats.txt does and opens the debug menu's Cheats.</summary>
+    static void StartArcadeAtCheats(DataRef<Shark> published)
+    {
+        TestGame.Start();
+        foreach (string line in new[] { "frames 700", "key Space", "frames 400", "look ArcadeButton", "frames 60", "click", "frames 120", "look PlayButton", "frames 60", "click", "head 0 0" })
+        {
+            Example.Program.Command(line);
+        }
+        Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.InGame && published.IsValid, 600));
+        TestGame.Press(KeyCode.F1);
+        Engine.Step();
+        Choose("Cheats");
+    }
+
+    [Fact]
+    public void TheCheatsToggleTheSharkOffAndRespawnANewOneThatIsPublishedAndFollowed()
+    {
+        var published = new DataRef<Shark>();
+        StartArcadeAtCheats(published);
+        bool quit = false;
+        Engine.OnQuit = () => quit = true;
+        Shark old = published.Data;
+        Choose("Toggle Shark");
+        Assert.False(old.gameObject.activeSelf);
+
+        TestGame.Press(KeyCode.LeftArrow);
+        Engine.Step();
+        Choose("Cheats");
+        Choose("Respawn");
+        Engine.Run(120);
+        Assert.False(quit);
+        Assert.False(old);
+        Shark shark = published.Data;
+        Assert.True(shark && shark.gameObject.activeInHierarchy);
+        Assert.Equal(old.Type, shark.Type);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Shark>());
+        Assert.InRange(Vector3.Distance(UnityEngine.Object.FindObjectOfType<CameraFollow>().transform.position, shark.transform.position), 0f, 10f);
     }
 
     [Fact]
@@ -216,6 +255,33 @@ public class DebugTests
         Assert.False(Shows("Kelp Forest"));
         Assert.True(GameObject.Find("Seabed Far").GetComponent<MeshRenderer>().enabled);
         Assert.False(GameObject.Find("Seabed Near").GetComponent<MeshRenderer>().enabled);
+    }
+
+    [Fact]
+    public void AFlockWhoseFishReachIntoAShownCellWaitsInLimboUntilNoneDo()
+    {
+        StartArcadeAtCheats(new DataRef<Shark>());
+        var limbo = (List<FishFlock>)typeof(OcclusionManager).GetField("flocksInLimbo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(GameSingleton<OcclusionManager>.Instance);
+        Func<string, GameObject> flock = name => Example.Build.SceneRoots[Example.MainLevel.SceneName].Single(r => r.name == "Flocks").transform.Find(name).gameObject;
+        FishFlock sardines = flock("SardineFlock").GetComponentInChildren<FishFlock>();
+
+        // Reef Edge (-200, 40): the cells x 0..100 go, x -100..0 stay; the sardines (root at x 0) have fish at x < 0, the puffers none.
+        Choose("Teleport");
+        Choose("Reef Edge");
+        Assert.True(TestGame.RunUntil(() => limbo.Contains(sardines), 120));
+        Engine.Run(60);
+        Assert.Contains(sardines, limbo);
+        Assert.True(flock("SardineFlock").activeSelf);
+        Assert.False(flock("PufferFlock").activeSelf);
+
+        // Wreck (-250, 300): no shown cell holds a sardine any more.
+        TestGame.Press(KeyCode.LeftArrow);
+        Engine.Step();
+        Choose("Teleport");
+        Choose("Wreck");
+        Assert.True(TestGame.RunUntil(() => !flock("SardineFlock").activeSelf, 120));
+        Assert.DoesNotContain(sardines, limbo);
     }
 
     [Fact]

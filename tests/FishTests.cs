@@ -188,15 +188,23 @@ public class FishTests
     [Fact]
     public void FishFleeFromANearSharkAndCooldownBringsThemBack()
     {
-        Shark shark = StartArcade();
+        StartArcade();
+        var shark = new DataRef<Shark>();
         FishFlock sardines = Flock("SardineFlock");
-        FishLogic fleeing = null;
-        Assert.True(TestGame.RunUntil(() => (fleeing = sardines.Fish.FirstOrDefault(f => f.CurrentState == Fish.State.Fleeing)) != null, 600));
-        Assert.True(Vector3.Distance(shark.CurrentPosition, fleeing.Transform.position) < 8.5f);
-        int frames = 0;
-        Assert.True(TestGame.RunUntil(() => { frames++; return fleeing.CurrentState == Fish.State.Idle; }, 400));
+        // When each sardine began to flee; the shark may eat one that flees, so the first back in Idle is checked.
+        var fled = new Dictionary<FishLogic, int>();
+        FishLogic back = null;
+        Assert.True(TestGame.RunUntil(() =>
+        {
+            foreach (FishLogic f in sardines.Fish.Where(f => f.CurrentState == Fish.State.Fleeing && !fled.ContainsKey(f)))
+            {
+                Assert.True(Vector3.Distance(shark.Data.CurrentPosition, f.Transform.position) < 8.5f);
+                fled[f] = Time.frameCount;
+            }
+            return (back = fled.Keys.FirstOrDefault(f => f.CurrentState == Fish.State.Idle && !f.Eaten)) != null;
+        }, 1000));
         // Cooldown m_timeout 3 s.
-        Assert.InRange(frames, 175, 185);
+        Assert.InRange(Time.frameCount - fled[back], 175, 185);
     }
 
     [Fact]
@@ -269,6 +277,33 @@ public class FishTests
         Assert.NotNull(Object.FindObjectOfType<FlockInfoDisplay>());
         // Passed by: it shrinks out and hides; the marker goes back to its pool.
         Assert.True(TestGame.RunUntil(() => !barracudas.gameObject.activeSelf && Object.FindObjectOfType<FlockInfoDisplay>() == null, 600));
+    }
+
+    [Fact]
+    public void TheSharksTailSwingsItsFinTiltsInADiveAndItsHeadGlancesAtFishAhead()
+    {
+        StartArcade();
+        System.Func<string, float> angle = bone =>
+        {
+            Transform t = Object.FindObjectOfType<Shark>().GetComponentsInChildren<Transform>().First(b => b.name == bone);
+            return Mathf.DeltaAngle(0f, bone == "TailFin" ? t.localEulerAngles.x : t.localEulerAngles.y);
+        };
+        var tail = new List<float>();
+        var head = new List<float>();
+        // Through the sardines and crabs at the start.
+        for (int i = 0; i < 180; i++)
+        {
+            Engine.Step();
+            tail.Add(angle("Tail0"));
+            head.Add(angle("Head"));
+        }
+        // The tail swings to both sides (15 degrees, and as much again passed down the tail); the head turns to fish.
+        Assert.True(tail.Min() < -20f && tail.Max() > 20f);
+        Assert.Contains(head, a => Mathf.Abs(a) > 5f);
+        Example.Program.Command("head 0 30");
+        Engine.Run(60);
+        // Diving: the fin tilts by ten times the drop per frame.
+        Assert.InRange(angle("TailFin"), -1.5f, -0.3f);
     }
 
     [Fact]

@@ -56,6 +56,56 @@ public class HudTests
     }
 
     [Fact]
+    public void TheGameEndingHidesTheHudAndTheReticuleAtOnce()
+    {
+        StartArcade();
+        SpriteRenderer reticule = Object.FindObjectOfType<CameraTargetReticule>().GetComponent<SpriteRenderer>();
+        Assert.True(TestGame.RunUntil(() => Alpha("Panel") == 1f, 120));
+        Assert.Equal(70f, reticule.color.a);
+        // As RuleTimeLimit ends it: the screen fades out, then EndGame hides the HUD without a fade.
+        GameSingleton<MainGame>.Instance.SetState(MainGame.GameState.EndGame, false);
+        Assert.True(TestGame.RunUntil(() => Alpha("Panel") < 1f, 120));
+        Assert.Equal(0f, Alpha("Panel"));
+        Assert.Equal(0f, Alpha("TargetReticule"));
+        Assert.Equal(0f, reticule.color.a);
+    }
+
+    [Fact]
+    public void TheStarvingIndicatorFadesInBelowItsHealthBound()
+    {
+        Shark shark = StartArcade();
+        PlayerHealth health = PlayerHealth.Get(shark);
+        Engine.Run(5);
+        HUDItem indicator = Overlay("StarvingIndicator");
+        health.Subtract(0.65f * health.Data.Max);
+        Engine.Run(5);
+        Assert.Equal(HUDItem.OverlayState.inactive, indicator.OverlayStatePublic);
+        health.Subtract(0.06f * health.Data.Max);
+        Engine.Run(5);
+        Text text = indicator.GetComponent<Text>();
+        Assert.Equal(HUDItem.OverlayState.fadeIn, indicator.OverlayStatePublic);
+        Assert.InRange(text.color.a, 0.1f, 0.9f);
+        Assert.True(TestGame.RunUntil(() => indicator.OverlayStatePublic == HUDItem.OverlayState.active, 60));
+        Assert.Equal(1f, text.color.a);
+    }
+
+    [Fact]
+    public void SwimmingIntoSceneryFadesOutAndMovesTheViewPastIt()
+    {
+        Shark shark = StartArcade();
+        // Up to y 38, then north into the rock (y 35 to 45, z 157 to 163).
+        Example.Program.Command("head 0 -60");
+        Engine.Run(320);
+        Example.Program.Command("head 0 0");
+        Transform rig = Object.FindObjectOfType<CameraFollow>().transform;
+        Assert.True(TestGame.RunUntil(() => FadeManager.Instance.GetFadeState() == FadeManager.FadeState.FadeOut, 1200));
+        Assert.InRange(rig.position.z, 150f, 158f);
+        Assert.True(TestGame.RunUntil(() => FadeManager.Instance.GetFadeState() == FadeManager.FadeState.FadeIn, 60));
+        Assert.InRange(rig.position.z, 163f, 170f);
+        Assert.InRange(shark.transform.position.z, 163f, 170f);
+    }
+
+    [Fact]
     public void AHudMessageFadesInHoldsThenFadesOut()
     {
         TestGame.Start();
@@ -127,6 +177,9 @@ public class HudTests
         Assert.Equal("Level up!", text.text);
         Assert.Equal(1f, text.color.a);
         Assert.InRange(Vector3.Distance(item.transform.position, shark.transform.position), 1.4f, 1.6f);
+        Example.Program.Command("head 40 0");
+        Engine.Step();
+        Assert.InRange(Vector3.Angle(item.transform.forward, Camera.main.transform.forward), 0f, 1f);
         Engine.Run(130);
         Assert.False(item.gameObject.activeSelf);
 
@@ -135,22 +188,26 @@ public class HudTests
     }
 
     [Fact]
-    public void MusicFollowsTheStateAndSfxCuesPlayFromThePool()
+    public void MusicFollowsTheStateWithItsStingsAndSfxCuesPlayFromThePool()
     {
         Shark shark = StartArcade();
+        AudioSource music = Object.FindObjectOfType<MusicManager>().GetComponent<AudioSource>();
+        Assert.Equal("GameReadySting", music.oneShotClip.name);
         Assert.True(TestGame.RunUntil(() => Playing("InGameMusic"), 200));
         Assert.False(Playing("FrontEndMusic"));
 
         SFXSystem.Send(SFXSystem.AudioCue.LevelUp);
         Assert.Contains(Object.FindObjectOfType<SFXSystem>().GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "LevelUp");
 
-        // Death stops the track and the sfx; the stings (one-shots of 3 s and 2 s) play on.
+        // Death cuts the track and the sfx; the game-over sting (a one-shot of 3 s) plays on; then the results track.
         PlayerHealth.Get(shark).Subtract(1000f);
         Engine.Run(70);
         Assert.False(Playing("LevelUp"));
-        Assert.True(Playing("InGameMusic"));
+        Assert.Equal("GameOverSting", music.oneShotClip.name);
+        Assert.Equal(0f, music.time);
         Engine.Run(150);
-        Assert.False(Playing("InGameMusic"));
+        Assert.False(music.isPlaying);
+        Assert.True(TestGame.RunUntil(() => Playing("ResultMusic"), 600));
     }
 
     [Fact]

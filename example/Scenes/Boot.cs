@@ -99,6 +99,10 @@ namespace Example
             var motionOverlay = Set(Add<MotionOverlay>(overlay), "m_leftOverlay", sides[0], "m_rightOverlay", sides[1],
                 "m_upOverlay", sides[2], "m_downOverlay", sides[3]);
             overlay.SetActive(false);
+            // The target reticule ahead of the eyes (CameraTargetReticule: its sprite shows from StartGame to EndGame).
+            var reticule = Child(cameraRoot, "CameraTargetReticule");
+            Add<SpriteRenderer>(reticule).color = new Color(1f, 1f, 1f, 0f);
+            Add<CameraTargetReticule>(reticule);
             Set(Add<CameraManager>(cameras), "GameCameraRoot", Add<CameraRoot>(cameraRoot), "m_motionOverlay", motionOverlay);
 
             // Loading music (looping) and the click of a skipped splash.

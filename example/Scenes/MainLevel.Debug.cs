@@ -2,6 +2,7 @@
 // worker-thread jobs, occlusion culling (the trigger grid, world chunks and terrain slices, and the terrain probe that
 // follows the camera) and the debug objects that the code switches off itself.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,10 +20,12 @@ namespace Example
             // Sent while nothing listens (the level's start position at the front end, zones): no "No recipient" warnings.
             Set(Add<IgnoreMessageLog>(debug), "m_messages", new[] { Message.ID.ResetToStartPosition, Message.ID.EnterLocation });
 
-            // Places for the Cheats > Teleport menu (each point's name is its menu title).
+            // Places for the Cheats > Teleport menu (each point's name is its menu title), inside the portals at x = +-300.
             Child(debug, "Reef", 0f, -10f, 60f).AddComponent<TeleportPoint>();
             Child(debug, "Wreck", -250f, -20f, 300f).AddComponent<TeleportPoint>();
-            Child(debug, "Trench", 300f, -60f, -250f).AddComponent<TeleportPoint>().transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            Child(debug, "Trench", 260f, -60f, -250f).AddComponent<TeleportPoint>().transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            // West of the flocks: the occlusion cells x 0..100 go, x -100..0 stay (the flocks' fish that reach there wait in limbo).
+            Child(debug, "Reef Edge", -200f, -10f, 40f).AddComponent<TeleportPoint>();
 
             // The on-screen log: one entry per log line under Entries, each gone after 10 s.
             var log = Child(debug, "DebugLog");
@@ -75,6 +78,39 @@ namespace Example
             }
             Console.WriteLine("terrain slices shown: " + string.Join(", ", roots.SelectMany(r => r.GetComponentsInChildren<TerrainSlice>(true))
                 .Where(s => s.GetComponent<MeshRenderer>().enabled).Select(s => s.name)));
+        }
+
+        /// <summary>From now on prints, with the frame, every change of the flocks in occlusion limbo and every flock going on or off (script: `call Example.MainLevel.WatchLimbo`).</summary>
+        public static void WatchLimbo()
+        {
+            new GameObject("LimboWatch").AddComponent<LimboWatch>();
+        }
+
+        class LimboWatch : MonoBehaviour
+        {
+            string m_limbo = "";
+            Dictionary<FishFlock, bool> m_shown = new Dictionary<FishFlock, bool>();
+
+            void LateUpdate()
+            {
+                var manager = GameSingleton<OcclusionManager>.Instance;
+                var list = (List<FishFlock>)typeof(OcclusionManager).GetField("flocksInLimbo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(manager);
+                string limbo = string.Join(", ", list.Select(f => f.occlusionRoot.name));
+                if (limbo != m_limbo)
+                {
+                    Console.WriteLine("frame {0}: in limbo: {1}", Time.frameCount, limbo == "" ? "none" : limbo);
+                    m_limbo = limbo;
+                }
+                foreach (FishFlock flock in SceneRoots[SceneName].SelectMany(r => r.GetComponentsInChildren<FishFlock>(true)).Where(f => f.occlusionRoot != null))
+                {
+                    bool shown = flock.occlusionRoot.gameObject.activeSelf, was;
+                    if (m_shown.TryGetValue(flock, out was) && was != shown)
+                    {
+                        Console.WriteLine("frame {0}: {1} {2}", Time.frameCount, flock.occlusionRoot.name, shown ? "on" : "off");
+                    }
+                    m_shown[flock] = shown;
+                }
+            }
         }
 
         static void AddOcclusion()

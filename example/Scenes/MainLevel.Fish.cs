@@ -104,18 +104,20 @@ namespace Example
                 new[] { FishDoes("Float", "m_speed", 3, "m_scale", 0.5f), FishDoes("Sting", "m_distance", 4, "m_damage", 5, "m_timeout", 1), FishDoes("Cooldown", "m_timeout", 2) });
             FlockAt(flocks, "JellyFlock", new Vector3(0f, 2f, 50f), jelly, 3, 6f, "m_respawnTime", 10f);
 
-            // Barracudas are too big to eat below a tiger shark: they turn on the shark and bite, then flee.
+            // Barracudas are too big to eat below a tiger shark: they hover on the shark's course (a 6 m/s charge at a 10 m/s shark
+            // only reaches bite range from a few metres off its line), turn on the shark and bite, then flee.
             GameObject barracuda = FishPrefab("Barracuda", Fish.Type.Large, Edible.EdibleTypes.Barracuda, 6, 8, 50, 25, 30, 10, gibs,
-                new[] { FishDoes("RandomIdle", "m_turnSpeed", 2, "m_maxDirectionChange", 90), FishDoes("MoveForwards", "m_speed", 2), FishDoes("Flee", "m_distance", 15) }, flee,
+                new[] { FishDoes("RandomIdle", "m_turnSpeed", 2, "m_maxDirectionChange", 90), FishDoes("Flee", "m_distance", 15) }, flee,
                 new[] { FishDoes("FaceTowards", "m_turnSpeed", 6), FishDoes("MoveForwards", "m_speed", 6), FishDoes("Bite", "m_distance", 3, "m_damage", 10) });
-            FlockAt(flocks, "BarracudaFlock", new Vector3(-5f, 0f, 75f), barracuda, 2, 8f);
+            FlockAt(flocks, "BarracudaFlock", new Vector3(0f, 0f, 75f), barracuda, 2, 8f);
 
-            // Anglers shoot a pooled spine from their ProjectileSpawner partway through the bite clip.
+            // Anglers shoot a pooled spine from their ProjectileSpawner partway through the bite clip. The spine flies straight
+            // at where the shark was and hits within 2 m of it, so the angler lurks (turns, never swims) on the shark's course.
             GameObject angler = FishPrefab("AnglerFish", Fish.Type.Hard, Edible.EdibleTypes.AnglerFish, 7, 8, 60, 30, 30, 10, gibs,
-                new[] { FishDoes("RandomIdle", "m_turnSpeed", 1, "m_maxDirectionChange", 90), FishDoes("MoveForwards", "m_speed", 1), FishDoes("Flee", "m_distance", 25) },
+                new[] { FishDoes("RandomIdle", "m_turnSpeed", 1, "m_maxDirectionChange", 90), FishDoes("Flee", "m_distance", 25) },
                 new[] { FishDoes("StraightUp", "m_turnSpeed", 2), FishDoes("MoveForwards", "m_speed", 4), FishDoes("Cooldown", "m_timeout", 2) },
                 new[] { FishDoes("FaceTowards", "m_turnSpeed", 8), FishDoes("Shoot", "m_distance", 20, "m_damage", 5, "m_projectileTime", 0.5f) });
-            var anglers = FlockAt(flocks, "AnglerFlock", new Vector3(4f, 0f, 130f), angler, 1, 6f);
+            var anglers = FlockAt(flocks, "AnglerFlock", new Vector3(0f, 0f, 130f), angler, 1, 6f);
             foreach (Transform fish in anglers.transform)
             {
                 Set(Add<ProjectileSpawner>(Child(fish.gameObject, "Lure", 0f, 0f, 1f)), "m_projectilePrefab", projectile);
@@ -126,6 +128,45 @@ namespace Example
                 new[] { FishDoes("Float", "m_speed", 1, "m_scale", 0.3f), FishDoes("Flee", "m_distance", 10) }, none,
                 new[] { FishDoes("MineArm", "m_distance", 15), FishDoes("MineExplode", "m_fuseTime", 2, "m_distance", 12, "m_damage", 20) }, "m_attackAlways", true);
             FlockAt(flocks, "MineField", new Vector3(0f, 0f, 100f), mine, 1, 5f);
+        }
+
+        /// <summary>
+        /// The shark's procedural animation, each AnimationLayer on bones of its own (the spine is SharkAnimationController's):
+        /// two tail bones behind the last spine bone swing from side to side and pass the swing down the tail (SwimBehaviour,
+        /// LookBendBehaviour), the tail fin tilts as the shark climbs or dives (VerticalSwimBehaviour) and the head glances at
+        /// a fish ahead (EatAnimationBehaviour).
+        /// </summary>
+        public static void AddSharkAnimation(GameObject spineHead, GameObject spineTail)
+        {
+            var tail0 = Child(spineTail, "Tail0", 0f, 0f, -0.4f);
+            var tail1 = Child(tail0, "Tail1", 0f, 0f, -0.4f);
+            var fin = Child(tail1, "TailFin", 0f, 0f, -0.3f);
+            var head = Child(spineHead, "Head", 0f, 0f, 0.6f);
+            AnimationLayerOn(tail0, new[] { tail0.transform, tail1.transform }, Vector3.up, 15f, "SwimBehaviour", "LookBendBehaviour");
+            AnimationLayerOn(fin, new[] { fin.transform }, Vector3.right, 0f, "VerticalSwimBehaviour");
+            AnimationLayerOn(head, new[] { head.transform }, Vector3.up, 0f, "EatAnimationBehaviour");
+        }
+
+        static void AnimationLayerOn(GameObject go, Transform[] bones, Vector3 axis, float halfAmplitude, params string[] behaviours)
+        {
+            Set(Add<AnimationLayer>(go), "m_animationBoneTransforms", bones, "m_rotationAxis", axis, "m_halfAmplitude", halfAmplitude, "m_pendulumSpeed", 10f,
+                "m_animationBehaviours", behaviours.Select(b => New(typeof(AnimationLayer), "AnimSpec", "m_type", b)).ToArray());
+        }
+
+        /// <summary>Script helper ("call Example.MainLevel.PrintSharkAnimation"): the tail swing, the fin tilt and the head's glance.</summary>
+        public static void PrintSharkAnimation()
+        {
+            Shark shark = UnityEngine.Object.FindObjectOfType<Shark>();
+            if (shark == null)
+            {
+                Console.WriteLine("shark animation: no shark");
+                return;
+            }
+            Func<string, Transform> bone = n => shark.GetComponentsInChildren<Transform>().First(t => t.name == n);
+            Func<float, float> signed = a => Mathf.DeltaAngle(0f, a);
+            Console.WriteLine(FishFormat("shark animation at frame {0}: y {1:F2} pitch {2:F0}; tail yaw {3:F1} {4:F1}; fin tilt {5:F2}; head glance {6:F1}", Time.frameCount,
+                shark.transform.position.y, signed(shark.transform.eulerAngles.x), signed(bone("Tail0").localEulerAngles.y), signed(bone("Tail1").localEulerAngles.y),
+                signed(bone("TailFin").localEulerAngles.x), signed(bone("Head").localEulerAngles.y)));
         }
 
         /// <summary>A behaviour spec: its class name and float values by field name.</summary>

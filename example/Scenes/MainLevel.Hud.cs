@@ -42,6 +42,10 @@ namespace Example
             AddFeedbackText(gameplay);
             AddAmbience(gameplay);
             AddZones(gameplay);
+            // Scenery the camera collider moves the view out of: a rock north of the fish, 40 m up (tag Environment).
+            var rock = Child(gameplay, "Rock", 0f, 40f, 160f);
+            rock.tag = "Environment";
+            Add<BoxCollider>(rock).size = new Vector3(16f, 10f, 6f);
         }
 
         /// <summary>The "hud" command: the HUD's fills and score, each overlay's state and alpha, the camera's fog and zone.</summary>
@@ -55,6 +59,11 @@ namespace Example
                 HudLine(string.Format(f, "hud: panel alpha {0:F2} health {1:F2} boost {2:F2} score {3}", panel.GetComponent<CanvasGroup>().alpha,
                     panel.Find("HealthFill").GetComponent<Image>().fillAmount, panel.Find("BoostFill").GetComponent<Image>().fillAmount,
                     panel.Find("Score/Value").GetComponent<Text>().text));
+                foreach (HUDMessage message in manager.GetComponentsInChildren<HUDMessage>(true).Where(m => m.GetComponent<CanvasGroup>().alpha > 0f))
+                {
+                    HudLine(string.Format(f, "message: {0} alpha {1:F2} \"{2}\" \"{3}\"", message.name, message.GetComponent<CanvasGroup>().alpha,
+                        message.transform.Find("Header").GetComponent<Text>().text, message.transform.Find("Text").GetComponent<Text>().text));
+                }
                 foreach (HUDItem item in manager.GetComponentsInChildren<HUDItem>(true))
                 {
                     var text = item.GetComponentsInChildren<Text>(true).FirstOrDefault();
@@ -72,6 +81,12 @@ namespace Example
                     motion.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Up), motion.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Down),
                     Camera.main.GetComponent<CameraFirstPerson>() != null ? "on" : "off"));
             }
+            var reticule = Object.FindObjectOfType<CameraTargetReticule>();
+            if (reticule != null && manager != null)
+            {
+                HudLine(string.Format(f, "reticule: HUD alpha {0:F2}; camera reticule sprite alpha {1:F2}, {2:F0} m ahead", manager.transform.Find("TargetReticule").GetComponent<CanvasGroup>().alpha,
+                    reticule.GetComponent<SpriteRenderer>().color.a, reticule.transform.localPosition.z));
+            }
             var camera = Camera.main;
             var fog = camera != null ? camera.GetComponent<CameraFog>() : null;
             var detector = Object.FindObjectOfType<ZoneDetector>();
@@ -82,6 +97,24 @@ namespace Example
                     HSVR.CausticManager.CausticBlendFactor, detector.CurrentZone != null ? detector.CurrentZone.Name : "none"));
             }
         }
+
+        /// <summary>The "call Example.MainLevel.PrintFeedback" command: the pooled level-up text, shown (alpha, offset from the shark,
+        /// its yaw and the camera's) or back in its pool.</summary>
+        public static void PrintFeedback()
+        {
+            s_feedback = Object.FindObjectOfType<FeedbackTextItem>() ?? s_feedback;
+            if (s_feedback != null && s_shark.IsValid)
+            {
+                var text = s_feedback.GetComponent<Text>();
+                HudLine(s_feedback.gameObject.activeSelf ? Format("feedback: {0} \"{1}\" alpha {2:F2} at the shark + {3}{4}; yaw {5:F0}, camera yaw {6:F0}, {7:F0} deg to the camera's view",
+                    s_feedback.name, text.text, text.color.a, s_feedback.transform.position - s_shark.Data.transform.position,
+                    s_feedback.GetComponent<LockHUDToShark>().enabled ? " (following)" : "", s_feedback.transform.eulerAngles.y,
+                    Camera.main.transform.eulerAngles.y, Vector3.Angle(s_feedback.transform.forward, Camera.main.transform.forward))
+                    : "feedback: " + s_feedback.name + " inactive, back in its pool");
+            }
+        }
+
+        static FeedbackTextItem s_feedback;
 
         static void HudLine(string line)
         {

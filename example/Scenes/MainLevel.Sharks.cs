@@ -67,6 +67,11 @@ namespace Example
                 return;
             }
             Shark shark = s_shark.Data;
+            if (!shark.gameObject.activeInHierarchy)
+            {
+                System.Console.WriteLine(Format("shark: {0} switched off at {1}; {2}", shark.Type, shark.transform.position, rig));
+                return;
+            }
             var health = shark.GetComponent<PlayerHealth>();
             var state = shark.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0);
             string anim = System.Array.Find(s_states, n => state.IsName(n));
@@ -264,6 +269,8 @@ namespace Example
                     "m_selectedSharkBubbleSystem", Add<ParticleSystem>(Child(root, "SelectedBubbles")));
                 AddTo(anim, "m_movementBones", bones);
                 AddTo(anim, "m_pectoralBones", fins);
+                // The procedural tail swing, fin tilt and head glance (AnimationLayer, MainLevel.Fish.cs).
+                AddSharkAnimation(model.transform.Find("Spine0").gameObject, parent);
 
                 var nose = Child(model, "Nose", 0f, 0f, 1.3f);
                 var mouth = Child(model, "Mouth", 0f, -0.1f, 1.1f);

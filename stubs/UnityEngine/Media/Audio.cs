@@ -38,6 +38,13 @@ namespace UnityEngine
 
         private bool m_playing;
         private float m_oneShotLeft;
+        private AudioClip m_oneShot;
+
+        /// <summary>Stand-in only, for the host: the clip of the last PlayOneShot while one-shots play, else null.</summary>
+        public AudioClip oneShotClip
+        {
+            get { return m_oneShotLeft > 0f ? m_oneShot : null; }
+        }
 
         public bool isPlaying
         {
@@ -59,6 +66,7 @@ namespace UnityEngine
             if (clip != null)
             {
                 m_oneShotLeft = Mathf.Max(m_oneShotLeft, clip.length);
+                m_oneShot = clip;
             }
         }
 
