@@ -85,13 +85,15 @@ public class DebugTests
         Engine.Step();
         Choose("Cheats");
         Choose("Respawn");
-        Engine.Run(120);
+        Engine.Run(5);
         Assert.False(quit);
         Assert.False(old);
         Shark shark = published.Data;
         Assert.True(shark && shark.gameObject.activeInHierarchy);
         Assert.Equal(old.Type, shark.Type);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<Shark>());
+        Engine.Run(115);
+        shark = published.Data;
         Assert.InRange(Vector3.Distance(UnityEngine.Object.FindObjectOfType<CameraFollow>().transform.position, shark.transform.position), 0f, 10f);
     }
 

@@ -313,6 +313,7 @@ public class PlayTests
         // Kept fed (as a mission's reward would), so only the clock can end it.
         Assert.False(TestGame.RunUntil(() =>
         {
+            shark = UnityEngine.Object.FindObjectOfType<Shark>();
             shark.GetComponent<PlayerHealth>().Replenish();
             return TestGame.State != MainGame.GameState.InGame;
         }, (int)((Example.GameModes.ArcadeTime - 1f) * 60f)));

@@ -63,11 +63,13 @@ namespace Example
             // Turning and escaping, shared by the fish that flee.
             object[] flee = { FishDoes("FaceAway", "m_turnSpeed", 4, "m_spreadAmount", 5), FishDoes("MoveAwayFromPlayer", "m_speedMin", 3, "m_speedMax", 6, "m_turnSpeed", 4), FishDoes("Cooldown", "m_timeout", 3) };
             object[] none = { };
+            // The sardines and mahi-mahi that cross the shark's course swim straight off: MoveAwayFromPlayer seeds its own random from the clock.
+            object[] fleeStraight = { flee[0], FishDoes("MoveForwards", "m_speed", 5), flee[2] };
 
             var flocks = Root("Flocks");
             GameObject sardine = FishPrefab("Sardine", Fish.Type.Small, Edible.EdibleTypes.Sardine, 3, 0, 10, 5, 10, 5, gibs,
                 new[] { FishDoes("RandomIdle", "m_turnSpeed", 2, "m_changeDirectionMinTime", 1, "m_changeDirectionMaxTime", 3, "m_maxDirectionChange", 90),
-                    FishDoes("MoveForwards", "m_speed", 2), FishDoes("Flee", "m_distance", 8) }, flee, none);
+                    FishDoes("MoveForwards", "m_speed", 2), FishDoes("Flee", "m_distance", 8) }, fleeStraight, none);
             FlockAt(flocks, "SardineFlock", new Vector3(0f, 0f, 25f), sardine, 6, 10f, "m_respawnTime", 5f);
 
             // Crabs sit on the shark's start line and do not flee: the first fish a new game eats. They come back 5 s after the last is eaten.
@@ -81,7 +83,7 @@ namespace Example
 
             // A flock carried round a closed path; its fish aim ahead along it.
             GameObject mahi = FishPrefab("MahiMahi", Fish.Type.Medium, Edible.EdibleTypes.MahiMahi, 3, 0, 15, 8, 10, 5, gibs,
-                new[] { FishDoes("PathFollow", "m_turnSpeed", 2, "m_lookahead", 1), FishDoes("MoveForwards", "m_speed", 5), FishDoes("Flee", "m_distance", 8) }, flee, none);
+                new[] { FishDoes("PathFollow", "m_turnSpeed", 2, "m_lookahead", 1), FishDoes("MoveForwards", "m_speed", 5), FishDoes("Flee", "m_distance", 8) }, fleeStraight, none);
             var path = FlockAt(flocks, "MahiMahiPath", new Vector3(40f, 0f, 40f), mahi, 4, 12f);
             Add<LoopPath>(path.gameObject).m_points = new[] { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 40f), new Vector3(-40f, 0f, 40f), new Vector3(-40f, 0f, 0f) };
             Set(Add<MovePath>(path.gameObject), "m_speed", 0.1f);
