@@ -4,7 +4,7 @@ using System.Collections;
 
 /// <summary>
 /// Pooled level-up text: starts transparent, fades in after a delay, stops following the shark,
-/// then returns itself to the pool after its lifetime.
+/// fades out a delay after it appeared, then returns itself to the pool after its lifetime.
 /// </summary>
 public class FeedbackTextItem : MonoBehaviour
 {
@@ -80,6 +80,7 @@ public class FeedbackTextItem : MonoBehaviour
     {
         m_fadeStartTime = GameTime.time;
         StartCoroutine(FadeInAlpha());
+        StartCoroutine(WaitForFadeOut());
     }
 
     private void StartFadeOut()

@@ -115,9 +115,8 @@ public class LocalisationSystem : GameSingleton<LocalisationSystem>
             {
                 if ( GameSingleton<LocalisationSystem>.Instance != null )
                 {
-                    // Setting the language directly here does not send LanguageChanged, unlike
-                    // CycleLanguage.
                     GameSingleton<LocalisationSystem>.Instance.m_currentLanguage = m_language;
+                    MessageSystem.Send(Message.ID.LanguageChanged);
                 }
             }
 

@@ -8,10 +8,9 @@ public class LocaliseText : MonoBehaviour
     TextMesh m_textMesh;
 
     /// <summary>
-    /// m_id is the untranslated key shown in place of the text; m_cachedID holds the key before it.
+    /// m_id is the untranslated key shown in place of the text.
     /// </summary>
     string m_id;
-    string m_cachedID;
     bool m_init = false;
 
     /// <summary>
@@ -55,27 +54,10 @@ public class LocaliseText : MonoBehaviour
     }
 
     /// <summary>
-    /// Putting the key back into the component makes the next Init read it again as the key instead
-    /// of the translation.
+    /// The next enable renders the text again from its key.
     /// </summary>
     void OnDisable()
     {
-        m_uiText = GetComponent<Text>();
-        m_textMesh = GetComponent<TextMesh>();
-        // Restore the untranslated text id
-        if (!string.IsNullOrEmpty(m_id))
-        {
-            if (m_uiText)
-            {
-                m_uiText.text = m_id;
-                if (!string.IsNullOrEmpty(m_cachedID)) { m_id = m_cachedID; }
-            }
-            else if (m_textMesh)
-            {
-                m_textMesh.text = m_id;
-                if (!string.IsNullOrEmpty(m_cachedID)) { m_id = m_cachedID; }
-            }
-        }
         m_init = false;
     }
 
@@ -86,16 +68,15 @@ public class LocaliseText : MonoBehaviour
             return;
         }
         
-        // The component text is read as the translation key, so it has to still hold the key at
-        // this point.
+        // The component text is read as the translation key only until a key is held.
         m_uiText = GetComponent<Text>();
         m_textMesh = GetComponent<TextMesh>();
 
-        if(m_uiText)
+        if(string.IsNullOrEmpty(m_id) && m_uiText)
         {
             PushID(m_uiText.text);
         }
-        else if(m_textMesh)
+        else if(string.IsNullOrEmpty(m_id) && m_textMesh)
         {
             PushID(m_textMesh.text);
         }
@@ -110,11 +91,6 @@ public class LocaliseText : MonoBehaviour
         if(string.IsNullOrEmpty(id))
         {
             return;
-        }
-
-        if(!string.IsNullOrEmpty(m_id))
-        {
-            m_cachedID = m_id;
         }
 
         m_id = id;

@@ -1,4 +1,6 @@
 using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -202,22 +204,41 @@ public class FrontendTests
     }
 
     [Fact]
-    public void TheTableTranslatesByIdKeepsTheTextWithoutATranslationAndShowsAnUnknownId()
+    public void TheDebugMenusLanguagePickReRendersTheTextsHiddenOnesTooAndEveryLanguageTranslatesEveryId()
     {
         BootWithCulture("en-US");
-        // Debug menu: Languages, German (the option after Cycle, EnglishUK, EnglishUS), then LanguageChanged.
+        // Debug menu: Languages, German (the option after Cycle, EnglishUK, EnglishUS).
         Keys("F1", "DownArrow", "Return", "DownArrow", "DownArrow", "DownArrow", "Return");
-        MessageSystem.Send(Message.ID.LanguageChanged);
         Assert.Equal("Hauptmenü", Text("MainMenu/Title"));
         Assert.Equal("Hilfe", LocalisationSystem.Translate("STR_MainMenu_Help"));
         Assert.Equal("STR_NoSuch_Id", LocalisationSystem.Translate("STR_No Such_Id"));
 
-        // Spanish is empty in the table.
+        // Spanish, while the demo banner is hidden: demo mode then shows it in Spanish.
         Keys("DownArrow", "Return", "F2");
-        MessageSystem.Send(Message.ID.LanguageChanged);
-        Assert.Equal(LocalisationSystem.Language.Spanish, LocalisationSystem.CurrentLanguage);
-        Assert.Equal("", LocalisationSystem.Translate("STR_MainMenu_Help"));
-        Assert.Equal("Hauptmenü", Text("MainMenu/Title"));
+        Assert.Equal("Menú principal", Text("MainMenu/Title"));
+        try
+        {
+            ToggleDemoMode();
+            Assert.Equal("Versión de demostración", Text("MainMenu/DemoBanner"));
+        }
+        finally
+        {
+            SaveData.Instance.HasUnlocked = true;
+        }
+
+        // Each language the game can select has each id of the table, with the English placeholders.
+        string[] rows = Resources.Load<TextAsset>("Localisation").text.Split('\n');
+        for (int l = 0; l < (int)LocalisationSystem.Language.MAX; l++)
+        {
+            GameSingleton<LocalisationSystem>.Instance.CycleLanguage();
+            foreach (string row in rows.Skip(1).Where(r => r.Length > 0))
+            {
+                string[] fields = row.Split('\t');
+                string translation = LocalisationSystem.Translate(fields[0]);
+                Assert.False(string.IsNullOrEmpty(translation), LocalisationSystem.CurrentLanguage + " " + fields[0]);
+                Assert.Equal(Regex.Matches(fields[3], @"\{\d\}").Count, Regex.Matches(translation, @"\{\d\}").Count);
+            }
+        }
     }
 
     // The debug menu's first option toggles demo mode.

@@ -85,6 +85,8 @@ public class HudTests
         Text text = indicator.GetComponent<Text>();
         Assert.Equal(HUDItem.OverlayState.fadeIn, indicator.OverlayStatePublic);
         Assert.InRange(text.color.a, 0.1f, 0.9f);
+        // Its text is set while the overlay was still hidden.
+        Assert.Equal("You are starving!", text.text);
         Assert.True(TestGame.RunUntil(() => indicator.OverlayStatePublic == HUDItem.OverlayState.active, 60));
         Assert.Equal(1f, text.color.a);
     }
@@ -180,7 +182,15 @@ public class HudTests
         Example.Program.Command("head 40 0");
         Engine.Step();
         Assert.InRange(Vector3.Angle(item.transform.forward, Camera.main.transform.forward), 0f, 1f);
-        Engine.Run(130);
+        // From 2.5 s it fades out over 0.5 s, then goes back to its pool at 3 s.
+        float alpha = 1f;
+        for (int i = 0; i < 130 && item.gameObject.activeSelf; i++)
+        {
+            Assert.InRange(text.color.a, 0f, alpha);
+            alpha = text.color.a;
+            Engine.Step();
+        }
+        Assert.InRange(alpha, 0f, 0.1f);
         Assert.False(item.gameObject.activeSelf);
 
         MessageSystem.Send(Message.ID.TriggerLevelUpFanfare);

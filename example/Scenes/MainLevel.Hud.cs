@@ -170,7 +170,7 @@ namespace Example
                 var go = new GameObject("LevelUpText");
                 var text = Add<Text>(go);
                 Add<LocaliseText>(go);
-                Set(Add<FeedbackTextItem>(go), "m_textAsset", text, "m_lifetime", 3f, "m_detachDelay", 1f, "m_appearDelay", 0.2f,
+                Set(Add<FeedbackTextItem>(go), "m_textAsset", text, "m_lifetime", 3f, "m_detachDelay", 1f, "m_appearDelay", 0.2f, "m_fadeOutDelay", 2.3f,
                     "m_fadeInDuration", 0.5f, "m_fadeInCurve", HudCurve(), "m_fadeOutDuration", 0.5f, "m_fadeOutCurve", HudCurve());
                 Set(Add<LockHUDToShark>(go), "m_offset", new Vector3(0f, 1.5f, 0f));
                 Add<CameraFacingBillboard>(go);
