@@ -114,8 +114,8 @@ public class CameraColliderController : MonoBehaviour
         if (collider.tag == "Environment")
         {
             m_currentCollider = collider;
-            // Sampling starts straight away; Update keeps the screen faded until a point outside
-            // the collider is found.
+            // Sampling waits for the fully faded state; Update keeps the screen faded until a point
+            // outside the collider is found.
             StartSamplePointsOutOfCollision(collider);
         }
         if (collider.tag == "OutOfBounds")
@@ -266,13 +266,17 @@ public class CameraColliderController : MonoBehaviour
     }
 
     /// <summary>
-    /// Each frame tests one point further along the flattened forward direction. It stops at the
-    /// first point outside the collider's bounding box and moves the parent and shark there.
+    /// Once the screen is fully faded, each frame tests one point further along the flattened
+    /// forward direction. It stops at the first point outside the collider's bounding box and
+    /// moves the parent and shark there.
     /// </summary>
     System.Collections.IEnumerator SamplePointsOutOfCollision(Collider collider)
     {
         while (!m_foundPoint)
         {
+            while (m_fadeState != FadeState.active)
+                yield return null;
+
             Vector3 direction = transform.forward;
             // Flattened but not renormalised, so looking steeply up or down shortens each step.
             direction.y = 0;

@@ -136,9 +136,8 @@ public class CameraManager : GameSingleton<CameraManager>
         if (GameSingleton<Gameplay>.Instance.CurrentGameType != OptionSelection.SelectionType.None)
         {
             Vector3 currentHeadAngle = Camera.main.transform.localEulerAngles;
-            // Raw Euler deltas wrap at 0/360, so a crossing gives a difference near ±360 that the
-            // clamp reduces to the limit.
-            Vector3 currentAngleDelta = currentHeadAngle - m_previousHeadsetAngle;
+            // Signed deltas, so a turn across 0/360 keeps its side.
+            Vector3 currentAngleDelta = new Vector3(Mathf.DeltaAngle(m_previousHeadsetAngle.x, currentHeadAngle.x), Mathf.DeltaAngle(m_previousHeadsetAngle.y, currentHeadAngle.y), Mathf.DeltaAngle(m_previousHeadsetAngle.z, currentHeadAngle.z));
             currentAngleDelta.x = Mathf.Clamp(currentAngleDelta.x, -MaxHeadsetAngleDiffY, MaxHeadsetAngleDiffY);
             currentAngleDelta.y = Mathf.Clamp(currentAngleDelta.y, -MaxHeadsetAngleDiffX, MaxHeadsetAngleDiffX);
             currentAngleDelta.z = Mathf.Clamp(currentAngleDelta.z, -MaxHeadsetAngleDiffX, MaxHeadsetAngleDiffX);

@@ -92,9 +92,7 @@ public class FGOLHUDManager : GameSingleton<FGOLHUDManager>
 
     protected void LateUpdate()
     {
-        // The DataRef field is never null, so this guard lets through a missing creature, and Data
-        // is read regardless.
-        if (m_inGame && (m_shark != null))
+        if (m_inGame && m_shark.IsValid)
         {
             Shark.Boost boostData = m_shark.Data.BoostPublic;
             // For example, 30 of 60 boost fills the bar to 0.5. A MaxBoost of zero would make the

@@ -324,9 +324,9 @@ public class ResultsItem : MonoBehaviour
 
         float newScore = Mathf.Lerp((startFromZero) ? 0.0f : m_minScore, m_maxScore, progress);
 
-        // The shown value moves only in steps of at least one, so the sound restarts only when the
-        // number visibly changes. If progress moves back, the value never drops.
-        if (newScore - m_currentScore >= 1.0f)
+        // The shown value moves in steps of at least one, so the sound restarts only when the
+        // number visibly changes, and lands on the final value at the end. It never drops.
+        if (newScore - m_currentScore >= 1.0f || (progress >= 1.0f && newScore > m_currentScore))
         {
             m_currentScore = newScore;
 

@@ -698,6 +698,8 @@ public class Shark : MonoBehaviour
     {
         CleanupBoost();
         m_movementDisabled = stop;
+        // Swim sets no velocity while stopped, so the body would coast on.
+        m_rigidBody.velocity = Vector3.zero;
     }
 
     public bool CanEat(Edible fish, Vector3 position, float radius = 0)

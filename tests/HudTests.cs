@@ -71,6 +71,32 @@ public class HudTests
     }
 
     [Fact]
+    public void TogglingDemoModeInAGameReturnsToTheFrontEndWithNoHudError()
+    {
+        StartArcade();
+        var errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text + trace); };
+        Application.logMessageReceived += log;
+        try
+        {
+            // The debug menu's first option, as in FrontendTests.
+            foreach (KeyCode key in new[] { KeyCode.F1, KeyCode.Return, KeyCode.F2 })
+            {
+                TestGame.Press(key);
+                Engine.Step();
+            }
+            Engine.Run(150);
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+            SaveData.Instance.HasUnlocked = true;
+        }
+        Assert.Equal(MainGame.GameState.Frontend, TestGame.State);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void TheStarvingIndicatorFadesInBelowItsHealthBound()
     {
         Shark shark = StartArcade();
@@ -100,6 +126,9 @@ public class HudTests
         Transform rig = Object.FindObjectOfType<CameraFollow>().transform;
         Assert.True(TestGame.RunUntil(() => FadeManager.Instance.GetFadeState() == FadeManager.FadeState.FadeOut, 1200));
         Assert.InRange(rig.position.z, 150f, 158f);
+        // The view moves only once the screen is fully dark.
+        Assert.True(TestGame.RunUntil(() => rig.position.z > 160f, 60));
+        Assert.Equal(1f, FadeManager.Instance.GetFadeAlpha());
         Assert.True(TestGame.RunUntil(() => FadeManager.Instance.GetFadeState() == FadeManager.FadeState.FadeIn, 60));
         Assert.InRange(rig.position.z, 163f, 170f);
         Assert.InRange(shark.transform.position.z, 163f, 170f);
@@ -259,6 +288,15 @@ public class HudTests
         Engine.Run(3);
         Assert.True(overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Right) > 0.1f);
         Assert.Equal(0f, overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Left));
+        // A turn left and up across straight ahead (Euler 0 to 340) keeps its sides.
+        Example.Program.Command("head 0 0");
+        Engine.Run(120);
+        Example.Program.Command("head -20 -20");
+        Engine.Run(3);
+        Assert.True(overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Left) > 0.1f);
+        Assert.True(overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Up) > 0.05f);
+        Assert.True(overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Right) < 0.01f);
+        Assert.True(overlay.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Down) < 0.01f);
 
         TestGame.Press(KeyCode.Keypad2);
         Assert.NotNull(Camera.main.GetComponent<CameraFirstPerson>());

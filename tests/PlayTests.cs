@@ -293,6 +293,8 @@ public class PlayTests
         var score = new DataRef<Score>();
         Assert.True(TestGame.RunUntil(() => score.Data.Value > 0, 600));
         int points = score.Data.Value;
+        // An earlier highscore 2 below: the highscore counts up from it in steps under one.
+        SaveData.Instance.SetHighscore(Shark.SharkType.Bullshark, points - 2);
         TestGame.Press(KeyCode.Z);
         Assert.True(InState(shark, "Death"));
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.EndGame, 600));
@@ -300,6 +302,11 @@ public class PlayTests
         Assert.Equal(points, SaveData.Instance.GetHighscore(Shark.SharkType.Bullshark));
         Assert.True(TestGame.RunUntil(() => Shows(points.ToString()) && GameObject.Find("Stamp") != null && GameObject.Find("Stamp").activeInHierarchy, 600));
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Frontend, 1200));
+        // The count-up ends on the exact values.
+        foreach (string item in new[] { "m_scoreField", "m_highscoreField" })
+        {
+            Assert.Equal(points.ToString(), Field<Text>(Field<ResultsItem>(ResultsManager.Instance, item), "m_text").text);
+        }
         Engine.Run(120);
         Assert.True(Shows("Arcade"));
         SaveData.Instance.Reset();
