@@ -300,7 +300,7 @@ public class FrontendTests
         Assert.Equal(1f, Time.timeScale);
         Assert.False(AudioListener.pause);
 
-        var panel = Find("CamStartPoint/BadFrameratePanel");
+        var panel = Find("CameraRoot/BadFrameratePanel");
         try
         {
             Engine.FrameTime = 0.03f;
@@ -308,6 +308,7 @@ public class FrontendTests
             Assert.False(panel.activeSelf);
             Engine.Run(100);
             Assert.True(panel.activeSelf);
+            Assert.True(TestGame.Sees("The game is running slowly on this device."));
             Engine.Run(110);
             Do("click");
             Assert.False(panel.activeSelf);

@@ -359,7 +359,8 @@ public class PlayTests
         };
 
         place(new Vector3(0f, 0f, 240f));
-        Assert.True(TestGame.RunUntil(() => Shows("Turn back!"), 120));
+        // The HUD rides with the view, 240 m from the origin.
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees("Turn back!"), 120));
 
         place(new Vector3(0f, 0f, 270f));
         Assert.True(TestGame.RunUntil(() => rig.eulerAngles.y > 170f && rig.eulerAngles.y < 190f, 300));

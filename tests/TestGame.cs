@@ -47,6 +47,23 @@ public static class TestGame
         return condition();
     }
 
+    /// <summary>Whether the example's `screen` shows the text as the player sees it (near enough, not faded out).</summary>
+    public static bool Sees(string text)
+    {
+        TextWriter console = Console.Out;
+        var screen = new StringWriter();
+        Console.SetOut(screen);
+        try
+        {
+            Example.Program.Command("screen");
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return screen.ToString().Contains("\"" + text + "\"");
+    }
+
     /// <summary>Presses a key for one frame.</summary>
     public static void Press(KeyCode key)
     {

@@ -130,8 +130,8 @@ namespace Example
             Add<DayDreamController>(controller);
             Set(Add<DaydreamControllerManager>(controller), "m_reticleTransform", Child(controller, "Reticle").transform);
 
-            // The slow-framerate warning in front of the eyes, and the checker that shows it.
-            var slow = Child(camStart, "BadFrameratePanel", 0f, 0f, 2f);
+            // The slow-framerate warning in front of the eyes (under the camera, wherever the rig is), and the checker that shows it.
+            var slow = Child(Camera.main.gameObject, "BadFrameratePanel", 0f, 0f, 2f);
             Add<Canvas>(slow);
             Label(slow, "Message", "STR_BadFramerate_Message");
             var checker = Set(Add<BadFrameratePanel>(slow), "m_dismissMessage", Label(slow, "Dismiss", "STR_BadFramerate_Dismiss", true, 0f, -1f));

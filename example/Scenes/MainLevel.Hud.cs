@@ -9,17 +9,18 @@ namespace Example
     public static partial class MainLevel
     {
         /// <summary>
-        /// The in-game HUD's manager on gameplay/HUD, made on the first call (AddMissions runs before AddHud and may call it
-        /// to hand over the mission pieces: Set(HudManager(gameplay), "m_counter", counter, "m_timer", timer)).
+        /// The in-game HUD's manager, made on the first call 3 m before the eyes under the camera that the rig carries, so it
+        /// rides with the player's view (AddMissions runs before AddHud and may call it to hand over the mission pieces:
+        /// Set(HudManager(gameplay), "m_counter", counter, "m_timer", timer)).
         /// </summary>
         public static FGOLHUDManager HudManager(GameObject gameplay)
         {
-            Transform existing = gameplay.transform.Find("HUD");
+            Transform existing = Camera.main.transform.Find("HUD");
             if (existing != null)
             {
                 return existing.GetComponent<FGOLHUDManager>();
             }
-            var hud = Child(gameplay, "HUD", 0f, 0f, 3f);
+            var hud = Child(Camera.main.gameObject, "HUD", 0f, 0f, 3f);
             Add<Canvas>(hud);
             var bars = Child(hud, "Panel");
             var score = Add<HUDScore>(Child(bars, "Score", 0f, 1f));
