@@ -298,7 +298,9 @@ public class PlayTests
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.EndGame, 600));
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Results, 300));
         Assert.Equal(points, SaveData.Instance.GetHighscore(Shark.SharkType.Bullshark));
-        Assert.True(TestGame.RunUntil(() => Shows(points.ToString()) && GameObject.Find("Stamp") != null && GameObject.Find("Stamp").activeInHierarchy, 600));
+        // The score counts up past the old highscore (0): the stamp shows with its sting.
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees("New highscore!") && Playing("HighScoreSting"), 600));
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees(points.ToString()), 120));
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Frontend, 1200));
         Engine.Run(120);
         Assert.True(Shows("Arcade"));

@@ -22,7 +22,7 @@ namespace Example
             Label(screen, "Title", "STR_Results_Title", true, 0f, 3f);
             var group = Child(screen, "Group");
             Add<RectTransform>(group);
-            var score = Item(group, "Score", "STR_Results_Score", 0f, "m_triggerHighscore", true, "m_startFromZero", true);
+            var score = Item(group, "Score", "STR_Results_Score", 0f, "m_countUp", true, "m_triggerHighscore", true, "m_startFromZero", true);
             var highscore = Item(group, "Highscore", "STR_Results_Highscore", -1f);
             Set(Add<HighScoreTrigger>(highscore.gameObject), "m_highscoreStamp", Label(highscore.gameObject, "Stamp", "STR_Results_NewHighscore", true, 3f, 0f).gameObject);
             var time = Item(group, "Time", "STR_Results_Time", -2f, "m_formatTime", true, "m_activeInExplore", true);
