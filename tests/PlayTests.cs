@@ -322,6 +322,8 @@ public class PlayTests
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.EndGame, 120));
         Assert.True(shark.IsAlive);
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Results, 300));
+        // The results' time is the time limit's, counted once.
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees("01:30"), 300));
     }
 
     [Fact]

@@ -17,7 +17,7 @@ namespace Example
                 Mode("Arcade",
                     IRule.Type.LevelUpExperience, 0f, IRule.Type.FishFood, 5f, IRule.Type.FishDamage, 0f,
                     IRule.Type.TimeLimit, ArcadeTime, IRule.Type.CountScore, 0f, IRule.Type.CountDistance, 0f,
-                    IRule.Type.CountFishEaten, 0f, IRule.Type.CountSharkLevel, 0f, IRule.Type.CountTotalGameTime, 0f,
+                    IRule.Type.CountFishEaten, 0f, IRule.Type.CountSharkLevel, 0f,
                     IRule.Type.LevelUpFanfare, 0f, IRule.Type.UnlockShark, 0f, IRule.Type.Boost, 1f,
                     IRule.Type.LookRotate, 1f, IRule.Type.Agro, 0f, IRule.Type.OutOfBounds, 0f, IRule.Type.HUDOverlay, 0f,
                     IRule.Type.TargetReticule, 0f, IRule.Type.DemoTimeLimit, 60f, IRule.Type.LogGameplay, 0f),
