@@ -382,6 +382,10 @@ public class PlayTests
         Assert.InRange(rig.position.x, -300f, -250f);
         Assert.InRange(rig.position.z, 30f, 60f);
         Assert.True((shark.transform.position - rig.position).magnitude < 10f);
+        // Once out of the exit's wall, the next crossing wraps again.
+        Assert.True(TestGame.RunUntil(() => rig.position.x > -296f, 120));
+        place(new Vector3(295f, 0f, 40f));
+        Assert.True(TestGame.RunUntil(() => rig.position.x < 0f, 120));
     }
 
     /// <summary>A save file written by hand in SaveData's layout, through the game's own encrypted file.</summary>

@@ -165,8 +165,10 @@ namespace Example
 
             var east = Portal(world, "PortalEast", 300f);
             var west = Portal(world, "PortalWest", -300f);
-            Set(east, "m_exit", west, "m_exitPosOffset", new Vector3(-20f, 0f, 0f));
-            Set(west, "m_exit", east, "m_exitPosOffset", new Vector3(20f, 0f, 0f));
+            // Each lands the player 1 m inside the other's wall, on the world's side: the camera collider ignores portals until
+            // it has left the exit's trigger.
+            Set(east, "m_exit", west, "m_exitPosOffset", new Vector3(-1f, 0f, 0f));
+            Set(west, "m_exit", east, "m_exitPosOffset", new Vector3(1f, 0f, 0f));
 
             var toxic = Child(world, "ToxicArea", 60f, 0f, 30f);
             var cloud = Add<SphereCollider>(toxic);
