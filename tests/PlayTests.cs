@@ -300,7 +300,9 @@ public class PlayTests
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.EndGame, 600));
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Results, 300));
         Assert.Equal(points, SaveData.Instance.GetHighscore(Shark.SharkType.Bullshark));
-        Assert.True(TestGame.RunUntil(() => Shows(points.ToString()) && GameObject.Find("Stamp") != null && GameObject.Find("Stamp").activeInHierarchy, 600));
+        // The score counts up past the old highscore (0): the stamp shows with its sting.
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees("New highscore!") && Playing("HighScoreSting"), 600));
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees(points.ToString()), 120));
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Frontend, 1200));
         // The count-up ends on the exact values.
         foreach (string item in new[] { "m_scoreField", "m_highscoreField" })
@@ -327,6 +329,8 @@ public class PlayTests
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.EndGame, 120));
         Assert.True(shark.IsAlive);
         Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Results, 300));
+        // The results' time is the time limit's, counted once.
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees("01:30"), 300));
     }
 
     [Fact]
@@ -366,7 +370,8 @@ public class PlayTests
         };
 
         place(new Vector3(0f, 0f, 240f));
-        Assert.True(TestGame.RunUntil(() => Shows("Turn back!"), 120));
+        // The HUD rides with the view, 240 m from the origin.
+        Assert.True(TestGame.RunUntil(() => TestGame.Sees("Turn back!"), 120));
 
         place(new Vector3(0f, 0f, 270f));
         Assert.True(TestGame.RunUntil(() => rig.eulerAngles.y > 170f && rig.eulerAngles.y < 190f, 300));
@@ -384,6 +389,10 @@ public class PlayTests
         Assert.InRange(rig.position.x, -300f, -250f);
         Assert.InRange(rig.position.z, 30f, 60f);
         Assert.True((shark.transform.position - rig.position).magnitude < 10f);
+        // Once out of the exit's wall, the next crossing wraps again.
+        Assert.True(TestGame.RunUntil(() => rig.position.x > -296f, 120));
+        place(new Vector3(295f, 0f, 40f));
+        Assert.True(TestGame.RunUntil(() => rig.position.x < 0f, 120));
     }
 
     /// <summary>A save file written by hand in SaveData's layout, through the game's own encrypted file.</summary>
