@@ -21,7 +21,8 @@
 //   swipe DX DY       drag the mouse (button 0) by DX, DY pixels over three frames
 //   button NAME on|off  hold or release a virtual button (Input.GetButton, e.g. Cancel)
 //   scene NAME        start afresh with only the scene NAME, as the editor plays one open scene
-//   send OBJECT METHOD [N]  SendMessage(METHOD[, N]) to the named object (private methods too, as Unity's)
+//   send OBJECT METHOD [N]  SendMessage(METHOD[, N]) to the named object: only the editor-side entry points that no
+//                     script calls (LightProbeMerge.MergeProbeGroups, Multithread.createFakeJobs)
 //   call TYPE.METHOD  call a public static method of the game or the example (e.g. DebugManager.TakeScreenshot)
 //   sleep MS          wait MS real milliseconds (for worker threads)
 //   quit
@@ -158,6 +159,11 @@ namespace Example
                     break;
                 case "send":
                     GameObject target = GameObject.Find(w[1]);
+                    if (target == null || !EditorEntryPoints.Any(e => e.Value == w[2] && target.GetComponent(e.Key) != null))
+                    {
+                        Console.WriteLine("[example] send: " + (target == null ? "no object " + w[1] : w[2] + " on " + w[1] + " is no editor-side entry point"));
+                        break;
+                    }
                     if (w.Length > 3) target.SendMessage(w[2], int.Parse(w[3]));
                     else target.SendMessage(w[2]);
                     break;
@@ -177,6 +183,13 @@ namespace Example
                     break;
             }
         }
+
+        // The methods that only the editor calls (an inspector button, a test hook), by the component that holds them.
+        static readonly Dictionary<Type, string> EditorEntryPoints = new Dictionary<Type, string>
+        {
+            { typeof(LightProbeMerge), "MergeProbeGroups" },
+            { typeof(OBTARIX.Multithread.Multithread), "createFakeJobs" },
+        };
 
         static KeyCode Key(string name)
         {

@@ -1,4 +1,3 @@
-
 /// <summary>
 /// Needs a VolumeFader on the same object; fades drive the AudioSource volume through it, so
 /// m_fader and m_audio should point at the same source.

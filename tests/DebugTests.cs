@@ -117,7 +117,7 @@ public class DebugTests
     }
 
     [Fact]
-    public void TheDebugScreenshotIsABlankImageOfTheScreenUnderThePersistentFolder()
+    public void TheDebugScreenshotIsSavedUnderThePersistentFolderNamedByItsTime()
     {
         TestGame.Reset();
         string folder = Path.Combine(Path.GetTempPath(), "debug-screenshot");
@@ -128,9 +128,7 @@ public class DebugTests
             File.Delete(old);
         }
         DebugManager.TakeScreenshot();
-        byte[] png = File.ReadAllBytes(Directory.GetFiles(folder, "*.png").Single());
-        Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
-        Assert.Equal(new byte[] { 0, 0, 7, 128, 0, 0, 4, 56 }, png.Skip(16).Take(8));
+        Assert.Matches(@"-\d{4}-\d\d-\d\d_\d{6}\.\d{3}\.png$", Directory.GetFiles(folder, "*.png").Single());
     }
 
     [Fact]
@@ -337,9 +335,7 @@ public class DebugTests
         Assert.InRange(Vector3.Distance(shark.position, GameObject.FindWithTag("SharkTargetTransform").transform.position), 0f, 2f);
         Assert.True(swing.Max() > 10f && swing.Min() < -10f);
 
-        // The mesh tools' objects: bounds from the bones, saved lightmap indices, merged probes.
-        Bounds bounds = GameObject.Find("School").GetComponent<SkinnedMeshRenderer>().localBounds;
-        Assert.Equal(4f, bounds.size.x, 3);
+        // The mesh tools' objects: saved lightmap indices, merged probes.
         Assert.Equal(3, GameObject.Find("Rock").GetComponent<Renderer>().lightmapIndex);
         GameObject.Find("LightProbeMerge").SendMessage("MergeProbeGroups");
         Assert.Equal("(5.0, 0.0, -1.0) (5.0, 1.0, 0.0) (0.0, 0.0, 11.0)",

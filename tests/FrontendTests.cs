@@ -232,33 +232,26 @@ public class FrontendTests
     {
         BootToMainMenu();
         Assert.False(Find("MainMenu/DemoBanner").activeSelf);
-        try
-        {
-            ToggleDemoMode();
-            Assert.False(MainGame.IsFullGame);
-            Assert.True(Find("MainMenu/DemoBanner").activeSelf);
-            Assert.True(Shown("MainMenu"));
+        ToggleDemoMode();
+        Assert.False(MainGame.IsFullGame);
+        Assert.True(Find("MainMenu/DemoBanner").activeSelf);
+        Assert.True(Shown("MainMenu"));
 
-            Pick("ArcadeButton");
-            Pick("PlayButton");
-            Assert.Equal(MainGame.GameState.InGame, TestGame.State);
-            Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Results, 9000));
-            Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Upsell, 2000));
-            Engine.Run(60);
+        Pick("ArcadeButton");
+        Pick("PlayButton");
+        Assert.Equal(MainGame.GameState.InGame, TestGame.State);
+        Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Results, 9000));
+        Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Upsell, 2000));
+        Engine.Run(60);
 
-            Pick("BuyButton");
-            Assert.Equal(MainGame.GameState.Upsell, TestGame.State);
-            Assert.False(MainGame.IsFullGame);
+        Pick("BuyButton");
+        Assert.Equal(MainGame.GameState.Upsell, TestGame.State);
+        Assert.False(MainGame.IsFullGame);
 
-            TestGame.Press(KeyCode.Backspace);
-            Engine.Run(120);
-            Assert.Equal(MainGame.GameState.Frontend, TestGame.State);
-            Assert.True(Shown("MainMenu"));
-        }
-        finally
-        {
-            SaveData.Instance.HasUnlocked = true;
-        }
+        TestGame.Press(KeyCode.Backspace);
+        Engine.Run(120);
+        Assert.Equal(MainGame.GameState.Frontend, TestGame.State);
+        Assert.True(Shown("MainMenu"));
     }
 
     [Fact]
@@ -281,7 +274,6 @@ public class FrontendTests
         finally
         {
             UnityPurchasing.TestPurchaseResult = null;
-            SaveData.Instance.HasUnlocked = true;
         }
     }
 

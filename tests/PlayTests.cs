@@ -18,14 +18,13 @@ public class PlayTests
     /// <summary>Boots with a fresh save, picks the mode in the main menu and Play in shark select, as play-start.txt does.</summary>
     static Shark StartGame(string mode = "Arcade")
     {
-        TestGame.Start();
         SaveData.Instance.Reset();
-        SaveData.Instance.HasUnlocked = true;
+        TestGame.Start();
         // God mode is a static that a mission entered in an earlier test may have left on.
         typeof(PlayerHealth).GetField("s_cheatGodMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         if (mode == "Explore")
         {
-            Example.MainLevel.UnlockExplore();
+            Command("besttimes GreatWhite 6000 6000 60");
         }
         foreach (string line in new[] { "frames 700", "key Space", "frames 400", "look " + mode + "Button", "frames 60", "click", "frames 120", "look PlayButton", "frames 60", "click", "head 0 0" })
         {

@@ -82,12 +82,6 @@ namespace Example
                 s_score.IsValid ? s_score.Data.Value.ToString() : "-", s_experience.IsValid ? s_experience.Data.Value.ToString() : "-", anim));
         }
 
-        /// <summary>Script helper ("call Example.MainLevel.UnlockExplore"): a save with a Great White hunt time, which unlocks Explore.</summary>
-        public static void UnlockExplore()
-        {
-            SaveData.Instance.SetBestTimes(Shark.SharkType.GreatWhite, new MissionBestTimes(60, MissionBestTimes.NeverPlayedTime, MissionBestTimes.NeverPlayedTime));
-        }
-
         static string Format(string format, params object[] args)
         {
             for (int i = 0; i < args.Length; i++)

@@ -244,7 +244,8 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static string deviceUniqueIdentifier { get { return "0"; } }
+        // This machine's own id (systemd's), else its name.
+        public static string deviceUniqueIdentifier { get { return File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName; } }
     }
 
     public static class QualitySettings
