@@ -3,15 +3,12 @@ using UnityEngine;
 
 public enum GvrConnectionState
 {
-    Error = -1,
     Disconnected = 0,
-    Scanning = 1,
-    Connecting = 2,
     Connected = 3,
 }
 
 // The host drives the controller between frames: State, Orientation, Accel are settable, and
-// SetClickButton / SetAppButton / SetTouch press and release. A press or release made before a frame
+// SetClickButton / SetAppButton press and release. A press or release made before a frame
 // shows as Down/Up during that frame only (the first frame whose Time.frameCount is past the change).
 public static class GvrController
 {
@@ -55,13 +52,6 @@ public static class GvrController
     // Host side.
     public static void SetClickButton(bool held) { s_click.Set(held); }
     public static void SetAppButton(bool held) { s_app.Set(held); }
-
-    // Touchpad: pos is normalised (0..1 on each axis, as the SDK reports it); kept after release.
-    public static void SetTouch(bool touching, Vector2 pos)
-    {
-        s_touch.Set(touching);
-        TouchPos = pos;
-    }
 
     // Back to "no controller attached" (for Engine.Reset-style test set-up).
     public static void Reset()

@@ -6,13 +6,13 @@ using UnityEngine.Purchasing.Extension;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PurchasingUnavailable, UserCancelled }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
-    public enum AndroidStore { GooglePlay, AmazonAppStore, SamsungApps, NotSpecified }
-    public enum SamsungAppsMode { Production, AlwaysSucceed, AlwaysFail }
+    public enum FakeStoreUIMode { StandardUser }
+    public enum AndroidStore { GooglePlay, SamsungApps }
+    public enum SamsungAppsMode { AlwaysSucceed }
 
     public interface IStoreListener
     {
@@ -39,9 +39,8 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
         public string id { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
@@ -118,7 +117,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -187,7 +186,7 @@ namespace UnityEngine.Purchasing.Extension
 
 namespace UnityEngine.Purchasing.Security
 {
-    public enum GooglePurchaseState { Purchased, Cancelled, Refunded }
+    public enum GooglePurchaseState { }
 
     public interface IPurchaseReceipt
     {

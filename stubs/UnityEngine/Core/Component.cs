@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+        public string tag { get { return m_gameObject.tag; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
@@ -20,7 +20,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
 
         // Hooks for the other engine stand-ins (no reflection needed there).
         internal virtual void OnEngineAwake() { }
@@ -71,13 +70,6 @@ namespace UnityEngine
             if (routine != null && routine.m_owner == this) routine.Stop();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Engine.s_coroutines)
-            {
-                if (c.m_owner == this && c.m_stack.Count > 0 && c.m_stack[0] == routine) c.Stop();
-            }
-        }
 
         public void StopAllCoroutines()
         {

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float FrameTime = 1f / 60f;
         public static bool LogToConsole = true;
         public static string PersistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "save");
-        public static string PlayerPrefsFile;
         public static Action OnQuit;
         public static Quaternion HeadRotation = Quaternion.identity;
 
@@ -33,8 +32,6 @@ namespace UnityEngine
         // ---- host API ----
 
         public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
-
-        public static void SetLayer(int layer, string name) { LayerMask.SetName(layer, name); }
 
         public static void RegisterResource(string path, Object asset) { s_resources[path] = asset; }
 
@@ -501,7 +498,7 @@ namespace UnityEngine
                 string file = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources"), path + ext);
                 if (File.Exists(file))
                 {
-                    TextAsset text = new TextAsset(File.ReadAllText(file), File.ReadAllBytes(file));
+                    TextAsset text = new TextAsset(File.ReadAllText(file));
                     text.name = Path.GetFileName(path);
                     s_resources[path] = text;
                     return text;

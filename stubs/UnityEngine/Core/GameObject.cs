@@ -30,11 +30,6 @@ namespace UnityEngine
             Engine.Register(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         public Transform transform { get { return m_transform; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get { return m_layer; } set { m_layer = value; } }
@@ -66,10 +61,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type req in new Type[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                {
-                    if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
-                }
+                if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             }
             if (type == typeof(RectTransform)) return Engine.MakeRectTransform(this);
             Component c = (Component)Activator.CreateInstance(type, true);
@@ -154,14 +146,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            foreach (Component c in GetComponentsInChildren<MonoBehaviour>(false))
-            {
-                Engine.SendMessage(c, methodName, value);
             }
         }
 

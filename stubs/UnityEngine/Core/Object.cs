@@ -55,8 +55,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
         }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, true, position, rotation); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
@@ -95,38 +93,17 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Engine.InitSerializedFields(so);
-            Engine.SendMessage(so, "Awake", null);
-            Engine.SendMessage(so, "OnEnable", null);
-            return so;
-        }
-
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
     }
 
     public class TextAsset : Object
     {
         string m_text;
-        byte[] m_bytes;
 
-        public TextAsset() : this("") { }
-
-        public TextAsset(string text)
+        internal TextAsset(string text)
         {
             m_text = text;
-            m_bytes = System.Text.Encoding.UTF8.GetBytes(text);
-        }
-
-        internal TextAsset(string text, byte[] bytes)
-        {
-            m_text = text;
-            m_bytes = bytes;
         }
 
         public string text { get { return m_text; } }
-        public byte[] bytes { get { return m_bytes; } }
     }
 }

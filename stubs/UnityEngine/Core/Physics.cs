@@ -10,15 +10,6 @@ namespace UnityEngine
             "FrontendSelection", "Collidable", "TerrainCollider", "IgnoreOcclusion", "OcclusionZone", "", "", "",
             "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
-        int m_Mask;
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
-
-        internal static void SetName(int layer, string name) { s_names[layer] = name; }
-
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_names, layerName); }
 
         public static int GetMask(params string[] layerNames)
@@ -37,9 +28,7 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public class Collision
@@ -56,8 +45,7 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public bool detectCollisions { get; set; } = true;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public Quaternion rotation { get { return transform.rotation; } }
 
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
@@ -217,7 +205,6 @@ namespace UnityEngine
                         found = true;
                         hitInfo.point = origin + d * t;
                         hitInfo.normal = n;
-                        hitInfo.distance = t;
                         hitInfo.collider = c;
                     }
                 }

@@ -38,13 +38,13 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        Backspace = 8, Return = 13, Escape = 27, Space = 32,
+        A = 97, D = 100, F = 102, G = 103, I = 105, J = 106, L = 108, N = 110, P = 112, Q = 113, R = 114, S = 115,
+        T = 116, U = 117, W = 119, Y = 121, Z = 122,
+        Keypad1 = 257, Keypad2,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Mouse0 = 323, Mouse1, Mouse2
+        F1 = 282, F2, F3, F4,
+        Mouse0 = 323
     }
 
     public struct Touch
@@ -69,7 +69,6 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
         public static void SetButton(string buttonName, bool down) { if (down) s_buttons.Add(buttonName); else s_buttons.Remove(buttonName); }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
-        public static void SetTouches(Touch[] value) { s_touches = value; }
 
         internal static void NextFrame()
         {
@@ -144,7 +143,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -229,16 +228,7 @@ namespace UnityEngine
             return s_values.TryGetValue(key, out v) && int.TryParse(v, out r) ? r : defaultValue;
         }
 
-        public static void SetInt(string key, int value) { s_values[key] = value.ToString(); }
         public static void DeleteAll() { s_values.Clear(); }
-
-        public static void Save()
-        {
-            if (Engine.PlayerPrefsFile == null) return;
-            List<string> lines = new List<string>();
-            foreach (KeyValuePair<string, string> kv in s_values) lines.Add(kv.Key + "=" + kv.Value);
-            File.WriteAllLines(Engine.PlayerPrefsFile, lines.ToArray());
-        }
     }
 
     public static class SystemInfo
@@ -297,9 +287,6 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
     }
 }

@@ -26,14 +26,7 @@ namespace UnityEngine
         private GradientColorKey[] m_colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] m_alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public GradientColorKey[] colorKeys { get { return m_colorKeys; } set { m_colorKeys = Sorted(value, k => k.time); } }
-        public GradientAlphaKey[] alphaKeys { get { return m_alphaKeys; } set { m_alphaKeys = Sorted(value, k => k.time); } }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
+        public GradientColorKey[] colorKeys { set { m_colorKeys = Sorted(value, k => k.time); } }
 
         // Colour and alpha are blended linearly between their own keys, clamped outside them.
         public Color Evaluate(float time)

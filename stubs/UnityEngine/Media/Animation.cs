@@ -57,11 +57,6 @@ namespace UnityEngine
         {
             m_playing = null;
         }
-
-        public bool IsPlaying(string name)
-        {
-            return m_playing == name;
-        }
     }
 
     public struct AnimatorStateInfo

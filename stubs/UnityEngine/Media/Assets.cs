@@ -104,11 +104,7 @@ namespace UnityEngine
 
     public enum MeshTopology
     {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
+        Triangles = 0
     }
 
     public class Mesh : Object

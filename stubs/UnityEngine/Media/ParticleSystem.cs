@@ -14,7 +14,6 @@ namespace UnityEngine
 
             public bool enabled
             {
-                get { return m_system.m_emissionEnabled; }
                 set { m_system.m_emissionEnabled = value; }
             }
         }

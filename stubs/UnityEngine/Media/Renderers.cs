@@ -70,7 +70,6 @@ namespace UnityEngine
         public Mesh mesh
         {
             get { return sharedMesh ?? (sharedMesh = new Mesh()); }
-            set { sharedMesh = value; }
         }
     }
 
