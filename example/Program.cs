@@ -5,7 +5,7 @@
 //   key K             press key K (a KeyCode name) for one frame: down, then up on the next
 //   hold K / release K
 //   click             the front-end select for one frame: PlayerInput's select key and mouse button 0
-//   head YAW PITCH    turn the head (degrees)
+//   head YAW PITCH [ROLL]  turn (and tilt) the head (degrees)
 //   look NAME         turn the head to face the named object
 //   screen [all]      print the game state and the texts that show (all: also those at alpha 0)
 //   pause / resume    send OnApplicationPause
@@ -47,14 +47,16 @@ namespace Example
             {
                 Command(line);
             }
-            // The game's save thread never ends by itself.
-            Environment.Exit(0);
+            // The script is over: the player quits as Unity's does, and the game's save thread writes what is left.
+            Application.Quit();
         }
 
         /// <summary>Registers every scene file's builders and boots the game at the boot scene (or the scene named), as Unity starts.</summary>
         public static void Start(string scene = Boot.SceneName)
         {
             Directory.CreateDirectory(Application.persistentDataPath);
+            // The fish's shared random source is seeded from the clock; a fixed seed makes each run repeat.
+            typeof(MT.Rand).GetField("s_rng", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
             // Each scene file has a static Register method.
             foreach (Type t in typeof(Program).Assembly.GetTypes())
             {
@@ -99,7 +101,8 @@ namespace Example
                     Input.SetMouseButton(0, false);
                     break;
                 case "head":
-                    Engine.HeadRotation = Quaternion.Euler(float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), 0f);
+                    Engine.HeadRotation = Quaternion.Euler(float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture),
+                        w.Length > 3 ? float.Parse(w[3], System.Globalization.CultureInfo.InvariantCulture) : 0f);
                     break;
                 case "look":
                     Look(string.Join(" ", w.Skip(1)));
@@ -170,7 +173,7 @@ namespace Example
                     System.Threading.Thread.Sleep(int.Parse(w[1]));
                     break;
                 case "quit":
-                    Environment.Exit(0);
+                    Application.Quit();
                     break;
                 default:
                     Console.WriteLine("[example] unknown command: " + line);

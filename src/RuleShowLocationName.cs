@@ -1,6 +1,6 @@
 /// <summary>
-/// Holds the translated name of the last location entered during a game. "TURN BACK" is skipped so
-/// the out-of-bounds zone never replaces the name.
+/// Shows the translated name of each location entered during a game (UIDisplayManager). "TURN BACK" is
+/// skipped so the out-of-bounds zone never replaces the name.
 /// </summary>
 [Rule(IRule.Type.ShowLocationName)]
 public class RuleShowLocationName : Rule<RuleShowLocationName>
@@ -42,6 +42,7 @@ public class RuleShowLocationName : Rule<RuleShowLocationName>
             if (m_locationName != location.Location && location.Location != "TURN BACK")
             {
                 m_locationName = LocalisationSystem.Translate(location.Location);
+                GameSingleton<UIDisplayManager>.Instance.ShowLocationDisplay(m_locationName);
             }
         }
     }

@@ -210,6 +210,7 @@ public class UIDisplayManager : GameSingleton<UIDisplayManager>
       // The cast gives null for any other payload type, and reading Time from it would then throw.
       Message.Payload.TimerUpdate updatePayload = payload as Message.Payload.TimerUpdate;
       m_timeRemaining = updatePayload.Time;
+      ShowTimerDisplay();
    }
 
    /// <summary>

@@ -318,13 +318,27 @@ public class DebugTests
     }
 
     [Fact]
+    public void TheDownKeySlowsThePrototypeAndRollingTheHeadTurnsIt()
+    {
+        TestGame.Reset();
+        Example.Program.Start(Example.Tools.SceneName);
+        Transform player = GameObject.Find("Player").transform;
+        Example.Program.Command("hold S");
+        Example.Program.Command("head 0 0 30");
+        Engine.Run(60);
+        Assert.Equal(5f, player.GetComponent<HSVR.CameraController>().NormalSpeed);
+        // Tilted 30 deg to the left, the rig turns left at a third of its roll speed (100 deg/s).
+        Assert.InRange(Mathf.DeltaAngle(0f, player.eulerAngles.y), -36f, -30f);
+    }
+
+    [Fact]
     public void TheToolsScenePrototypeFliesWhereTheHeadLooksAndTheSharkFollowsWithItsTail()
     {
         TestGame.Reset();
         Example.Program.Start(Example.Tools.SceneName);
         Transform player = GameObject.Find("Player").transform, shark = GameObject.Find("Shark").transform, tail = shark.Find("Tail");
         Engine.HeadRotation = Quaternion.Euler(0f, 90f, 0f);
-        Input.SetAxis("Vertical", 1f);
+        Example.Program.Command("hold UpArrow");
         var swing = new List<float>();
         for (int i = 0; i < 60; i++)
         {
@@ -332,7 +346,8 @@ public class DebugTests
             swing.Add(tail.localEulerAngles.y > 180f ? tail.localEulerAngles.y - 360f : tail.localEulerAngles.y);
         }
         Assert.Equal(15f, player.GetComponent<HSVR.CameraController>().NormalSpeed);
-        Assert.InRange(player.position.x, 14f, 15.5f);
+        // The up arrow eases the Vertical axis to 1 within a third of a second: speed 10 to 15.
+        Assert.InRange(player.position.x, 13f, 14.5f);
         Assert.InRange(Mathf.Abs(player.position.z), 0f, 0.01f);
         Assert.InRange(Vector3.Distance(shark.position, GameObject.FindWithTag("SharkTargetTransform").transform.position), 0f, 2f);
         Assert.True(swing.Max() > 10f && swing.Min() < -10f);

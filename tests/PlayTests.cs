@@ -346,6 +346,29 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheArcadeCountdownShowsOnTheTimerDisplay()
+    {
+        StartGame();
+        Text timer = UnityEngine.Object.FindObjectOfType<UIDisplayManager>().transform.Find("Timer/Text").GetComponent<Text>();
+        Assert.True(TestGame.RunUntil(() => timer.text == "01:25" && timer.color.a > 0f, 600));
+    }
+
+    [Fact]
+    public void EnteringAZoneInExploreShowsItsName()
+    {
+        try
+        {
+            StartGame("Explore");
+            Text location = UnityEngine.Object.FindObjectOfType<UIDisplayManager>().transform.Find("LocationName/Text").GetComponent<Text>();
+            Assert.True(TestGame.RunUntil(() => location.text == "KelpForest" && location.color.a > 0.5f, 900));
+        }
+        finally
+        {
+            SaveData.Instance.Reset();
+        }
+    }
+
+    [Fact]
     public void TheBoundsWarnForceAHalfTurnResetTheCameraAndThePortalsWrapRound()
     {
         Shark shark = StartGame();
@@ -393,6 +416,30 @@ public class PlayTests
     static void WaitForTheSaveThread()
     {
         Assert.True(TestGame.RunUntil(() => { System.Threading.Thread.Sleep(50); return !Field<bool>(SaveData.Instance, "m_needsSave"); }, 100));
+    }
+
+    [Fact]
+    public void ASaveChangedInTheLastFrameIsWrittenWhenTheExampleQuitsAtItsScriptsEnd()
+    {
+        // The example run as a player runs it, in a folder of its own; the save file it leaves.
+        Func<string, byte[]> run = script =>
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "quit-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "script.txt"), script);
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + typeof(Example.Program).Assembly.Location + "\" script.txt")
+            {
+                WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true,
+            };
+            using (var process = System.Diagnostics.Process.Start(start))
+            {
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+            }
+            return File.ReadAllBytes(Path.Combine(folder, "save", "HSVR.bin"));
+        };
+        // Quitting right after the change leaves the same file as waiting for the save thread's round first.
+        Assert.Equal(run("call Example.MainLevel.UnlockExplore\nsleep 1500\n"), run("call Example.MainLevel.UnlockExplore\n"));
     }
 
     [Fact]

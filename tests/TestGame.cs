@@ -8,7 +8,7 @@ using Xunit;
 
 public static class TestGame
 {
-    /// <summary>Resets the engine, then registers the example's scenes and boots at GameEntry.</summary>
+    /// <summary>Resets the engine, then registers the example's scenes and boots at GameEntry (seeding the fish's random source).</summary>
     public static void Start()
     {
         Reset();
@@ -24,8 +24,6 @@ public static class TestGame
         Engine.HeadRotation = Quaternion.identity;
         // The published shark is a static of the game's: one left by an earlier test went with its scene.
         DataProvider.Provide<Shark>(null);
-        // The fish's shared random source is seeded from the clock; a fixed seed makes each test repeat.
-        typeof(MT.Rand).GetField("s_rng", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new System.Random(1));
         // A new process starts with no receivers; some are only removed when a game ends.
         foreach (string map in new[] { "s_receivers", "s_coroutineReceivers" })
         {

@@ -79,7 +79,8 @@ namespace Example
                 HudLine(string.Format(f, "motion overlay: left {0:F2} right {1:F2} up {2:F2} down {3:F2}; first-person camera {4}",
                     motion.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Left), motion.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Right),
                     motion.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Up), motion.GetOverlayTransitionAmount(MotionOverlay.OverlayType.Down),
-                    Camera.main.GetComponent<CameraFirstPerson>() != null ? "on" : "off"));
+                    Camera.main.GetComponent<CameraFirstPerson>() != null ? string.Format(f, "on, looking yaw {0:F2} pitch {1:F2} against the rig",
+                    Mathf.DeltaAngle(0f, Camera.main.transform.localEulerAngles.y), Mathf.DeltaAngle(0f, Camera.main.transform.localEulerAngles.x)) : "off"));
             }
             var reticule = Object.FindObjectOfType<CameraTargetReticule>();
             if (reticule != null && manager != null)

@@ -37,7 +37,21 @@ namespace Example
             AddFish(gameplay);
             AddMissions(gameplay);
             AddHud(gameplay);
+            AddDisplays(rig);
             AddDebug(gameplay);
+        }
+
+        // UIDisplayManager's timer (the Arcade countdown) and location name, on a canvas that rides with the camera
+        // placement (the head's pose): each shows at its offset ahead of the eyes and fades between 5 and 15 m.
+        static void AddDisplays(GameObject rig)
+        {
+            var canvas = Child(rig.transform.Find("CameraPlacement").gameObject, "UIDisplay");
+            Add<Canvas>(canvas);
+            var timer = Child(canvas, "Timer");
+            var location = Child(canvas, "LocationName");
+            Set(Add<UIDisplayManager>(canvas),
+                "m_timer", New(typeof(UIDisplayManager), "UIObject", "m_UIObject", timer, "m_text", Label(timer, "Text", "", false), "m_offset", new Vector3(0f, 2f, 8f)),
+                "m_locationName", New(typeof(UIDisplayManager), "UIObject", "m_UIObject", location, "m_text", Label(location, "Text", "", false), "m_offset", new Vector3(0f, 3f, 10f)));
         }
 
         static partial void AddSharks(GameObject gameplay);

@@ -59,6 +59,14 @@ namespace UnityEngine
         static HashSet<string> s_buttons = new HashSet<string>();
         static Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static Touch[] s_touches = new Touch[0];
+        static Vector3 s_lastMousePosition, s_mouseDelta;
+
+        // Unity's default input settings for the axes the game reads: negative, positive, alt negative, alt positive key.
+        static readonly Dictionary<string, KeyCode[]> s_keyAxes = new Dictionary<string, KeyCode[]>
+        {
+            { "Horizontal", new[] { KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.A, KeyCode.D } },
+            { "Vertical", new[] { KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.S, KeyCode.W } },
+        };
 
         public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches { get { return s_touches; } }
@@ -66,7 +74,6 @@ namespace UnityEngine
         // Host side: what the player does between frames.
         public static void SetKey(KeyCode key, bool down) { if (down) s_keys.Add(key); else s_keys.Remove(key); }
         public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
-        public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
         public static void SetButton(string buttonName, bool down) { if (down) s_buttons.Add(buttonName); else s_buttons.Remove(buttonName); }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
         public static void SetTouches(Touch[] value) { s_touches = value; }
@@ -78,6 +85,15 @@ namespace UnityEngine
             s_keysUp = new HashSet<KeyCode>(s_lastKeys);
             s_keysUp.ExceptWith(s_keys);
             s_lastKeys = new HashSet<KeyCode>(s_keys);
+            s_mouseDelta = mousePosition - s_lastMousePosition;
+            s_lastMousePosition = mousePosition;
+            // A key axis moves toward its keys' -1/0/1 at 3 a second (sensitivity and gravity 3) and snaps to 0 when turned back.
+            foreach (KeyValuePair<string, KeyCode[]> axis in s_keyAxes)
+            {
+                float target = (s_keys.Contains(axis.Value[1]) || s_keys.Contains(axis.Value[3]) ? 1f : 0f) - (s_keys.Contains(axis.Value[0]) || s_keys.Contains(axis.Value[2]) ? 1f : 0f);
+                float value = s_axes.ContainsKey(axis.Key) && s_axes[axis.Key] * target >= 0f ? s_axes[axis.Key] : 0f;
+                s_axes[axis.Key] = value + Mathf.Clamp(target - value, -3f * Time.unscaledDeltaTime, 3f * Time.unscaledDeltaTime);
+            }
         }
 
         internal static void Reset()
@@ -89,7 +105,7 @@ namespace UnityEngine
             s_buttons.Clear();
             s_axes.Clear();
             s_touches = new Touch[0];
-            mousePosition = Vector3.zero;
+            mousePosition = s_lastMousePosition = s_mouseDelta = Vector3.zero;
         }
 
         public static bool GetKey(KeyCode key) { return s_lastKeys.Contains(key); }
@@ -100,9 +116,11 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static bool GetButton(string buttonName) { return s_buttons.Contains(buttonName); }
 
+        // Key axes as above; "Mouse X" and "Mouse Y" are the mouse's movement this frame times 0.1 (Unity's default sensitivity).
         public static float GetAxis(string axisName)
         {
             float v;
+            if (axisName == "Mouse X" || axisName == "Mouse Y") return (axisName == "Mouse X" ? s_mouseDelta.x : s_mouseDelta.y) * 0.1f;
             return s_axes.TryGetValue(axisName, out v) ? v : 0f;
         }
     }
@@ -209,10 +227,16 @@ namespace UnityEngine
             s.Write(BigEndian(~crc), 0, 4);
         }
 
+        // The player stops; the threads the scripts started run on (a save thread writes what changed within its round)
+        // until the process ends: here two seconds later, as the save thread never ends by itself.
         public static void Quit()
         {
             if (Engine.OnQuit != null) Engine.OnQuit();
-            else Environment.Exit(0);
+            else
+            {
+                System.Threading.Thread.Sleep(2000);
+                Environment.Exit(0);
+            }
         }
     }
 
