@@ -242,7 +242,8 @@ public class UIDisplayManager : GameSingleton<UIDisplayManager>
       if (m_timer.m_targetAlpha > 0.0f)
       {
          // Update text
-         float remaining = m_timeRemaining;
+         // The last update of a countdown can fall just below zero, which would read "-01:59".
+         float remaining = Mathf.Max(m_timeRemaining, 0.0f);
          // Worked example: 125.7 s gives 2 minutes, then floor(5.7) = 5 seconds, so the text reads
          // "02:05".
          int mins = Mathf.FloorToInt(remaining / 60.0f);

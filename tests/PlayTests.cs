@@ -436,7 +436,9 @@ public class PlayTests
                 process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
             }
-            return File.ReadAllBytes(Path.Combine(folder, "save", "HSVR.bin"));
+            byte[] save = File.ReadAllBytes(Path.Combine(folder, "save", "HSVR.bin"));
+            Directory.Delete(folder, true);
+            return save;
         };
         // Quitting right after the change leaves the same file as waiting for the save thread's round first.
         Assert.Equal(run("call Example.MainLevel.UnlockExplore\nsleep 1500\n"), run("call Example.MainLevel.UnlockExplore\n"));

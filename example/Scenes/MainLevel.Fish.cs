@@ -60,8 +60,9 @@ namespace Example
             Set(Add<PlanktonZone>(Child(player.transform.Find("Rig").gameObject, "PlanktonZone", 0f, 0f, 10f)), "m_size", 30f,
                 "m_planktonPrefab", plankton, "m_planktonCount", 20, "m_numFramesPerSpawn", 15);
 
-            // Turning and escaping, shared by the fish that flee.
-            object[] flee = { FishDoes("FaceAway", "m_turnSpeed", 4, "m_spreadAmount", 5), FishDoes("MoveAwayFromPlayer", "m_speedMin", 3, "m_speedMax", 6, "m_turnSpeed", 4), FishDoes("Cooldown", "m_timeout", 3) };
+            // Turning and escaping, shared by the fish that flee. MoveAwayFromPlayer picks a whole speed in [min, max) from a
+            // random seeded by the clock: the one choice, 4, makes runs repeat.
+            object[] flee = { FishDoes("FaceAway", "m_turnSpeed", 4, "m_spreadAmount", 5), FishDoes("MoveAwayFromPlayer", "m_speedMin", 4, "m_speedMax", 5, "m_turnSpeed", 4), FishDoes("Cooldown", "m_timeout", 3) };
             object[] none = { };
             // The sardines and mahi-mahi that cross the shark's course swim straight off: MoveAwayFromPlayer seeds its own random from the clock.
             object[] fleeStraight = { flee[0], FishDoes("MoveForwards", "m_speed", 5), flee[2] };
