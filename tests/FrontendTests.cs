@@ -216,15 +216,8 @@ public class FrontendTests
         // Spanish, while the demo banner is hidden: demo mode then shows it in Spanish.
         Keys("DownArrow", "Return", "F2");
         Assert.Equal("Menú principal", Text("MainMenu/Title"));
-        try
-        {
-            ToggleDemoMode();
-            Assert.Equal("Versión de demostración", Text("MainMenu/DemoBanner"));
-        }
-        finally
-        {
-            SaveData.Instance.HasUnlocked = true;
-        }
+        ToggleDemoMode();
+        Assert.Equal("Versión de demostración", Text("MainMenu/DemoBanner"));
 
         // Each language the game can select has each id of the table, with the English placeholders.
         string[] rows = Resources.Load<TextAsset>("Localisation").text.Split('\n');

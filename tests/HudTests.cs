@@ -90,7 +90,6 @@ public class HudTests
         finally
         {
             Application.logMessageReceived -= log;
-            SaveData.Instance.HasUnlocked = true;
         }
         Assert.Equal(MainGame.GameState.Frontend, TestGame.State);
         Assert.Empty(errors);

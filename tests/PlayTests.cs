@@ -116,6 +116,8 @@ public class PlayTests
     public void HoldingSpaceChargesALungeThatDrainsTheBoostWhichRefillsAfterwards()
     {
         Shark shark = StartGame();
+        // Away from the sardines ahead, whose boost would refill the drain.
+        Command("head -60 0");
         Engine.Run(60);
         Command("hold Space");
         Engine.Run(10);
@@ -356,6 +358,29 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheArcadeCountdownShowsOnTheTimerDisplay()
+    {
+        StartGame();
+        Text timer = UnityEngine.Object.FindObjectOfType<UIDisplayManager>().transform.Find("Timer/Text").GetComponent<Text>();
+        Assert.True(TestGame.RunUntil(() => timer.text == "01:25" && timer.color.a > 0f, 600));
+    }
+
+    [Fact]
+    public void EnteringAZoneInExploreShowsItsName()
+    {
+        try
+        {
+            StartGame("Explore");
+            Text location = UnityEngine.Object.FindObjectOfType<UIDisplayManager>().transform.Find("LocationName/Text").GetComponent<Text>();
+            Assert.True(TestGame.RunUntil(() => location.text == "KelpForest" && location.color.a > 0.5f, 900));
+        }
+        finally
+        {
+            SaveData.Instance.Reset();
+        }
+    }
+
+    [Fact]
     public void TheBoundsWarnForceAHalfTurnResetTheCameraAndThePortalsWrapRound()
     {
         Shark shark = StartGame();
@@ -408,6 +433,32 @@ public class PlayTests
     static void WaitForTheSaveThread()
     {
         Assert.True(TestGame.RunUntil(() => { System.Threading.Thread.Sleep(50); return !Field<bool>(SaveData.Instance, "m_needsSave"); }, 100));
+    }
+
+    [Fact]
+    public void ASaveChangedInTheLastFrameIsWrittenWhenTheExampleQuitsAtItsScriptsEnd()
+    {
+        // The example run as a player runs it, in a folder of its own; the save file it leaves.
+        Func<string, byte[]> run = script =>
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "quit-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "script.txt"), script);
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + typeof(Example.Program).Assembly.Location + "\" script.txt")
+            {
+                WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true,
+            };
+            using (var process = System.Diagnostics.Process.Start(start))
+            {
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+            }
+            byte[] save = File.ReadAllBytes(Path.Combine(folder, "save", "HSVR.bin"));
+            Directory.Delete(folder, true);
+            return save;
+        };
+        // Quitting right after the change leaves the same file as waiting for the save thread's round first.
+        Assert.Equal(run("besttimes GreatWhite 6000 6000 60\nsleep 1500\n"), run("besttimes GreatWhite 6000 6000 60\n"));
     }
 
     [Fact]
