@@ -173,7 +173,9 @@ namespace Example
                 case "call":
                     int dot = w[1].LastIndexOf('.');
                     Type type = typeof(Program).Assembly.GetType(w[1].Substring(0, dot)) ?? typeof(MainGame).Assembly.GetType(w[1].Substring(0, dot));
-                    type.GetMethod(w[1].Substring(dot + 1)).Invoke(null, null);
+                    MethodInfo method = type.GetMethod(w[1].Substring(dot + 1), BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+                    if (method == null) Console.WriteLine("[example] call: no public static " + w[1]);
+                    else method.Invoke(null, null);
                     break;
                 case "sleep":
                     System.Threading.Thread.Sleep(int.Parse(w[1]));
