@@ -189,6 +189,7 @@ public class UIDisplayManager : GameSingleton<UIDisplayManager>
       // Timer values come only through this message; m_timeRemaining keeps its last value until
       // the next one arrives.
       MessageSystem.Receive<Message.Action>(Message.ID.TimerUpdate, OnTimerUpdated);
+      MessageSystem.Receive<Message.Action>(Message.ID.EndGame, OnEndGame);
    }
 
    /// <summary>
@@ -198,6 +199,15 @@ public class UIDisplayManager : GameSingleton<UIDisplayManager>
    {
       // Unregisters the handler so the message system does not call back into a destroyed object.
       MessageSystem.StopReceiving<Message.Action>(Message.ID.TimerUpdate, OnTimerUpdated);
+      MessageSystem.StopReceiving<Message.Action>(Message.ID.EndGame, OnEndGame);
+   }
+
+   /// <summary>
+   /// Hide all displays once play ends, so no countdown shows on the results or the front end
+   /// </summary>
+   private void OnEndGame(Message.ID message, Message.Payload payload)
+   {
+      Reset();
    }
 
    /// <summary>

@@ -358,11 +358,19 @@ public class PlayTests
     }
 
     [Fact]
-    public void TheArcadeCountdownShowsOnTheTimerDisplay()
+    public void TheArcadeCountdownShowsOnTheTimerDisplayAndLeavesWithTheGame()
     {
         StartGame();
         Text timer = UnityEngine.Object.FindObjectOfType<UIDisplayManager>().transform.Find("Timer/Text").GetComponent<Text>();
         Assert.True(TestGame.RunUntil(() => timer.text == "01:25" && timer.color.a > 0f, 600));
+        // Twice, in case the shark has levelled up.
+        TestGame.Press(KeyCode.Z);
+        Engine.Run(2);
+        TestGame.Press(KeyCode.Z);
+        Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Results, 900));
+        Assert.False(TestGame.Sees(timer.text));
+        Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Frontend, 1500));
+        Assert.False(TestGame.Sees(timer.text));
     }
 
     [Fact]
@@ -372,7 +380,7 @@ public class PlayTests
         {
             StartGame("Explore");
             Text location = UnityEngine.Object.FindObjectOfType<UIDisplayManager>().transform.Find("LocationName/Text").GetComponent<Text>();
-            Assert.True(TestGame.RunUntil(() => location.text == "KelpForest" && location.color.a > 0.5f, 900));
+            Assert.True(TestGame.RunUntil(() => location.text == "Kelp Forest" && location.color.a > 0.5f, 900));
         }
         finally
         {
