@@ -29,6 +29,11 @@ public static class TestGame
         {
             ((System.Collections.IDictionary)typeof(MessageSystem).GetField(map, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         }
+        // A boundary turn that a game's end cut short leaves the colliders' shared flag set.
+        foreach (Type type in new[] { typeof(OutOfBoundsCollider), typeof(OutOfBoundsOuterCollider) })
+        {
+            type.GetField("m_actionInProgress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        }
     }
 
     /// <summary>Runs frames until the condition holds; false if it never did within maxFrames.</summary>
