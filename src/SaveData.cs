@@ -76,6 +76,9 @@ public class SaveData : EncryptedFile
         m_thread = new Thread(ThreadFunc);
         m_thread.Name = "SaveThread";
         m_thread.Priority = System.Threading.ThreadPriority.BelowNormal;
+        // The static instance is never finalised, so the thread is a background one: a foreground
+        // thread would keep the process from ending.
+        m_thread.IsBackground = true;
         // The save thread starts before Reset and Read have run, so it can see m_needsSave already
         // set by Reset.
         m_thread.Start();
@@ -139,8 +142,11 @@ public class SaveData : EncryptedFile
     {
         if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_unlockedSharks[type - Shark.SharkType.START] = true;
-            FlagDirty();
+            lock (m_lock)
+            {
+                m_unlockedSharks[type - Shark.SharkType.START] = true;
+                FlagDirty();
+            }
         }
     }
 
@@ -148,8 +154,11 @@ public class SaveData : EncryptedFile
     {
         if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_unlockedSharks[type - Shark.SharkType.START] = false;
-            FlagDirty();
+            lock (m_lock)
+            {
+                m_unlockedSharks[type - Shark.SharkType.START] = false;
+                FlagDirty();
+            }
         }
     }
 
@@ -181,8 +190,11 @@ public class SaveData : EncryptedFile
     {
         if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_bestTimes[type - Shark.SharkType.START] = times;
-            FlagDirty();
+            lock (m_lock)
+            {
+                m_bestTimes[type - Shark.SharkType.START] = times;
+                FlagDirty();
+            }
         }
     }
 
@@ -190,8 +202,11 @@ public class SaveData : EncryptedFile
     {
         if (type >= Shark.SharkType.START && type < Shark.SharkType.MAX)
         {
-            m_highscores[type - Shark.SharkType.START] = highscore;
-            FlagDirty();
+            lock (m_lock)
+            {
+                m_highscores[type - Shark.SharkType.START] = highscore;
+                FlagDirty();
+            }
         }
     }
 
@@ -380,8 +395,8 @@ public class SaveData : EncryptedFile
     {
         while (true)
         {            
-            // The dirty flag is read outside the lock, so a change made during a write may be
-            // cleared by m_needsSave = false and not saved until the next change.
+            // The dirty flag is read outside the lock; the setters change the data under the lock,
+            // so no change of theirs lands between the write and m_needsSave = false.
             if (m_needsSave)
             {
 				lock (m_lock)
