@@ -26,9 +26,10 @@ public class ObjectPool
 	/// </param>
 	public static GameObject Instantiate(GameObject obj)
 	{
-		if (!s_pools.ContainsKey(obj))
+		// A pool whose root went with its scene holds destroyed objects, so a new one replaces it.
+		if (!s_pools.ContainsKey(obj) || !s_pools[obj].IsAlive)
 		{
-			s_pools.Add(obj, new Pool(obj));
+			s_pools[obj] = new Pool(obj);
 		}
 
 		return s_pools[obj].GetFreeInstance();
@@ -101,9 +102,9 @@ public class ObjectPool
 	/// </param>
 	public static void Prealloc(GameObject obj, int count, bool lockSize, bool reuse) 
 	{
-		if (!s_pools.ContainsKey(obj))
+		if (!s_pools.ContainsKey(obj) || !s_pools[obj].IsAlive)
 		{
-			s_pools.Add(obj, new Pool(obj));
+			s_pools[obj] = new Pool(obj);
 		}
 
 		s_pools[obj].CanGrow = true;
@@ -152,6 +153,7 @@ public class ObjectPool
 		public bool CanGrow { get; set; }
 		public bool CanReuse { get; set; }
 		public int Size { get { return LiveObjects.Count + SleepingObjects.Count; } }
+		public bool IsAlive { get { return m_poolRoot != null; } }
 
 		public GameObject GetFreeInstance()
 		{

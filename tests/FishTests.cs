@@ -156,6 +156,12 @@ public class FishTests
         Assert.False(a.activeSelf || b.activeSelf);
         Assert.StartsWith("ObjectPool(", a.transform.parent.name);
         Assert.Same(b, ObjectPool.Instantiate(prefab));
+        // A new scene takes the pool's objects with it; the prefab's pool starts afresh there.
+        Engine.RegisterScene("Next", () => { });
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
+        Engine.Step();
+        GameObject c = ObjectPool.Instantiate(prefab);
+        Assert.True(c != null && c.activeSelf);
     }
 
     [Fact]
