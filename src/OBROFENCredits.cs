@@ -57,9 +57,9 @@ public class OBROFENCredits : MonoBehaviour {
     {
         m_creditsGroups = new List<CreditsText>();
 
-        // This splits on any newline style. For a CRLF file it yields empty strings between the
-        // parts, which are skipped below.
-        string[] creditsFileLines = Regex.Split(m_creditsFile.text, "\n|\r|\r\n");
+        // This splits on any newline style, trying CRLF first so that it counts as one line end.
+        // Blank lines give empty strings, which are skipped below.
+        string[] creditsFileLines = Regex.Split(m_creditsFile.text, "\r\n|\n|\r");
 
         for (int i = 0; i < creditsFileLines.Length; i++)
         {

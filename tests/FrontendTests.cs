@@ -163,6 +163,22 @@ public class FrontendTests
         Assert.False(Find("HelpMenu").GetComponent<UIMenu>().enabled);
     }
 
+    [Fact]
+    public void CreditsSavedWithWindowsLineEndingsRollTheSame()
+    {
+        TestGame.Start();
+        TextAsset file = Resources.Load<TextAsset>("OBROFENCredits");
+        typeof(TextAsset).GetField("m_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(file, file.text.Replace("\n", "\r\n"));
+        Engine.Run(700);
+        TestGame.Press(KeyCode.Space);
+        Assert.True(TestGame.RunUntil(() => Find("MainMenu") != null && Shown("MainMenu")));
+        Pick("HelpButton");
+        Pick("CreditsTabButton");
+        Assert.Equal("Credits", Text("HelpMenu/Credits/Text/Header"));
+        Assert.True(TestGame.RunUntil(() => Text("HelpMenu/Credits/Text/Title") == "Programming", 400));
+        Assert.Equal("A. Developer\nB. Developer", Text("HelpMenu/Credits/Text/Names"));
+    }
+
     // Boots with the machine's culture set to the given one.
     static void BootWithCulture(string name)
     {
