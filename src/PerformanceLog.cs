@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 [Author("Jane Doe", Version = "v1.0", Email = "jane.doe@studio.example")]
@@ -48,52 +49,52 @@ public class PerformanceLog : MonoBehaviour
 
             if (!string.IsNullOrEmpty(strings[(int) FieldLabels.Time]))
             {
-                frame.Time = System.Single.Parse(strings[(int) FieldLabels.Time]);
+                frame.Time = System.Single.Parse(strings[(int) FieldLabels.Time], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int) FieldLabels.DeltaTime]))
             {
-                frame.DeltaTime = System.Single.Parse(strings[(int) FieldLabels.DeltaTime]);
+                frame.DeltaTime = System.Single.Parse(strings[(int) FieldLabels.DeltaTime], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.PositionX]))
             {
-                frame.Position.x = System.Single.Parse(strings[(int) FieldLabels.PositionX]);
+                frame.Position.x = System.Single.Parse(strings[(int) FieldLabels.PositionX], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.PositionY]))
             {
-                frame.Position.y = System.Single.Parse(strings[(int) FieldLabels.PositionY]);
+                frame.Position.y = System.Single.Parse(strings[(int) FieldLabels.PositionY], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.PositionZ]))
             {
-                frame.Position.z = System.Single.Parse(strings[(int) FieldLabels.PositionZ]);
+                frame.Position.z = System.Single.Parse(strings[(int) FieldLabels.PositionZ], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.ForwardsX]))
             {
-                frame.Forwards.x = System.Single.Parse(strings[(int) FieldLabels.ForwardsX]);
+                frame.Forwards.x = System.Single.Parse(strings[(int) FieldLabels.ForwardsX], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.ForwardsY]))
             {
-                frame.Forwards.y = System.Single.Parse(strings[(int) FieldLabels.ForwardsY]);
+                frame.Forwards.y = System.Single.Parse(strings[(int) FieldLabels.ForwardsY], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.ForwardsZ]))
             {
-                frame.Forwards.z = System.Single.Parse(strings[(int) FieldLabels.ForwardsZ]);
+                frame.Forwards.z = System.Single.Parse(strings[(int) FieldLabels.ForwardsZ], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.FarClip]))
             {
-                frame.FarClip = System.Single.Parse(strings[(int) FieldLabels.FarClip]);
+                frame.FarClip = System.Single.Parse(strings[(int) FieldLabels.FarClip], CultureInfo.InvariantCulture);
             }
 
             if (!string.IsNullOrEmpty(strings[(int)FieldLabels.FOV]))
             {
-                frame.FOV = System.Single.Parse(strings[(int) FieldLabels.FOV]);
+                frame.FOV = System.Single.Parse(strings[(int) FieldLabels.FOV], CultureInfo.InvariantCulture);
             }
             
             return frame;
@@ -103,13 +104,13 @@ public class PerformanceLog : MonoBehaviour
         {
             string output = string.Empty;
             // Writes ten comma-separated fields ending in a newline, in the order Parse reads them
-            // back.
-            output += string.Format("{0},", Time);
-            output += string.Format("{0},", DeltaTime);
-            output += string.Format("{0},{1},{2},", Position.x, Position.y, Position.z);
-            output += string.Format("{0},{1},{2},", Forwards.x, Forwards.y, Forwards.z);
-            output += string.Format("{0},", FarClip);
-            output += string.Format("{0}\n", FOV);
+            // back. Both use the invariant culture, so a decimal comma never splits a field.
+            output += string.Format(CultureInfo.InvariantCulture, "{0},", Time);
+            output += string.Format(CultureInfo.InvariantCulture, "{0},", DeltaTime);
+            output += string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},", Position.x, Position.y, Position.z);
+            output += string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},", Forwards.x, Forwards.y, Forwards.z);
+            output += string.Format(CultureInfo.InvariantCulture, "{0},", FarClip);
+            output += string.Format(CultureInfo.InvariantCulture, "{0}\n", FOV);
             return output;
         }
     }
