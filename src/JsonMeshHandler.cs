@@ -4,12 +4,12 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 
 /// <summary>
-/// Merges vertices that share a position hash into one unique vertex and keeps per-frame positions
+/// Merges vertices that share a position into one unique vertex and keeps per-frame positions
 /// for those unique vertices.
 /// </summary>
 public class JsonMeshHandler
 {
-    Dictionary<int, int> hashToUnique = new Dictionary<int, int>();
+    Dictionary<Vector3, int> hashToUnique = new Dictionary<Vector3, int>();
     List<Vector3> vertexList = new List<Vector3>();
     List<Vector2> uvList = new List<Vector2>();
     List<Vector3> normalList = new List<Vector3>();
@@ -59,9 +59,9 @@ public class JsonMeshHandler
 
     public void DigestVertexData(int initialIndex, Vector3 vertex, Vector2 uv, Vector3 normal)
     {
-        // Keyed by position hash only. The first vertex seen at a position keeps its uv and
-        // normal, and later ones are dropped.
-        int key = vertex.GetHashCode();
+        // Keyed by position only. The first vertex seen at a position keeps its uv and normal,
+        // and later ones are dropped.
+        Vector3 key = vertex;
         if (!hashToUnique.ContainsKey(key))
         {
             hashToUnique.Add(key, vertexList.Count);
@@ -74,7 +74,7 @@ public class JsonMeshHandler
 
     public int GetUniqueIndexFromInitial(Vector3 v)
     {
-        int key = v.GetHashCode();
+        Vector3 key = v;
         if (!hashToUnique.ContainsKey(key))
         {
             Debug.LogWarning("Missing hash: " + key);

@@ -313,6 +313,11 @@ public class DebugTests
         var placed = new Vector3[5];
         mesh.UpdateVertices(ref placed, 1, 0, Matrix4x4.TRS(new Vector3(0f, 10f, 0f), Quaternion.identity, Vector3.one));
         Assert.Equal(new Vector3(1f, 11f, 0.2f), placed[3]);
+        // Two positions with the same hash code (y of opposite signs) stay two vertices.
+        var sides = new JsonMeshHandler();
+        sides.DigestVertexData(0, new Vector3(0f, 0.5f, 0f), Vector2.zero, Vector3.back);
+        sides.DigestVertexData(1, new Vector3(0f, -0.5f, 0f), Vector2.zero, Vector3.back);
+        Assert.Equal(1, sides.GetUniqueIndexFromInitial(new Vector3(0f, -0.5f, 0f)));
     }
 
     [Fact]
