@@ -172,6 +172,14 @@ public class DebugTests
         thread.Start();
         thread.Join();
         Assert.Equal(-1, fromWorker);
+        // A callback that throws is logged; it and the others each run once.
+        int throws = 0, calls = 0;
+        MT.JobManager.AddJob("throws", () => { }, (id, result) => { throws++; throw new InvalidOperationException(); });
+        MT.JobManager.AddJob("after", () => { }, (id, result) => calls++);
+        Thread.Sleep(200);
+        Engine.Run(3);
+        Assert.Equal(1, throws);
+        Assert.Equal(1, calls);
     }
 
     [Fact]

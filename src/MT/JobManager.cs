@@ -104,7 +104,16 @@ namespace MT
 			{
 				foreach (JobData data in deferred)
 				{
-					data.Execute();
+					// A callback that throws is logged here, so the others still run and the list
+					// is still cleared.
+					try
+					{
+						data.Execute();
+					}
+					catch (Exception ex)
+					{
+						Debug.LogException(ex);
+					}
 				}
 				// Cleared after the loop so each callback fires exactly once.
 				deferred.Clear();
