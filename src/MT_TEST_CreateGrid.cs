@@ -27,6 +27,7 @@ public class MT_TEST_CreateGrid : MonoBehaviour
     private float timer;
     private Vector3 positionOffset;
     private bool runMT;
+    private bool meshCreated;
 
     private int ID;
     private static int uID = 0;
@@ -51,6 +52,10 @@ public class MT_TEST_CreateGrid : MonoBehaviour
     
     private void Update()
     {
+        // Until the creation job has ended, the worker still owns the arrays.
+        if (!meshCreated)
+            return;
+
         if (Input.GetKeyUp(KeyCode.Space))
         {
             // Space toggles between modes. Turning jobs on calls animateLoop once to start the
@@ -147,6 +152,7 @@ public class MT_TEST_CreateGrid : MonoBehaviour
         meshFilter.mesh.vertices = vertices;
         meshFilter.mesh.uv = uvs;
         meshFilter.mesh.SetIndices(indices, MeshTopology.Triangles, 0);
+        meshCreated = true;
 
         UnityEngine.Debug.Log("Mesh created");
         animateLoop(0, JobResult.Undefined);

@@ -148,6 +148,27 @@ public class DebugTests
     }
 
     [Fact]
+    public void TheToolsGridIsLeftAloneUntilItsWorkerHasBuiltIt()
+    {
+        TestGame.Reset();
+        // Busy workers hold the grid's creation job back for the first frames.
+        var busy = new ManualResetEvent(false);
+        for (int i = 0; i < 50; i++)
+        {
+            ThreadPool.QueueUserWorkItem(_ => busy.WaitOne());
+        }
+        var errors = new List<string>();
+        Application.logMessageReceived += (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+        Example.Program.Start(Example.Tools.SceneName);
+        Mesh mesh = GameObject.Find("Grid").GetComponent<MeshFilter>().mesh;
+        Engine.Run(5);
+        busy.Set();
+        Assert.Empty(errors);
+        Assert.Empty(mesh.vertices);
+        Assert.True(TestGame.RunUntil(() => mesh.vertices.Length == 9, 200));
+    }
+
+    [Fact]
     public void JobManagerRunsJobsOnWorkersAndCallsBackOnTheMainThreadWithSuccessOrFailure()
     {
         TestGame.Reset();
