@@ -158,8 +158,8 @@ namespace OBTARIX.Multithread
                 this.availableThreads++;
             }
 
-            // Initialize jobs for available threads
-            for (int i = 0; i < this.availableThreads; i++)
+            // Initialize jobs for available threads (counted down, as each start takes a slot)
+            for (int i = this.availableThreads; i > 0; i--)
             {
                 dequeueJob();
             }
