@@ -36,9 +36,10 @@ public class ActionManager : MonoBehaviour
             if(m_actionQueue.Count > 0)
             {
                 System.Action action = m_actionQueue[0];
-                if(action != null) action();
-
+                // Taken off before it runs, so what it queues itself (at the front too) stays queued.
                 m_actionQueue.RemoveAt(0);
+
+                if(action != null) action();
             }
             yield return null;
         }

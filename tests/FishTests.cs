@@ -256,6 +256,22 @@ public class FishTests
     }
 
     [Fact]
+    public void AnActionThatDefersAPriorityActionRunsOnceAndThePriorityOneNext()
+    {
+        TestGame.Reset();
+        new GameObject("ActionManager").AddComponent<ActionManager>();
+        var ran = new List<string>();
+        ActionManager.Instance.DeferAction(() =>
+        {
+            ran.Add("first");
+            ActionManager.Instance.DeferAction(() => ran.Add("priority"), true);
+        });
+        ActionManager.Instance.DeferAction(() => ran.Add("queued"));
+        Engine.Run(4);
+        Assert.Equal(new[] { "first", "priority", "queued" }, ran);
+    }
+
+    [Fact]
     public void WithoutTheAggressionRuleAnAttackerFleesInstead()
     {
         StartArcade();
