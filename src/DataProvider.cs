@@ -77,7 +77,7 @@ public static class DataProvider
     	}
 	    	    
         // Send existing data to registered handlers
-	    if (s_handlers.ContainsKey(type))
+	    if (s_handlers.ContainsKey(type) && s_handlers[type] != null)
 	    {
 	    	// Handlers run synchronously, in registration order, inside this call.
 	    	s_handlers[type](data);

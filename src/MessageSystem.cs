@@ -65,7 +65,7 @@ public class MessageSystem
         {
             if (IsMainThread)
                 Instance.SendInternal(message, payload, alwaysNeedsReceiver);
-            else
+            else if (s_instance != null) // a worker never makes the updater: a main-thread Send or Receive does
             {
                 lock (Instance.m_deferredMessageQueue)
                     Instance.m_deferredMessageQueue.Add(new KeyValuePair<ID, Payload>(message, payload));
@@ -119,10 +119,13 @@ public class MessageSystem
             // whole batch has been delivered.
             lock (m_deferredMessageQueue)
             {
-                foreach (var kv in m_deferredMessageQueue)
+                // Each message leaves the queue before delivery, so a receiver that throws leaves only the rest for the next frame.
+                while (m_deferredMessageQueue.Count > 0)
+                {
+                    var kv = m_deferredMessageQueue[0];
+                    m_deferredMessageQueue.RemoveAt(0);
                     SendInternal(kv.Key, kv.Value, true);
-
-                m_deferredMessageQueue.Clear();
+                }
             }
         }
     }
@@ -182,6 +185,8 @@ public class MessageSystem
 
     private static void ReceiveActionInternal(Message.ID message, Message.Action receiver)
     {
+        // Registering makes the updater on the registering (main) thread, so no worker's Send has to.
+        MessageSystemUpdater updater = MessageSystemUpdater.Instance;
         // '+' appends to the multicast delegate. Registering the same delegate twice makes it fire
         // twice, and one '-' removes only one copy.
         if (s_receivers.ContainsKey(message))
@@ -192,6 +197,7 @@ public class MessageSystem
 
     private static void ReceiveCoroutineInternal(Message.ID message, Message.Coroutine receiver)
     {
+        MessageSystemUpdater updater = MessageSystemUpdater.Instance;
         if (!s_coroutineReceivers.ContainsKey(message))
             s_coroutineReceivers[message] = new List<Coroutine>();
 

@@ -105,4 +105,56 @@ public class BootTests
         MessageSystem.StopReceiving(Message.ID.DebugTeleport, receiver);
         Assert.Equal(new[] { mainThread }, threads);
     }
+
+    [Fact]
+    public void AfterAWorkersFirstMessageTheMainThreadsMessagesStillArriveAtOnce()
+    {
+        TestGame.Reset();
+        var worker = new Thread(() => MessageSystem.Send(Message.ID.DebugTeleport, null, false));
+        worker.Start();
+        worker.Join();
+        int mainThread = Thread.CurrentThread.ManagedThreadId;
+        var threads = new List<int>();
+        Message.Action receiver = (id, payload) => threads.Add(Thread.CurrentThread.ManagedThreadId);
+        MessageSystem.Receive(Message.ID.DebugTeleport, receiver);
+        MessageSystem.Send(Message.ID.DebugTeleport);
+        MessageSystem.StopReceiving(Message.ID.DebugTeleport, receiver);
+        Assert.Equal(new[] { mainThread }, threads);
+    }
+
+    [Fact]
+    public void AWorkersMessageWhoseReceiverThrowsIsDeliveredOnceAndTheNextOneStillArrives()
+    {
+        TestGame.Reset();
+        MessageSystem.Send(Message.ID.DebugTeleport, null, false);
+        Engine.Step();
+        var got = new List<string>();
+        Message.Action receiver = (id, payload) =>
+        {
+            got.Add(id.ToString());
+            if (id == Message.ID.DebugTeleport) throw new System.InvalidOperationException("receiver failed");
+        };
+        MessageSystem.Receive(Message.ID.DebugTeleport, receiver);
+        MessageSystem.Receive(Message.ID.Explosion, receiver);
+        var worker = new Thread(() => { MessageSystem.Send(Message.ID.DebugTeleport); MessageSystem.Send(Message.ID.Explosion); });
+        worker.Start();
+        worker.Join();
+        Engine.Run(3);
+        MessageSystem.StopReceiving(Message.ID.DebugTeleport, receiver);
+        MessageSystem.StopReceiving(Message.ID.Explosion, receiver);
+        Assert.Equal(new[] { "DebugTeleport", "Explosion" }, got);
+    }
+
+    class Published { }
+
+    [Fact]
+    public void DataIsStillProvidedAfterItsLastHandlerUnregistered()
+    {
+        System.Action<object> handler = data => { };
+        DataProvider.RegisterInterest(typeof(Published), handler);
+        DataProvider.UnregisterInterest(typeof(Published), handler);
+        var published = new Published();
+        DataProvider.Provide(published);
+        Assert.Same(published, new DataRef<Published>().Data);
+    }
 }
