@@ -259,7 +259,7 @@ public class DebugMenu : MonoBehaviour {
 
     private void Down()
     {
-        if (m_currentMenu != null)
+        if (m_currentMenu != null && m_currentMenu.Options.Length > 0)
         {
             // Wraps downward. For example, with 3 options, index 2 goes to 0.
             m_currentHighlighted = (m_currentHighlighted + 1) % m_currentMenu.Options.Length;

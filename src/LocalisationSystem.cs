@@ -173,7 +173,7 @@ public class LocalisationSystem : GameSingleton<LocalisationSystem>
         // From MAX this wraps to EnglishUK on the next step, so cycling works before a language is
         // picked.
         Language l = m_currentLanguage + 1;
-        if ( l == Language.MAX )
+        if ( l >= Language.MAX )
             l = Language.EnglishUK;
         
         m_currentLanguage = l;
