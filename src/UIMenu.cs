@@ -113,10 +113,11 @@ public abstract class UIMenu : MonoBehaviour
             m_gazeTimeout -= GameTime.deltaTime;
         }
 
-        // At or below zero counts as expired, which includes the -1 of "nothing targeted";
-        // OnSelected implementations must cope with having no current selection.
-        if (Features.HasFeature(Features.Feature.MenuGazeTimeoutSelect) && (m_gazeTimeout <= 0f))
+        // A countdown that has just run out selects once; -1 ("nothing targeted", or already
+        // selected) does not, until the ray moves to another button and restarts the countdown.
+        if (Features.HasFeature(Features.Feature.MenuGazeTimeoutSelect) && (m_gazeTimeout <= 0f) && (m_gazeTimeout > -1f))
         {
+            m_gazeTimeout = -1f;
             OnSelected();
         }
         else if (Features.HasFeature(Features.Feature.MenuPointerClickSelect) && GvrController.ClickButtonDown)

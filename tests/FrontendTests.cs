@@ -85,6 +85,21 @@ public class FrontendTests
     }
 
     [Fact]
+    public void GazeTimeoutSelectsATierOnceHoweverLongTheGazeStays()
+    {
+        BootToMainMenu();
+        Example.Boot.SetFeatures(Features.Feature.MenuGazeHighlight, Features.Feature.MenuGazeTimeoutSelect);
+        Do("look ArcadeButton");
+        Assert.True(TestGame.RunUntil(() => Shown("SharkSelectMenu"), 200));
+        int selects = 0;
+        MessageSystem.Receive((Message.ID)((int)Message.ID.AudioCueStart + (int)SFXSystem.AudioCue.ButtonSelect), (id, payload) => selects++);
+        Do("look TierMButton");
+        Engine.Run(180);
+        Assert.Equal("Hammerhead", Text("SharkSelectMenu/SharkName"));
+        Assert.Equal(1, selects);
+    }
+
+    [Fact]
     public void ExploreUnlocksOnceTheGreatWhitesCollectMissionHasABestTime()
     {
         BootToMainMenu();
