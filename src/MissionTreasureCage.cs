@@ -36,6 +36,7 @@ public class MissionTreasureCage : MissionTreasure
             m_cageContent = Instantiate(isGW ? m_prefabs[m_prefabs.Length -2] : m_prefabs[m_prefabs.Length - 1]);
             Transform trs = m_cageContent.transform;
             trs.SetParent(selfTransform, true);
+            trs.localPosition = Vector3.zero;
 
             var pPosAnim = trs.GetComponent<PingPongPositionAnimation>();
             pPosAnim.m_speed = m_positionAnimation.m_speed;
