@@ -225,6 +225,8 @@ public class ResultsManager : GameSingleton<ResultsManager>
         m_scoreTickDuration = m_countingUpDuration;
 
         m_itemsNotCountingUp = 0;
+        m_resultsItemList.Clear();
+        m_countingUpIndex = 0;
 
         int highscore = SaveData.Instance.GetHighscore(GameSingleton<Gameplay>.Instance.currentShark);
 
@@ -368,6 +370,12 @@ public class ResultsManager : GameSingleton<ResultsManager>
             // If we've reached the upper limit of what it takes to count up the float.
             if (lerp >= 1.05f || !m_resultsItemList[m_countingUpIndex].CountUp)
             {
+                // A long frame can step from under 1 to past 1.05: the count still ends on the final value.
+                if (m_resultsItemList[m_countingUpIndex].CountUp)
+                {
+                    m_resultsItemList[m_countingUpIndex].UpdateItem(1.0f, m_resultsItemList[m_countingUpIndex].StartFromZero);
+                }
+
                 m_resultsItemList[m_countingUpIndex].StopAudio();
 
                 // The index has reached the total number of score points.

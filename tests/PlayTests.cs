@@ -316,6 +316,30 @@ public class PlayTests
     }
 
     [Fact]
+    public void AtTwentyFramesASecondTheResultsCountUpStillEndsOnTheScore()
+    {
+        StartGame();
+        var score = new DataRef<Score>();
+        Assert.True(TestGame.RunUntil(() => score.Data.Value > 0, 600));
+        int points = score.Data.Value;
+        TestGame.Press(KeyCode.Z);
+        try
+        {
+            Command("frametime 0.05");
+            Assert.True(TestGame.RunUntil(() => TestGame.State == MainGame.GameState.Frontend, 600));
+        }
+        finally
+        {
+            Engine.FrameTime = 1f / 60f;
+            SaveData.Instance.Reset();
+        }
+        foreach (string item in new[] { "m_scoreField", "m_highscoreField" })
+        {
+            Assert.Equal(points.ToString(), Field<Text>(Field<ResultsItem>(ResultsManager.Instance, item), "m_text").text);
+        }
+    }
+
+    [Fact]
     public void AnArcadeGameEndsWhenItsTimeRunsOut()
     {
         Shark shark = StartGame();
