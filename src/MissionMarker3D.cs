@@ -18,6 +18,11 @@ public class MissionMarker3D : MissionMarker
     /// </summary>
     protected void OnDestroy()
     {
+        if (m_materials == null)
+        {
+            return;
+        }
+
         for (int i = 0; i < m_materials.Count; i++)
         {
             Destroy(m_materials[i]);

@@ -81,13 +81,15 @@ public class MissionTrackerCollect : MissionTracker
     protected override void StopOnSuccess()
     {
         int collectTime = ConvertTimeToInt(m_timeElapsed);
+        // Asked before the best time changes, so a first clear is not taken for a time attack.
+        bool timeAttack = IsTimeAttackMission();
 
         if (collectTime < m_bestTimes.collectBestTime)
         {
             m_bestTimes.collectBestTime = collectTime;
         }
 
-        if (IsTimeAttackMission())
+        if (timeAttack)
         {
             GameSingleton<FGOLHUDManager>.Instance.ShowMessage(HUDMessageData.Types.MissionTimeAttackCompleted);
         }

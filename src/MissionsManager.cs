@@ -109,6 +109,7 @@ public class MissionsManager : MonoBehaviour
     {
         // Drops any pending confirmation so a click after the game ends cannot start a mission.
         m_waitForPlayerInput = m_preMissionIteration = false;
+        StopAllCoroutines();
         m_descriptionPanel.Toggle(false);
 
         if(m_currentMissionsObj != null)

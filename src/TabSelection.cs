@@ -81,6 +81,9 @@ public class TabSelection : MonoBehaviour
         if(Features.HasFeature(Features.Feature.MenuPointerHighlight))
             castTransform = m_controller.Data.reticleTransform;
         
+        // With neither highlight feature there is nothing to aim with.
+        if (castTransform == null)
+            return;
 
         Vector3 forward = castTransform.forward;
         Ray ray = new Ray(castTransform.position, forward);
