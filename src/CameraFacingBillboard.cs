@@ -52,7 +52,7 @@ public class CameraFacingBillboard : MonoBehaviour
             // Locked axes keep the angle from before this frame's LookAt. This only runs when some
             // axis is locked.
             if (m_noZ || m_noX || m_noY)
-                m_transform.rotation = Quaternion.Euler(m_noX ? startAngles.x : endAngles.x, m_noY ? startAngles.y : -endAngles.y, m_noZ ? startAngles.z : endAngles.z);
+                m_transform.rotation = Quaternion.Euler(m_noX ? startAngles.x : endAngles.x, m_noY ? startAngles.y : endAngles.y, m_noZ ? startAngles.z : endAngles.z);
         }
 	}
 

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Mouse and keyboard look: each frame adds yaw and pitch to the current angles, and yaw also adds
-/// m_followOrientation's yaw.
+/// Mouse and keyboard look: each frame adds yaw and pitch to the current angles; yaw is kept
+/// relative to m_followOrientation's yaw.
 /// </summary>
 public class CameraFirstPerson : MonoBehaviour
 {
@@ -49,13 +49,14 @@ public class CameraFirstPerson : MonoBehaviour
         float keyboardX = Input.GetAxis("Horizontal");
         float keyboardY = Input.GetAxis("Vertical");
 
+        float parentY = m_followOrientation ? m_followOrientation.transform.eulerAngles.y : 0f;
+
         // The mouse is scaled by 0.01. Keys are scaled by 0.004 for yaw and 0.008 for pitch.
         // Example: a mouse X of 1 adds 1.8 degrees. Mouse Y is subtracted because a positive Euler
-        // x pitches down.
-        m_currentX = currRotation.y + (mouseX * m_xSpeed * 0.01f) + (keyboardX * m_xSpeed * 0.004f);
-        m_currentY = currRotation.x - (mouseY * m_ySpeed * 0.01f) - (keyboardY * m_ySpeed * 0.008f);
-
-        float parentY = m_followOrientation ? m_followOrientation.transform.eulerAngles.y : 0f;
+        // x pitches down. Yaw is kept relative to m_followOrientation, and pitch stops short of
+        // straight up or down so the view never flips over.
+        m_currentX = currRotation.y - parentY + (mouseX * m_xSpeed * 0.01f) + (keyboardX * m_xSpeed * 0.004f);
+        m_currentY = ClampAngle(Mathf.DeltaAngle(0f, currRotation.x) - (mouseY * m_ySpeed * 0.01f) - (keyboardY * m_ySpeed * 0.008f), -89f, 89f);
 
         var rotation = Quaternion.Euler(m_currentY, m_currentX + parentY, 0);
         m_transform.rotation = rotation;

@@ -275,6 +275,11 @@ public class FishTests
         Engine.Step();
         Assert.Equal(Color.red, barracudas.GetComponent<Renderer>().material.color);
         Assert.NotNull(Object.FindObjectOfType<FlockInfoDisplay>());
+        // The marker turns with the camera's yaw (its pitch stays locked).
+        Example.Program.Command("head 8 0");
+        Engine.Step();
+        Assert.InRange(Mathf.DeltaAngle(Camera.main.transform.eulerAngles.y, Object.FindObjectOfType<FlockInfoDisplay>().transform.eulerAngles.y), -1f, 1f);
+        Example.Program.Command("head 0 0");
         // Passed by: it shrinks out and hides; the marker goes back to its pool.
         Assert.True(TestGame.RunUntil(() => !barracudas.gameObject.activeSelf && Object.FindObjectOfType<FlockInfoDisplay>() == null, 600));
     }

@@ -310,6 +310,12 @@ public class HudTests
         TestGame.Press(KeyCode.Keypad2);
         Assert.NotNull(Camera.main.GetComponent<CameraFirstPerson>());
         Engine.Step();
+        // Looking straight down, the down arrow stops at the pole and does not flip the view over.
+        Example.Program.Command("head 0 89.8");
+        Example.Program.Command("hold DownArrow");
+        Engine.Run(30);
+        Example.Program.Command("release DownArrow");
+        Assert.Equal(0f, Mathf.DeltaAngle(0f, Camera.main.transform.localEulerAngles.z), 1);
         TestGame.Press(KeyCode.Keypad2);
         Assert.Null(Camera.main.GetComponent<CameraFirstPerson>());
     }
