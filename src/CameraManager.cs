@@ -63,7 +63,7 @@ public class CameraManager : GameSingleton<CameraManager>
     /// </summary>
     public void DetachCamera()
     {
-        GameCameraRoot.transform.parent = transform;
+        GameCameraRoot.transform.SetParent(transform, false);
     }
 
     /// <summary>
