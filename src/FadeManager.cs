@@ -151,6 +151,7 @@ public class FadeManager : MonoBehaviour
         m_waitFrameUpdate = 4;
         m_state = FadeState.FadeOut;
         m_fadeSpeedOverride = 0f;
+        m_fadeTargetOverride = 0f;
         m_showSpinner = showSpinner;
     }
 
@@ -160,6 +161,7 @@ public class FadeManager : MonoBehaviour
         m_waitFrameUpdate = 4;
         m_state = FadeState.FadeOut;
         m_fadeSpeedOverride = fadeSpeed;
+        m_fadeTargetOverride = 0f;
         m_showSpinner = showSpinner;
     }
 
@@ -184,8 +186,7 @@ public class FadeManager : MonoBehaviour
     public void FadeOutToTargetAlpha( float targetAlpha )
     {
         FadeOut();
-        // FadeOut leaves the target override untouched, so it must be set afterwards to take
-        // effect.
+        // FadeOut clears the target override, so it must be set afterwards to take effect.
         m_fadeTargetOverride = targetAlpha;
     }
 
@@ -230,8 +231,8 @@ public class FadeManager : MonoBehaviour
                         m_waitFrameUpdate--;
                     }
 
-                    // The callback is cleared only after it runs, so a callback that starts
-                    // another fade with a new callback has that one wiped.
+                    // The callback is cleared before it runs, so a callback that starts another
+                    // fade with a new callback keeps that one.
                     if ( m_waitFrameUpdate <= 0 )
                     {
                         m_state = FadeState.None;
@@ -245,8 +246,9 @@ public class FadeManager : MonoBehaviour
 
                         if ( m_callback != null )
                         {
-                            m_callback();
+                            System.Action callback = m_callback;
                             m_callback = null;
+                            callback();
                         }
                     }
                 }
@@ -276,8 +278,9 @@ public class FadeManager : MonoBehaviour
 
                         if ( m_callback != null )
                         {
-                            m_callback();
+                            System.Action callback = m_callback;
                             m_callback = null;
+                            callback();
                         }
                     }
                 }
