@@ -146,8 +146,8 @@ public class CameraFollow : MonoBehaviour
     void Awake()
     {
         // Two messages share On180, which tells them apart by ID; the unsubscribe calls in
-        // OnDestroy must mirror this list, since NewShark and DebugTeleport are only added in
-        // OnStartGame.
+        // OnDestroy must mirror this list, and also drop NewShark and DebugTeleport, which are
+        // only added in OnStartGame.
         MessageSystem.Receive<Message.Action>(Message.ID.StopShark, new Message.Action(OnStopShark));
         MessageSystem.Receive<Message.Action>(Message.ID.UpgradingShark, new Message.Action(OnUpgradingShark));
         MessageSystem.Receive<Message.Action>(Message.ID.StartGame, new Message.Action(OnStartGame));
@@ -234,6 +234,8 @@ public class CameraFollow : MonoBehaviour
         MessageSystem.StopReceiving<Message.Action>(Message.ID.Finished180Animation, new Message.Action(OnRotatingShark));
         MessageSystem.StopReceiving<Message.Action>(Message.ID.SharkDeath, new Message.Action(OnSharkDeath));
         MessageSystem.StopReceiving<Message.Action>(Message.ID.TriggerExploreMode, new Message.Action(OnExploreMode));
+        MessageSystem.StopReceiving<Message.Action>(Message.ID.DebugTeleport, new Message.Action(OnDebugTeleport));
+        MessageSystem.StopReceiving<Message.Action>(Message.ID.NewShark, new Message.Action(OnSharkSpawned));
     }
 
     void OnStopShark(Message.ID message, Message.Payload payload)
@@ -709,6 +711,7 @@ public class CameraFollow : MonoBehaviour
             }
             else
             {
+                RotateToTargetPosition(m_snapTargetRotation);
                 MessageSystem.Send(Message.ID.FinishedRotatingShark);
                 FadeManager.Instance.FadeIn(m_snapDelay, null);
 
