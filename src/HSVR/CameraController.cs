@@ -46,7 +46,8 @@ namespace HSVR
         private void Start()
         {
 
-            m_mainCameraTransform = GameObject.FindWithTag("MainCamera").transform;
+            GameObject mainCamera = GameObject.FindWithTag("MainCamera");
+            m_mainCameraTransform = mainCamera ? mainCamera.transform : null;
             if (m_mainCameraTransform == null)
             {
                 Debug.LogError("CameraController : could not find 'Main Camera' as child");
