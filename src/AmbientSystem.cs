@@ -248,6 +248,7 @@ public class AmbientSystem : MonoBehaviour
     void OnDestroy()
     {
         MessageSystem.StopReceiving<Message.Action>(Message.ID.EnterLocation, new Message.Action(OnLocationEnter));
+        MessageSystem.StopReceiving<Message.Action>(Message.ID.TriggerExploreMode, new Message.Action(OnExploreMode));
         MessageSystem.StopReceiving<Message.Action>(Message.ID.StartGame, new Message.Action(OnStartGame));
         MessageSystem.StopReceiving<Message.Action>(Message.ID.EndGame, new Message.Action(OnEndGame));
         MessageSystem.StopReceiving<Message.Action>(Message.ID.SharkDeath, new Message.Action(OnSharkDeath));
@@ -719,6 +720,7 @@ public class AmbientSystem : MonoBehaviour
             source.volume = Mathf.Lerp(0.0f, cue.Volume * m_volume, fraction);
             yield return null;
         }
+        source.volume = cue.Volume * m_volume;
     }
 
     IEnumerator FadeOutSFXSource(float startTime, AudioSource source, SFXCue cue)
@@ -755,6 +757,7 @@ public class AmbientSystem : MonoBehaviour
             source.volume = Mathf.Lerp(0.0f, cue.Volume * m_volume, fraction);
             yield return null;
         }
+        source.volume = cue.Volume * m_volume;
     }
 
     void OnExploreMode( Message.ID message, Message.Payload payload)

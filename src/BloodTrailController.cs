@@ -48,7 +48,7 @@ public class BloodTrailController : MonoBehaviour
         MessageSystem.Receive<Message.Action>(Message.ID.CollectFood, OnEat);
         
     }
-    void OnDestory ()
+    void OnDestroy ()
     {
         MessageSystem.StopReceiving<Message.Action>(Message.ID.CollectFood, OnEat);
     }

@@ -75,12 +75,13 @@ public class FishFlock : MonoBehaviour
 	public void SetDefaultBounds(bool shouldDefault)
 	{
 		SkinnedMeshRenderer mesh = m_geometryMeshRenderer;
+		// A flock whose only skinned mesh is the outline has no geometry mesh to change.
+		if (mesh == null)
+			return;
 		if (shouldDefault)
 		{
-			// Accesses the renderer before the null check, so a flock without a geometry mesh
-			// fails here.
 			mesh.updateWhenOffscreen = false;
-			if (mesh != null && mesh.enabled)
+			if (mesh.enabled)
 			{
 				var bounds = mesh.localBounds;
 				// Fixed 40 unit box keeps the mesh from being culled or flickering while fish are
@@ -342,10 +343,10 @@ public class FishFlock : MonoBehaviour
 	//		See if we meet the correct criteria to spawn in
 	bool CanSpawn()
 	{
-		// Integer range 0 to 99, and the test is at least, so 0 percent still spawns about one
-		// time in a hundred and 100 always passes the roll.
+		// Integer range 0 to 99, and the test is greater than, so 0 percent never passes the roll
+		// and 100 always does.
 		int spawnPercentage = Random.Range(0, 100);
-		bool spawnOk = (m_percentageChanceOfSpawn >= spawnPercentage);
+		bool spawnOk = (m_percentageChanceOfSpawn > spawnPercentage);
 		bool shouldSpawnInCurrentLevel = true;
 
 		//		We may have a chance of spawning but we also may only spawn in our gameplay for a specific shark(boss levels)
@@ -474,13 +475,13 @@ public class FishFlock : MonoBehaviour
 
 	public void SetOutlineMeshActive(bool active, Color color)
 	{
-		m_outlineMesh.gameObject.SetActive(true);
+		m_outlineMesh.gameObject.SetActive(active);
 		m_outlineMesh.material.color = color;
 	}
 
 	public void SetOutlineMeshActive(bool active)
 	{
-		m_outlineMesh.gameObject.SetActive(true);
+		m_outlineMesh.gameObject.SetActive(active);
 	}
 
 	public bool IsAnyFishInsideOrOutsideBounds(Bounds testBounds, bool inside)

@@ -279,8 +279,8 @@ public class FishLogic
             const float sk_suckSpeed = 4.0f;
             const float sk_gibsTime = 0.3f;
 
-            // A Reset during the animation clears m_eaten, which stops the loop early. The removal
-            // below still runs.
+            // A Reset during the animation clears m_eaten, which stops the loop early and skips
+            // the removal below.
             for (float t = 0.0f; t <= 1.0f && m_eaten && m_currentShark.IsValid; )
             {
                 bool wasUnder = t < sk_gibsTime;
@@ -305,6 +305,8 @@ public class FishLogic
                 yield return null;
             }
 
+            if (!m_eaten)
+                yield break;
             m_rootTransform.localScale = Vector3.zero;
             GameSingleton<FishManager>.Instance.RemoveFish(this);
             m_flock.FishCounter--;

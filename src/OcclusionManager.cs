@@ -58,8 +58,8 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
     bool checkFlocksInLimbo = false;
 
     /// <summary>
-    /// min and max start at zero and are shifted once in Awake, so the grid bounds ignore
-    /// m_occlusionCentrePos.
+    /// min and max are set once in Awake from m_occlusionCentrePos, so the grid bounds match the
+    /// trigger boxes.
     /// </summary>
     Vector3 min = Vector3.zero;
     Vector3 max = Vector3.zero;
@@ -164,8 +164,8 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
 
         // Adds another half cell so min and max reach the outer faces: -520 - 104 = -624 on x and
         // y with the defaults.
-        min -= halfOcclusionSize + (m_occlusionSize / 2f);
-        max += halfOcclusionSize + (m_occlusionSize / 2f);
+        min = m_occlusionCentrePos - (halfOcclusionSize + (m_occlusionSize / 2f));
+        max = m_occlusionCentrePos + (halfOcclusionSize + (m_occlusionSize / 2f));
         
 
         // Create our occlusion triggers grid
@@ -239,7 +239,10 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
         for (int i = 0; i < flocksInLimbo.Count; i++)
         {
             FishFlock flock = flocksInLimbo[i];
-            flock.occlusionRoot.gameObject.SetActive(false);
+            if (flock.occlusionRoot != null)
+            {
+                flock.occlusionRoot.gameObject.SetActive(false);
+            }
         }
         flocksInLimbo.Clear();
     }

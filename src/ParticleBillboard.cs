@@ -35,7 +35,10 @@ public class ParticleBillboard : MonoBehaviour
 
     private void OnDrawGizmos()
     {
-		// Draws a red line from each live particle to the camera for scene-view checking.
+		// Draws a red line from each live particle to the camera for scene-view checking; before
+		// Start there is no particle system to read.
+		if (m_particleSystem == null)
+			return;
 		int amount = m_particleSystem.GetParticles(m_particles);
 		for(int i = 0; i < amount; ++i)
 		{

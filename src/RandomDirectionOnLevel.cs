@@ -37,10 +37,11 @@ public class RandomDirectionOnLevel : FishBehaviour<RandomDirectionOnLevel>
 		if(m_rotationLerpTime * m_turnSpeed <= 1.0f)
 		{
 			m_rotationLerpTime += dt;
-			// Yaw is blended as plain Euler degrees. Pitch and roll are forced to zero on every
+			// Yaw is blended the short way round. Pitch and roll are forced to zero on every
 			// update.
-			targRot = Quaternion.Euler(0f,Mathf.Lerp(transform.rotation.eulerAngles.y,
-			                                         m_targetRotation.eulerAngles.y,
+			float yaw = transform.rotation.eulerAngles.y;
+			targRot = Quaternion.Euler(0f,yaw + Mathf.Lerp(0f,
+			                                         Mathf.DeltaAngle(yaw, m_targetRotation.eulerAngles.y),
 			                                         m_turnSpeed * m_rotationLerpTime),0f);
 		}
 		transform.rotation = targRot;

@@ -68,6 +68,9 @@ public class SFXSystem : MonoBehaviour
     /// </summary>
     private Tuple<AudioSource, Priority>[] m_audioSources;
 
+    // The running stop timer of each looping source.
+    private System.Collections.Generic.Dictionary<AudioSource, Coroutine> m_loopTimers = new System.Collections.Generic.Dictionary<AudioSource, Coroutine>();
+
     [SerializeField, Tooltip("Overall audio level for sound clips")]
     private float m_volume = 1;
 
@@ -182,10 +185,11 @@ public class SFXSystem : MonoBehaviour
         if(duration > 0)
         {
             source.Key.loop = true;
-            // Stops every running loop timer, so starting a second timed sound leaves the earlier
-            // looping source without its stop.
-            StopAllCoroutines();
-            StartCoroutine(LoopForDuration(duration, source.Key));
+            // Only this source's earlier timer is stopped; other looping sources keep theirs.
+            Coroutine timer;
+            if (m_loopTimers.TryGetValue(source.Key, out timer))
+                StopCoroutine(timer);
+            m_loopTimers[source.Key] = StartCoroutine(LoopForDuration(duration, source.Key));
         }
         else
         {

@@ -42,6 +42,7 @@ public class SparkController : MonoBehaviour
     private void OnDestroy()
     {
         MessageSystem.StopReceiving<Message.Action>(Message.ID.FishBite, OnFishBite);
+        Destroy(m_material);
     }
 
     private void StartSpark()

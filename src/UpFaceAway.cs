@@ -29,7 +29,7 @@ public class UpFaceAway : FishBehaviour<UpFaceAway>
 			var targetRot = Quaternion.LookRotation(selfPos - sharkPos, Vector3.up);
 
 			// Point fish up
-			targetRot = Quaternion.FromToRotation(Vector3.up, Vector3.forward) * targetRot;
+			targetRot = targetRot * Quaternion.FromToRotation(Vector3.up, Vector3.forward);
 
 			rotation = Quaternion.Slerp(rotation, targetRot, m_turnSpeed * dt);
 			transform.rotation = rotation;

@@ -230,7 +230,8 @@ public class ZoneDetector : MonoBehaviour
 		{
 			m_fogColour.Set(zone.FogColour, () =>
 			{
-				return Fog.Color;
+				// Without a fog component the blend starts from the zone's own colour.
+				return Fog ? Fog.Color : zone.FogColour;
 			});
 
 			m_ambientColour.Set(new Zone.AmbientColours(zone.AmbientLightColours), () =>
@@ -292,11 +293,8 @@ public class ZoneDetector : MonoBehaviour
 		RenderSettings.ambientSkyColor = zone.AmbientLightColours.SkyColour;
 		RenderSettings.ambientEquatorColor = zone.AmbientLightColours.EquatorColour;
 		RenderSettings.ambientGroundColor = zone.AmbientLightColours.GroundColour;
-		// Assumes a fog component exists; unlike the blended path this does not guard against a
-		// null Fog.
-		Fog.Density = zone.FogDensity;
-		Fog.StartDistance = zone.FogPlanes.x;
-		Fog.EndDistance = zone.FogPlanes.y;
+		UpdateFogDensity(zone.FogDensity);
+		UpdateFogPlanes(zone.FogPlanes);
 		if (m_camera.IsValid)
 		{
 			m_camera.Data.farClipPlane = zone.FarClipPlane > 0f ? zone.FarClipPlane : m_defaultFarClipPlane;
@@ -336,7 +334,7 @@ public class ZoneDetector : MonoBehaviour
 	
 					 m_fogColour.Set(fogColour, () =>
 					 {
-					 	return Fog.Color;
+					 	return Fog ? Fog.Color : fogColour;
 					 });
 	
 					 m_ambientColour.Set(new Zone.AmbientColours(m_currentZone.AmbientLightColours.SkyColour, m_currentZone.AmbientLightColours.EquatorColour, m_currentZone.AmbientLightColours.GroundColour), () =>

@@ -14,6 +14,7 @@ public class ZoneDetectorEditor : MonoBehaviour
 
 	private CameraFog m_cameraFog;
 	private Material m_skyboxMaterial;
+	private Material m_startSkybox;
 	private string m_currentZoneName;
 	private Zone m_currentZone;
 	private Zone[] m_allZones;
@@ -85,6 +86,7 @@ public class ZoneDetectorEditor : MonoBehaviour
 	{
 		if (RenderSettings.skybox)
 		{
+			m_startSkybox = RenderSettings.skybox;
 			m_skyboxMaterial = new Material(RenderSettings.skybox);
 			RenderSettings.skybox = m_skyboxMaterial;
 		}
@@ -97,6 +99,12 @@ public class ZoneDetectorEditor : MonoBehaviour
 	void OnDestroy()
 	{
 		EnterZone(Zone.Global, string.Empty);
+		// Puts the scene's own skybox back and drops the copy made in Start.
+		if (m_skyboxMaterial)
+		{
+			RenderSettings.skybox = m_startSkybox;
+			DestroyImmediate(m_skyboxMaterial);
+		}
 	}
 
 	public void OnSetFog(Vector2 fogRange, Vector2 clipRange)
@@ -144,7 +152,7 @@ public class ZoneDetectorEditor : MonoBehaviour
 		{
 			UpdateFogColour(zone.FogColour);
 			UpdateAmbientColour(zone.AmbientLightColours);
-			Fog.Density = zone.FogDensity;
+			UpdateFogDensity(zone.FogDensity);
 			UpdateFogPlanes(zone.FogPlanes);
 			if (m_camera)
 			{

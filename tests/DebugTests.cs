@@ -302,6 +302,18 @@ public class DebugTests
             var lists = ((Array)cells.GetValue(manager)).Cast<object>().Select(d => (List<GameObject>)d.GetType().GetField("m_objectList").GetValue(d)).ToList();
             Assert.Contains(root, lists[holding.Index]);
         }
+
+        // A grid centred away from the origin too.
+        var shifted = new GameObject("ShiftedOcclusion");
+        shifted.SetActive(false);
+        var other = Example.Build.Set(shifted.AddComponent<OcclusionManager>(), "m_occlusionCentrePos", new Vector3(1000f, 0f, 0f));
+        shifted.SetActive(true);
+        var far = new GameObject("Root");
+        far.transform.position = new Vector3(1100f, 50f, 50f);
+        other.AddOcclusionRoot(ref far);
+        var farHolding = other.GetComponentsInChildren<OcclusionTrigger>(true).Single(t => t.GetComponent<BoxCollider>().bounds.Contains(far.transform.position));
+        var farLists = ((Array)cells.GetValue(other)).Cast<object>().Select(d => (List<GameObject>)d.GetType().GetField("m_objectList").GetValue(d)).ToList();
+        Assert.Contains(far, farLists[farHolding.Index]);
     }
 
     [Fact]

@@ -64,6 +64,29 @@ public class FishTests
     }
 
     [Fact]
+    public void AFishSwimmingOnTheLevelTurnsTheShortWayRound()
+    {
+        StartAtFrontend();
+        // Each new heading is at most 30 degrees away, also across north, so no frame turns the fish far.
+        foreach (float start in new[] { 5f, 355f })
+        {
+            IFishBehaviour level = IFishBehaviour.Create("RandomDirectionOnLevel");
+            level.transform = new IFishBehaviour.Transform { rotation = Quaternion.Euler(0f, start, 0f) };
+            level.Set("m_turnSpeed", 1f);
+            level.Set("m_maxDirectionChange", 30f);
+            level.Set("m_changeDirectionMinTime", 1f);
+            level.Set("m_changeDirectionMaxTime", 1f);
+            level.Start();
+            for (int i = 0; i < 600; i++)
+            {
+                float yaw = level.transform.rotation.eulerAngles.y;
+                level.Update(1f / 60f);
+                Assert.InRange(Mathf.DeltaAngle(yaw, level.transform.rotation.eulerAngles.y), -10f, 10f);
+            }
+        }
+    }
+
+    [Fact]
     public void TheMainLevelsFlocksSpawnAndTheirFishSwim()
     {
         StartAtFrontend();
@@ -264,6 +287,28 @@ public class FishTests
         Assert.True(TestGame.RunUntil(() => jellies.Fish.Any(f => f.CurrentState != Fish.State.Idle), 800));
         Assert.All(jellies.Fish, f => Assert.NotEqual(Fish.State.Attacking, f.CurrentState));
         RuleAgro.AgroFish = true;
+    }
+
+    [Fact]
+    public void AFleeingJellyfishTurnsItsTopAwayFromTheShark()
+    {
+        StartArcade();
+        RuleAgro.AgroFish = false;
+        var shark = new DataRef<Shark>();
+        FishFlock jellies = Flock("JellyFlock");
+        // UpFaceAway (turn speed 2) then PulseUp: after 2 s of fleeing a jellyfish's top points away from the shark.
+        var fled = new Dictionary<FishLogic, int>();
+        bool turned = TestGame.RunUntil(() =>
+        {
+            foreach (FishLogic f in jellies.Fish.Where(f => f.CurrentState == Fish.State.Fleeing && !fled.ContainsKey(f)))
+            {
+                fled[f] = Time.frameCount;
+            }
+            return fled.Keys.Any(f => f.CurrentState == Fish.State.Fleeing && Time.frameCount - fled[f] >= 120
+                && Vector3.Angle(f.Transform.rotation * Vector3.up, f.Transform.position - shark.Data.CurrentPosition) < 20f);
+        }, 800);
+        RuleAgro.AgroFish = true;
+        Assert.True(turned);
     }
 
     [Fact]

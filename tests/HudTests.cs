@@ -7,9 +7,13 @@ using static Example.Build;
 public class HudTests
 {
     /// <summary>Starts an Arcade game as the player does (example/scripts/play-start.txt).</summary>
-    static Shark StartArcade()
+    static Shark StartArcade(System.Action atBoot = null)
     {
         TestGame.Start();
+        if (atBoot != null)
+        {
+            atBoot();
+        }
         foreach (string line in new[] { "frames 700", "key Space", "frames 400", "look ArcadeButton", "frames 60", "click", "frames 120", "look PlayButton", "frames 60", "click", "head 0 0" })
         {
             Example.Program.Command(line);
@@ -267,6 +271,22 @@ public class HudTests
     }
 
     [Fact]
+    public void TwoTimedSoundsEachLoopUntilTheirOwnDuration()
+    {
+        TestGame.Reset();
+        var go = new GameObject("SFX");
+        Set(go.AddComponent<SFXSystem>(), "m_numberAudioSources", 2);
+        Engine.Step();
+        var sfx = go.GetComponent<SFXSystem>();
+        sfx.Play(Clip("First", 0.5f), 0f, 1f, SFXSystem.Priority.Low, 2f);
+        sfx.Play(Clip("Second", 0.5f), 0f, 1f, SFXSystem.Priority.Low, 1f);
+        Engine.Run(90);
+        Assert.Equal(new[] { true, false }, go.GetComponents<AudioSource>().Select(a => a.isPlaying));
+        Engine.Run(60);
+        Assert.All(go.GetComponents<AudioSource>(), a => Assert.False(a.isPlaying));
+    }
+
+    [Fact]
     public void EnteringAZoneBlendsTheFogToItAndLeavingReturnsToTheGlobalZone()
     {
         StartArcade();
@@ -286,6 +306,19 @@ public class HudTests
         Assert.Equal(80f, Camera.main.farClipPlane, 2);
         Assert.Equal(0.8f, HSVR.CausticManager.CausticBlendFactor, 3);
         Assert.True(TestGame.RunUntil(() => detector.CurrentZone.Name == "Ocean", 900));
+    }
+
+    [Fact]
+    public void WithoutAFogComponentTheDetectorStillEntersZonesAndLeavingTheResultsSnapsBack()
+    {
+        StartArcade(() => Object.DestroyImmediate(Camera.main.GetComponent<CameraFog>()));
+        ZoneDetector detector = Object.FindObjectOfType<ZoneDetector>();
+        Assert.True(TestGame.RunUntil(() => detector.CurrentZone.Name == "KelpForest", 900));
+        Engine.Run(130);
+        Assert.Equal(0.8f, HSVR.CausticManager.CausticBlendFactor, 3);
+        // Leaving the results puts the global zone's values back at once.
+        MessageSystem.Send(Message.ID.ExitResults);
+        Assert.Equal(0.5f, HSVR.CausticManager.CausticBlendFactor, 3);
     }
 
     [Fact]
@@ -320,6 +353,9 @@ public class HudTests
         StartArcade();
         Engine.Run(10);
         Assert.True(Playing("Depth1"));
+        // The loop fades in over 1 s to its full volume.
+        Engine.Run(60);
+        Assert.Equal(1f, Object.FindObjectsOfType<AudioSource>().Single(a => a.isPlaying && a.clip.name == "Depth1").volume);
         Example.Program.Command("head 0 70");
         Assert.True(TestGame.RunUntil(() => Playing("Depth3"), 1200));
         Assert.True(Camera.main.transform.position.y < -75f);
