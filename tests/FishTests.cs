@@ -123,6 +123,21 @@ public class FishTests
     }
 
     [Fact]
+    public void AFlockWithNoChanceToSpawnNeverSpawns()
+    {
+        StartAtFrontend();
+        FishFlock puffers = Flock("PufferFlock");
+        Example.Build.Set(puffers, "m_percentageChanceOfSpawn", 0);
+        // Each time its occlusion cell shows the flock again it rolls its chance.
+        for (int i = 0; i < 500; i++)
+        {
+            puffers.transform.parent.gameObject.SetActive(false);
+            puffers.transform.parent.gameObject.SetActive(true);
+            Assert.False(Running(puffers));
+        }
+    }
+
+    [Fact]
     public void AnEmptiedFlockComesBackAfterItsRespawnTime()
     {
         StartAtFrontend();
