@@ -40,16 +40,16 @@ class RuleFishDamage : Rule<RuleFishDamage>
 
     public override void Update()
     {
-        // Pressing Z subtracts 100 health; this assumes m_health is set, otherwise it throws.
-        if (Input.GetKeyDown(KeyCode.Z))
+        // Pressing Z subtracts 100 health once shark data has supplied a health object.
+        if (Input.GetKeyDown(KeyCode.Z) && m_health != null)
         {
             m_health.Subtract(100, string.Empty);
         }
 
-        if (m_damageOverTime)
+        if (m_damageOverTime && m_health != null)
         {
-            // Poison drains per frame until its duration passes; m_damagePerSecond is not reset
-            // when it ends, so the next poison adds to the old rate.
+            // Poison drains per frame until its duration passes; the next poison after it ends
+            // starts a fresh rate.
             if (GameTime.time - m_damageOverTimeStart < m_damageDuration)
             {
                 m_health.Subtract(m_damagePerSecond * GameTime.deltaTime, string.Empty);
@@ -142,7 +142,7 @@ class RuleFishDamage : Rule<RuleFishDamage>
                     else
                     {
                         m_damageOverTime= true;
-                        m_damagePerSecond += poison.TotalDamage / poison.DamageDuration;
+                        m_damagePerSecond = poison.TotalDamage / poison.DamageDuration;
                         m_damageDuration = poison.DamageDuration;
                         m_damageOverTimeStart = GameTime.time;
                     }

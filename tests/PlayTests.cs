@@ -276,6 +276,16 @@ public class PlayTests
         GameObject.Find("ToxicArea").transform.position = shark.transform.position + shark.transform.forward * 3f;
         Engine.Run(30);
         Assert.True(health() < before - 1f);
+
+        // Once that has worn off (and the shark may have levelled up), a second poisoning drains at its own 10 a
+        // second (with hunger's), not on top of the first's.
+        Engine.Run(200);
+        shark = s_shark.Data;
+        shark.GetComponent<PlayerHealth>().Replenish();
+        before = health();
+        GameObject.Find("ToxicArea").transform.position = shark.transform.position + shark.transform.forward * 3f;
+        Engine.Run(60);
+        Assert.InRange(before - health(), 10f, 15f);
     }
 
     [Fact]
