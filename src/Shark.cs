@@ -586,10 +586,12 @@ public class Shark : MonoBehaviour
             MessageSystem.Send(Message.ID.BoostFinished);
         }
 
-        // Only the steering target is restored here. The look point keeps the offset DoBoost gave
-        // it.
+        // The steering target and the look point go back to where they rested before DoBoost moved
+        // them.
         if (TargetTransform != null)
             TargetTransform.localPosition = m_cachedTargetTransformLocal;
+        if (LookatTransform != null)
+            LookatTransform.localPosition = m_cachedLookTransformLocal;
 
         m_boostSpeedModifier = 1.0f;
         m_boostTimer = 0.0f;
@@ -1006,24 +1008,25 @@ public class Shark : MonoBehaviour
     public void ToggleMovement()
     {
         // Swaps base speed with the cached value, so two calls restore the original. The cache
-        // starts at 0, so the first call stops the shark.
+        // starts at 0, so the first call stops the shark; Update eases toward the swapped speed.
         float speedCache = m_speedCache;
 
         m_speedCache = m_speed;
 
         m_speed = speedCache;
+        m_speedWhenSlowDown = m_speed;
     }
 
     public void SlowDown(bool slow)
     {
-        m_slowDown = slow;
-
-        if (slow)
+        if (slow && !m_slowDown)
         {
-            // Remembers the current speed so Update can ease back up to it after the slow-down
-            // ends.
+            // Remembers the speed before the first slow-down so Update can ease back up to it after
+            // the slow-down ends.
             m_speedWhenSlowDown = m_speed;
         }
+
+        m_slowDown = slow;
     }
 
     void OnNewShark(Message.ID message, Message.Payload payload)

@@ -119,6 +119,7 @@ public class PlayTests
         // Away from the sardines ahead, whose boost would refill the drain.
         Command("head -60 0");
         Engine.Run(60);
+        Vector3 look = shark.LookatTransform.localPosition;
         Command("hold Space");
         Engine.Run(10);
         Assert.True(InState(shark, "BoostCharge"));
@@ -131,6 +132,8 @@ public class PlayTests
         Engine.Run(2);
         float drained = shark.BoostPublic.CurrentBoost;
         Assert.False(shark.Boosting);
+        // The look point the lunge pushed ahead is back where it rested.
+        Assert.Equal(look, shark.LookatTransform.localPosition);
         Engine.Run(120);
         Assert.True(shark.BoostPublic.CurrentBoost > drained + 0.5f);
     }
