@@ -577,7 +577,7 @@ public class SharkAnimationController : MonoBehaviour
                 previousChange.y *= m_movementBones[i].HorizontalRigidity;
                 previousChange.x *= m_movementBones[i].VerticalRigidity;
 
-                Vector3 currentChange = m_changeInRotationList[position];
+                Vector3 currentChange = m_changeInRotationList[position] * (m_movementBones[i].InverseRotation == true ? -1f : 1f);
                 currentChange.y *= m_movementBones[i].HorizontalRigidity;
                 currentChange.x *= m_movementBones[i].VerticalRigidity;
 
@@ -603,12 +603,12 @@ public class SharkAnimationController : MonoBehaviour
                     foreach (Bone bone in m_pectoralBones)
                     {
                         Vector3 finPreviousChange = m_previousChangeInRotationList[position] * (bone.InverseRotation == true ? -1f : 1f);
-                        previousChange.y *= bone.HorizontalRigidity * 5f;
-                        previousChange.x *= bone.VerticalRigidity * 5f;
+                        finPreviousChange.y *= bone.HorizontalRigidity * 5f;
+                        finPreviousChange.x *= bone.VerticalRigidity * 5f;
 
-                        Vector3 finCurrentChange = m_changeInRotationList[position];
-                        currentChange.y *= bone.HorizontalRigidity * 5f;
-                        currentChange.x *= bone.VerticalRigidity * 5f;
+                        Vector3 finCurrentChange = m_changeInRotationList[position] * (bone.InverseRotation == true ? -1f : 1f);
+                        finCurrentChange.y *= bone.HorizontalRigidity * 5f;
+                        finCurrentChange.x *= bone.VerticalRigidity * 5f;
 
                         Quaternion finPreviousRotation = bone.StartLocalRotation * Quaternion.AngleAxis(finPreviousChange.y, bone.Right) *
                                               Quaternion.AngleAxis(-finPreviousChange.x, Vector3.forward);
@@ -631,19 +631,11 @@ public class SharkAnimationController : MonoBehaviour
     {
         if (!m_shark.IsValid)
         {
-            // With no shark the history is not changed; while the count is below the bone count
-            // this branch calls itself again without returning, so it must only be reached when
-            // that count is already full.
+            // With no shark the history is not changed, so whatever its count the next sample
+            // waits for the interval.
             if (m_enableAnimation)
             {
-                if (m_changeInRotationList.Count >= m_movementBones.Count)
-                {
-                    StartCoroutine(WaitForUpdateRotationChange());
-                }
-                else
-                {
-                    HandleRotationChange();
-                }
+                StartCoroutine(WaitForUpdateRotationChange());
             }
 
             return;
@@ -855,7 +847,7 @@ public class SharkAnimationController : MonoBehaviour
     {
         // Applies the half turn relative to the saved pre-turn rotation, which matches the end of
         // the 180 clip, and then rebuilds the history from scratch.
-        transform.localRotation = m_preTurnRotation * Quaternion.AngleAxis(180, transform.up);
+        transform.localRotation = m_preTurnRotation * Quaternion.AngleAxis(180, Vector3.up);
         m_turn180Anim = false;
         m_enableAnimation = true;
         ResetTailAnimation();
@@ -882,11 +874,11 @@ public class SharkAnimationController : MonoBehaviour
     }
 
     /// <summary>
-    /// Branches on m_stop, not on the passed flag, so its behavior depends only on the current
-    /// field value.
+    /// Stopping masks the tail; releasing restarts the sampling loop afresh and unmasks it.
     /// </summary>
     private void StopShark(bool stop)
     {
+        m_stop = stop;
         if (m_stop)
         {
             m_enableAnimation = false;
@@ -896,6 +888,9 @@ public class SharkAnimationController : MonoBehaviour
         else
         {
             StopAllCoroutines();
+            m_enableAnimation = true;
+            m_maskTailAnimation = false;
+            HandleRotationChange();
         }
     }
 

@@ -286,20 +286,27 @@ public class FishTests
         System.Func<string, float> angle = bone =>
         {
             Transform t = Object.FindObjectOfType<Shark>().GetComponentsInChildren<Transform>().First(b => b.name == bone);
-            return Mathf.DeltaAngle(0f, bone == "TailFin" ? t.localEulerAngles.x : t.localEulerAngles.y);
+            return Mathf.DeltaAngle(0f, bone.Contains("Fin") ? t.localEulerAngles.x : t.localEulerAngles.y);
         };
         var tail = new List<float>();
         var head = new List<float>();
+        var fins = new List<float>();
+        var mirror = new List<float>();
         // Through the sardines and crabs at the start.
         for (int i = 0; i < 180; i++)
         {
             Engine.Step();
             tail.Add(angle("Tail0"));
             head.Add(angle("Head"));
+            fins.Add(angle("FinLeft"));
+            mirror.Add(angle("FinLeft") + angle("FinRight"));
         }
         // The tail swings to both sides (15 degrees, and as much again passed down the tail); the head turns to fish.
         Assert.True(tail.Min() < -20f && tail.Max() > 20f);
         Assert.Contains(head, a => Mathf.Abs(a) > 5f);
+        // The pectoral fins swing five times the sampled turn (their rigidity), the right one (inverse) mirroring the left.
+        Assert.True(fins.Max() > 40f);
+        Assert.All(mirror, a => Assert.InRange(a, -0.1f, 0.1f));
         Example.Program.Command("head 0 30");
         Engine.Run(60);
         // Diving: the fin tilts by ten times the drop per frame.

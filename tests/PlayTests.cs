@@ -157,6 +157,15 @@ public class PlayTests
         Assert.InRange(Rig.eulerAngles.y, 170f, 190f);
         Assert.InRange(shark.transform.eulerAngles.y, 150f, 210f);
         Assert.True(FadeManager.Instance.GetFadeAlpha() < 0.1f);
+
+        // Diving, the half turn is about the shark's own up, as the 180 clip turns it: its up stays where it was.
+        Command("head 0 30");
+        Engine.Run(120);
+        Command("key N");
+        Engine.Step();
+        Vector3 up = shark.transform.up;
+        Assert.True(TestGame.RunUntil(() => !shark.SharkAnimationController.Turn180Anim, 120));
+        Assert.InRange(Vector3.Angle(up, shark.transform.up), 0f, 2f);
     }
 
     [Fact]
