@@ -31,10 +31,10 @@ public class PlayerInput : MonoBehaviour
         DebugMenuUp,
         DebugMenuDown,
 
-        // [CODE] Max
-        Max,
+        BoostOff,
 
-        BoostOff
+        // [CODE] Max
+        Max
     };
 
     /// <summary>

@@ -13,10 +13,11 @@ public class RuleCanExit : Rule<RuleCanExit>
     {
       m_cancelTimer += GameTime.deltaTime;
 
-      // The timer is not reset after firing, so holding the button longer sends the exit messages
-      // again every frame.
+      // The timer restarts after firing, so holding the button longer does not send the exit
+      // messages again every frame.
       if ( m_cancelTimer > 1.0f )
       {
+        m_cancelTimer = 0.0f;
         MessageSystem.Send( Message.ID.EndGame );
         MessageSystem.Send( Message.ID.EndSession );
         MessageSystem.Send( Message.ID.StopMusic );

@@ -38,10 +38,12 @@ class RuleUnlockSharkWithMissions : Rule<RuleUnlockSharkWithMissions>
 
     private void OnLastMissionCompleted(Message.ID message, Message.Payload payload)
     {
+        // Sharks already unlocked, in an earlier session or by levelling up, are passed over.
+        while (m_nextSharks.Count > 0 && SaveData.Instance.IsSharkUnlocked(m_nextSharks[0]))
+            m_nextSharks.RemoveAt(0);
+
         if (m_nextSharks.Count > 0)
         {
-            // If the next shark is already unlocked, nothing happens and it stays at the front of
-            // the list, so later completions will check it again.
             if (!SaveData.Instance.IsSharkUnlocked(m_nextSharks[0]))
             {
                 SFXSystem.Send(SFXSystem.AudioCue.LevelUp, null);

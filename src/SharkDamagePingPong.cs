@@ -62,8 +62,8 @@ public class SharkDamagePingPong : MonoBehaviour
 	private void Update()
 	{
 		// Low health starts a red pulse whenever no pulse is running, so it repeats while health
-		// stays under the limit.
-		if (m_healthData.IsValid && m_healthData.Data.Fraction < m_dieingUpperLimit && !m_active)
+		// stays under the limit, until the game ends.
+		if (m_healthData.IsValid && m_healthData.Data.Fraction < m_dieingUpperLimit && !m_active && !m_gameEnded)
 		{
 			m_active = true;
 			m_targetColor = Color.red;
