@@ -119,6 +119,7 @@ public class PlayTests
         // Away from the sardines ahead, whose boost would refill the drain.
         Command("head -60 0");
         Engine.Run(60);
+        Vector3 look = shark.LookatTransform.localPosition;
         Command("hold Space");
         Engine.Run(10);
         Assert.True(InState(shark, "BoostCharge"));
@@ -131,6 +132,8 @@ public class PlayTests
         Engine.Run(2);
         float drained = shark.BoostPublic.CurrentBoost;
         Assert.False(shark.Boosting);
+        // The look point the lunge pushed ahead is back where it rested.
+        Assert.Equal(look, shark.LookatTransform.localPosition);
         Engine.Run(120);
         Assert.True(shark.BoostPublic.CurrentBoost > drained + 0.5f);
     }
@@ -154,6 +157,15 @@ public class PlayTests
         Assert.InRange(Rig.eulerAngles.y, 170f, 190f);
         Assert.InRange(shark.transform.eulerAngles.y, 150f, 210f);
         Assert.True(FadeManager.Instance.GetFadeAlpha() < 0.1f);
+
+        // Diving, the half turn is about the shark's own up, as the 180 clip turns it: its up stays where it was.
+        Command("head 0 30");
+        Engine.Run(120);
+        Command("key N");
+        Engine.Step();
+        Vector3 up = shark.transform.up;
+        Assert.True(TestGame.RunUntil(() => !shark.SharkAnimationController.Turn180Anim, 120));
+        Assert.InRange(Vector3.Angle(up, shark.transform.up), 0f, 2f);
     }
 
     [Fact]
@@ -276,6 +288,16 @@ public class PlayTests
         GameObject.Find("ToxicArea").transform.position = shark.transform.position + shark.transform.forward * 3f;
         Engine.Run(30);
         Assert.True(health() < before - 1f);
+
+        // Once that has worn off (and the shark may have levelled up), a second poisoning drains at its own 10 a
+        // second (with hunger's), not on top of the first's.
+        Engine.Run(200);
+        shark = s_shark.Data;
+        shark.GetComponent<PlayerHealth>().Replenish();
+        before = health();
+        GameObject.Find("ToxicArea").transform.position = shark.transform.position + shark.transform.forward * 3f;
+        Engine.Run(60);
+        Assert.InRange(before - health(), 10f, 15f);
     }
 
     [Fact]
