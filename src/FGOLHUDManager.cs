@@ -318,8 +318,6 @@ public class FGOLHUDManager : GameSingleton<FGOLHUDManager>
             case HUDMessageData.Types.MissionNewSharkUnlocked:
             case HUDMessageData.Types.MissionTimeAttackCompleted:
             case HUDMessageData.Types.MissionTimeAttackFailed:
-            // MissionHuntNeedKeys can be shown, but HideMessage and ForceHideMessage have no case
-            // for it, so those two methods leave it on screen.
             case HUDMessageData.Types.MissionHuntNeedKeys:
                 {
                     if (m_shark.IsValid && m_shark.Data.IsAlive)
@@ -371,6 +369,7 @@ public class FGOLHUDManager : GameSingleton<FGOLHUDManager>
             case HUDMessageData.Types.MissionNewSharkUnlocked:
             case HUDMessageData.Types.MissionTimeAttackCompleted:
             case HUDMessageData.Types.MissionTimeAttackFailed:
+            case HUDMessageData.Types.MissionHuntNeedKeys:
                 {
                     m_missionMessage.Hide();
                 }
@@ -415,6 +414,7 @@ public class FGOLHUDManager : GameSingleton<FGOLHUDManager>
             case HUDMessageData.Types.MissionNewSharkUnlocked:
             case HUDMessageData.Types.MissionTimeAttackCompleted:
             case HUDMessageData.Types.MissionTimeAttackFailed:
+            case HUDMessageData.Types.MissionHuntNeedKeys:
                 {
                     m_missionMessage.ForceHide();
                 }

@@ -358,8 +358,7 @@ public abstract class HUDItem : MonoBehaviour
             }
             case OverlayState.fadeOut:
             {
-                // Only interrupts a fade-out that this class recorded; the fade-out state itself
-                // never stores its coroutine, so this branch may do nothing.
+                // Interrupts the fade-out that the fade-out state recorded.
                 if (m_fadeOutCoroutine != null)
                 {
                     StopCoroutine(m_fadeOutCoroutine);
@@ -463,9 +462,8 @@ public abstract class HUDItem : MonoBehaviour
             {
                 if (OneShot)
                 {
-                    // Sleeps only once loops exceed the limit, which the increment in UpdateItem
-                    // never reaches; the check is strictly greater.
-                    if(m_currentLoops > m_loopCount)
+                    // Sleeps once the increment in UpdateItem has reached the limit.
+                    if(m_currentLoops >= m_loopCount)
                     {
                         Asleep = true;
                     }
@@ -489,7 +487,7 @@ public abstract class HUDItem : MonoBehaviour
                 // Reset the fade timer
                 m_fadeStartTime = GameTime.time;
                 // Start onto the fade down
-                StartCoroutine(FadeOutAlpha());
+                m_fadeOutCoroutine = StartCoroutine(FadeOutAlpha());
                 break;
             }
             case OverlayState.active:

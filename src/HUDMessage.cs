@@ -133,11 +133,13 @@ public class HUDMessage : MonoBehaviour
 
     public void Hide()
     {
-        // Falls back to a 0.2 second fade if nothing is showing. Because HideInternal clears
-        // m_data afterwards, the fade has no completion callback and no further loops run.
-        m_fader.Fade(m_fader.CurrentValue(), 0f, m_data == null ? 0.2f : m_data.fadeOutDuration);
+        // Falls back to a 0.2 second fade if nothing is showing. The fade starts after
+        // HideInternal has stopped the fader, with no completion callback, so no further loops run.
+        float fadeOutDuration = m_data == null ? 0.2f : m_data.fadeOutDuration;
 
         HideInternal();
+
+        m_fader.Fade(m_fader.CurrentValue(), 0f, fadeOutDuration);
     }
 
 

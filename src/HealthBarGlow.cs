@@ -27,6 +27,10 @@ public class HealthBarGlow : HUDItem
 		base.Start();
 		MessageSystem.Receive<Message.Action>(Message.ID.DisplayDamage, OnDisplayDamage);
 	}
+	private void OnDestroy()
+	{
+		MessageSystem.StopReceiving<Message.Action>(Message.ID.DisplayDamage, OnDisplayDamage);
+	}
 	public override void UpdateItem()
 	{
 		// An outline glow keeps its size and only changes visibility.

@@ -110,6 +110,7 @@ public class ProgressBar : HUDItem
 	public override void UpdateItem()
 	{
 		UpdateWidthBasedOnExperience();
+		UpdateBasedOnExperience();
 		// Stored after the width update, so glow comparisons elsewhere see this frame's value only
 		// on the next call.
 		m_currentExperience = Experience;

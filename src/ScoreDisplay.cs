@@ -85,9 +85,9 @@ public class ScoreDisplay : MonoBehaviour
     private void DisplayScore()
     {
         GameObject displayObj = ObjectPool.Instantiate(m_scoreDisplayPrefab);
-        Transform displayTransform = displayObj.transform;
         if (displayObj)
         {
+            Transform displayTransform = displayObj.transform;
             if (m_cameraPlacement == null)
             {
                 m_cameraPlacement = CameraManager.Instance.GetCurrentCameraTransform();

@@ -13,6 +13,10 @@ public class SharkDamageOverlay : HUDItem
 		base.Start();
 		MessageSystem.Receive<Message.Action>(Message.ID.DisplayDamage, OnDisplayDamage);
 	}
+	private void OnDestroy()
+	{
+		MessageSystem.StopReceiving<Message.Action>(Message.ID.DisplayDamage, OnDisplayDamage);
+	}
 	public override void UpdateItem()
 	{
 		base.UpdateItem();

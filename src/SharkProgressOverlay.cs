@@ -192,7 +192,7 @@ public class SharkProgressOverlay : HUDItem
                         }
 
                         // Reaching 100 wraps back to the first band for the next range.
-                        if(m_currentExperienceBound == 100)
+                        if(remainder >= 100)
                         {
                             m_currentExperienceBound    = 25;
                         }

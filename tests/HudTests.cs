@@ -154,6 +154,24 @@ public class HudTests
     }
 
     [Fact]
+    public void HidingAHudMessageFadesItOutAndTheHuntKeysMessageHidesToo()
+    {
+        StartArcade();
+        FGOLHUDManager hud = GameSingleton<FGOLHUDManager>.Instance;
+        hud.ShowMessage(HUDMessageData.Types.ExitExplorationMode);
+        Engine.Run(20);
+        hud.HideMessage(HUDMessageData.Types.ExitExplorationMode);
+        Engine.Run(40);
+        Assert.Equal(0f, Alpha("ExitExploreMessage"));
+
+        hud.ShowMessage(HUDMessageData.Types.MissionHuntNeedKeys);
+        Engine.Run(20);
+        Assert.Equal(1f, Alpha("MissionMessage"));
+        hud.ForceHideMessage(HUDMessageData.Types.MissionHuntNeedKeys);
+        Assert.Equal(0f, Alpha("MissionMessage"));
+    }
+
+    [Fact]
     public void TheOverlaysActivateInAGameAndFollowHealthDamageAndDeath()
     {
         Shark shark = StartArcade();
@@ -194,6 +212,47 @@ public class HudTests
         Assert.Equal(HUDItem.OverlayState.inactive, overlay.OverlayStatePublic);
         Assert.Equal(0f, image.color.a);
         Assert.False(overlay.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DamageWhileAnOverlayFadesOutBringsItBack()
+    {
+        StartArcade();
+        Engine.Run(5);
+        HUDItem overlay = Overlay("DamageOverlay");
+        MessageSystem.Send(Message.ID.DisplayDamage);
+        Assert.True(TestGame.RunUntil(() => overlay.OverlayStatePublic == HUDItem.OverlayState.fadeOut, 200));
+        Engine.Run(10);
+        MessageSystem.Send(Message.ID.DisplayDamage);
+        Assert.True(TestGame.RunUntil(() => overlay.OverlayStatePublic == HUDItem.OverlayState.active, 60));
+        Assert.Equal(1f, overlay.GetComponent<Image>().color.a);
+    }
+
+    [Fact]
+    public void GainingExperienceBringsTheHiddenProgressBarBack()
+    {
+        // A fresh save, so the Bull shark plays for experience.
+        SaveData.Instance.Reset();
+        Shark shark = StartArcade();
+        Engine.Run(5);
+        HUDItem bar = Overlay("ProgressBar");
+        Assert.Equal(HUDItem.OverlayState.inactive, bar.OverlayStatePublic);
+        MessageSystem.Send(Message.ID.CollectExperience, new Message.Payload.CollectValue(shark.transform.position, 5));
+        Assert.True(TestGame.RunUntil(() => bar.OverlayStatePublic == HUDItem.OverlayState.active, 60));
+    }
+
+    [Fact]
+    public void DestroyedDamageOverlaysNoLongerAnswerDamage()
+    {
+        StartArcade();
+        Engine.Run(5);
+        HUDItem overlay = Overlay("DamageOverlay"), glow = Overlay("HealthBarGlow");
+        Object.Destroy(overlay.gameObject);
+        Object.Destroy(glow.gameObject);
+        Engine.Step();
+        MessageSystem.Send(Message.ID.DisplayDamage);
+        Assert.Equal(HUDItem.OverlayState.inactive, overlay.OverlayStatePublic);
+        Assert.Equal(HUDItem.OverlayState.inactive, glow.OverlayStatePublic);
     }
 
     [Fact]
