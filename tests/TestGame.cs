@@ -22,6 +22,8 @@ public static class TestGame
         Engine.LogToConsole = false;
         Engine.OnQuit = () => { };
         Engine.HeadRotation = Quaternion.identity;
+        // Each test draws the engine's random numbers from the seed that a new process starts with.
+        UnityEngine.Random.InitState(12345);
         // The published shark is a static of the game's: one left by an earlier test went with its scene.
         DataProvider.Provide<Shark>(null);
         // A new process starts with no receivers; some are only removed when a game ends.
