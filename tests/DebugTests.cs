@@ -137,14 +137,14 @@ public class DebugTests
         TestGame.Reset();
         Example.Program.Start(Example.Tools.SceneName);
         Mesh mesh = GameObject.Find("Grid").GetComponent<MeshFilter>().mesh;
-        Assert.True(TestGame.RunUntil(() => mesh.vertices.Length == 9, 200));
+        Assert.True(TestGame.RunUntil(() => { Thread.Sleep(1); return mesh.vertices.Length == 9; }, 200));
         float y = mesh.vertices[0].y;
         Engine.Run(10);
         Assert.NotEqual(y, mesh.vertices[0].y);
 
         TestGame.Press(KeyCode.Space);
         y = mesh.vertices[0].y;
-        Assert.True(TestGame.RunUntil(() => mesh.vertices[0].y != y, 200));
+        Assert.True(TestGame.RunUntil(() => { Thread.Sleep(1); return mesh.vertices[0].y != y; }, 200));
     }
 
     [Fact]
@@ -165,7 +165,7 @@ public class DebugTests
         busy.Set();
         Assert.Empty(errors);
         Assert.Empty(mesh.vertices);
-        Assert.True(TestGame.RunUntil(() => mesh.vertices.Length == 9, 200));
+        Assert.True(TestGame.RunUntil(() => { Thread.Sleep(1); return mesh.vertices.Length == 9; }, 200));
     }
 
     [Fact]
