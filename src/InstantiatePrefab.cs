@@ -20,7 +20,7 @@ public class InstantiatePrefab : MonoBehaviour
         }
 
         Transform t = transform;
-        Transform inst = ( Instantiate( m_prefab ) as GameObject ).transform;
+        Transform inst = Instantiate( m_prefab ).transform;
         inst.name = m_prefab.name;
         // Uses world-space positioning, then copies position and rotation; localScale is copied
         // as-is under the same parent.

@@ -213,7 +213,7 @@ public class ObjectPool
 			{
 				for (int i = 0, count = size - currentSize; i < count; i++)
 				{
-					GameObject gameObject = (GameObject)GameObject.Instantiate(Object);
+					GameObject gameObject = GameObject.Instantiate(Object);
 					PoolableObject poolableObject = gameObject.AddComponent<PoolableObject>();
 					poolableObject.Pool = this;
 

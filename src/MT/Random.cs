@@ -43,7 +43,7 @@ namespace MT
             lock (locker)
             {
                 // The result runs from min up to, but not including, max.
-                return (float)(min + (float)this.randomGenerator.NextDouble() * (max - min));
+                return min + (float)this.randomGenerator.NextDouble() * (max - min);
             }
         }
     }
