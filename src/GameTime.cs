@@ -102,10 +102,9 @@ public class GameTime : MonoBehaviour
 
         set
         {
-            bool newPause = value;
-            if ( newPause != Instance.m_paused )
+            if ( value != Instance.m_paused )
             {
-                if ( newPause )
+                if ( value )
                 {
                     Instance.Pause();    
                 }

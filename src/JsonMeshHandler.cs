@@ -61,10 +61,9 @@ public class JsonMeshHandler
     {
         // Keyed by position only. The first vertex seen at a position keeps its uv and normal,
         // and later ones are dropped.
-        Vector3 key = vertex;
-        if (!hashToUnique.ContainsKey(key))
+        if (!hashToUnique.ContainsKey(vertex))
         {
-            hashToUnique.Add(key, vertexList.Count);
+            hashToUnique.Add(vertex, vertexList.Count);
             vertexList.Add(vertex);
             uvList.Add(uv);
             normalList.Add(normal);
@@ -72,16 +71,15 @@ public class JsonMeshHandler
         }
     }
 
-    public int GetUniqueIndexFromInitial(Vector3 v)
+    public int GetUniqueIndexFromInitial(Vector3 vertex)
     {
-        Vector3 key = v;
-        if (!hashToUnique.ContainsKey(key))
+        if (!hashToUnique.ContainsKey(vertex))
         {
-            Debug.LogWarning("Missing hash: " + key);
+            Debug.LogWarning("Missing hash: " + vertex);
             // A position with no known hash maps to index 0 after a warning.
             return 0;
         }
-        return hashToUnique[key];
+        return hashToUnique[vertex];
     }
 
     public void DigestFrameVertices(JToken data, int frameNumber)

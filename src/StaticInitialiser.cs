@@ -39,7 +39,7 @@ public class StaticInitialiser : MonoBehaviour
             {
                 // Each found type needs a public parameterless constructor; the instance is
                 // dropped, so any work must happen in that constructor.
-                T obj = (T)Activator.CreateInstance(type);
+                Activator.CreateInstance(type);
             }
         }
     }
