@@ -121,7 +121,7 @@ public class PerformanceLog : MonoBehaviour
     [Tooltip("Amount of ms to sleep after processing a batch of frames")]
     int m_msSleepTime = 500;
 
-    float m_t = 0.0f;
+    float m_lastTime = 0.0f;
 
 	/// <summary>
 	/// Removes this component on its first frame, which also runs OnDestroy.
@@ -158,10 +158,10 @@ public class PerformanceLog : MonoBehaviour
         {
             Frame current = new Frame();
             float time = Time.realtimeSinceStartup;
-            // Uses real time, so deltaTime ignores timeScale. Because m_t starts at 0, the first
+            // Uses real time, so deltaTime ignores timeScale. Because m_lastTime starts at 0, the first
             // delta is the time since startup.
-            float deltaTime = time - m_t;
-            m_t = time;
+            float deltaTime = time - m_lastTime;
+            m_lastTime = time;
 
             current.Time = Time.realtimeSinceStartup;
             current.DeltaTime = deltaTime;
