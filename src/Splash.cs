@@ -328,7 +328,7 @@ public class Splash : MonoBehaviour
                     {
                             FadeManager.Instance.FadeOut();
                             m_fadeState = FadeState.FadeOut;
-;                   }
+                    }
 
                 }
                 break;
