@@ -1,168 +1,105 @@
+using UnityEngine;
 using System;
-using System.Collections.Generic;
-using System.Threading;
 using MT;
 
 namespace OBTARIX.Multithread
 {
-    /// <summary>
-    /// One job runs on its own dedicated thread. The result callback is not called on that thread;
-    /// it is handed back to the manager for the main thread.
-    /// </summary>
-    internal class JobData
+    // What it does:
+    // 1. Assign and start a job: do some logic and call a callback
+    // 2. Controls the amount of threads active at the same time + manages the queue
+    public class Multithread : MonoBehaviour
     {
-        private int jobID;
-        Action job;
-        Action<int, Multithread.JobResult> callback;
-        Thread thread;
-
-        static int _nextJobID;
         /// <summary>
-        /// IDs wrap within 0..99999, so they repeat after 100000 jobs. Multithread.AddJob builds
-        /// JobData while holding the manager lock.
+        /// JobData only ever reports Success or Failure.
         /// </summary>
-        static int nextJobID { get { _nextJobID %= 100000; return _nextJobID++; } }
+        public enum JobResult { Undefined, Success, Failure }
 
-        public JobData(JobQueueManager manager, Action job, Action<int, Multithread.JobResult> callback)
+        ConcurrentObject<JobQueueManager> jobQueueManager;
+
+        void Awake()
         {
-            this.jobID = JobData.nextJobID;
+            Debug.Log("Cores: " + SystemInfo.processorCount);
+            // Leaves two cores free. 8 cores give 6 threads; 1 to 3 cores give 1.
+            int threadCount = Mathf.Max(1, SystemInfo.processorCount - 2);
 
-            this.job = job;
-            this.callback = callback;
+            jobQueueManager = new ConcurrentObject<JobQueueManager>(new JobQueueManager(threadCount));
+        }
 
-            ThreadStart threadStart = () =>
+        public int AddJob(Action job, Action<int, JobResult> jobEndedCallback = null)
+        {
+            JobData jobData = null;
+
+            // Creating and starting the job both happen under the manager lock, so AddJob can be
+            // called from any thread.
+            jobQueueManager.LockedApply((manager) =>
             {
-                try
+                jobData = new JobData(manager, job, jobEndedCallback);
+                manager.AddJob(jobData);
+            });
+
+            return jobData.JobID;
+        }
+
+        void Update()
+        {
+            // Process completed jobs and assign new jobs to available threads
+            jobQueueManager.LockedApply((manager) =>
+            {
+                manager.Update();
+
+                // Execute dereferred callbacks
+                Action[] callbacks = manager.DeferredCallbacks;
+                for (int i = 0; i < callbacks.Length; i++)
                 {
-                    // A null job still reports Success.
-                    if (job != null)
-                    {
-						job();
-                    }
-
-                    // The callback is queued for the main thread's Update instead of running here
-                    // on the worker.
-                    manager.AddDeferredCallback(() => { if (callback != null) callback(jobID, Multithread.JobResult.Success); });
+                    callbacks[i]();
                 }
-                catch (Exception e)
-                {
-                    // Catching here lets the thread end normally and report Failure instead of
-                    // dying silently.
-                    UnityEngine.Debug.LogError("Multithread error: " + e.Message + "\n" + e.StackTrace);
-                    manager.AddDeferredCallback(() => { if (callback != null) callback(jobID, Multithread.JobResult.Failure); });
-                }
-            };
-
-			thread = new Thread(threadStart);
-        }
-
-        public int JobID { get { return jobID; } }
-        public Action<int, Multithread.JobResult> Callback { get { return this.callback; } }
-        public bool IsAlive { get { return this.thread.IsAlive; } }
-        public void Start() { thread.Start(); }
-    }
-
-    /// <summary>
-    /// Caps how many job threads run at once. Extra jobs wait in jobQueue with their thread created
-    /// but not started.
-    /// </summary>
-    internal class JobQueueManager
-    {
-        public JobQueueManager(int threadCount)
-        {
-            this.ThreadCount = threadCount;
-            this.availableThreads = this.ThreadCount;
-        }
-
-        public int ThreadCount { get; private set; }
-        int availableThreads;
-
-        Queue<JobData> jobQueue = new Queue<JobData>();
-        List<JobData> busyThreads = new List<JobData>();
-
-        // Jobs that requested a callback. The main thread must call the
-        // callback.
-        List<Action> deferredCallbacks = new List<Action>();
-
-        public Action[] DeferredCallbacks
-        {
-            // Reading this property drains the list. A second read returns an empty array until
-            // more callbacks arrive.
-            get
-            {
-                lock (deferredCallbacks)
-                {
-                    Action[] actions = deferredCallbacks.ToArray();
-                    deferredCallbacks.Clear();
-                    return actions;
-                }
-            }
-        }
-
-        public void AddJob(JobData jobData)
-        {
-            // When every slot is busy, the job waits and is started later by Update.
-            if (this.availableThreads == 0)
-            {
-                jobQueue.Enqueue(jobData);
-                return;
-            }
-
-            this.availableThreads--;
-            busyThreads.Add(jobData);
-            jobData.Start();
-        }
-
-        private void dequeueJob()
-        {
-            if (jobQueue.Count > 0)
-            {
-                AddJob(jobQueue.Dequeue());
-            }
-        }
-
-        public void AddDeferredCallback(Action callback)
-        {
-            if (callback != null)
-            {
-                lock (deferredCallbacks)
-                    deferredCallbacks.Add(callback);
-            }
+            });
         }
 
         /// <summary>
-        /// Kept as a field so Update does not allocate a new list every frame.
+        /// Test helper that queues jobs lasting 0.5 to 2.5 seconds, about half of which fail.
         /// </summary>
-        List<JobData> toRemove = new List<JobData>();
-
-        /// <summary>
-        /// A slot counts as busy until its thread is no longer alive, so a finished job frees its
-        /// slot on a later Update.
-        /// </summary>
-        public void Update()
+        void createFakeJobs(int fakeJobsCount)
         {
-            toRemove.Clear();
-
-            // Move finished threads back to available queue
-            for (int i = 0; i < busyThreads.Count; i++)
+            Debug.Log("Adding " + fakeJobsCount + " jobs");
+            for (int i = 0; i < fakeJobsCount; i++)
             {
-                if (!busyThreads[i].IsAlive)
+                float seconds = UnityEngine.Random.Range(0.5f, 2.5f);
+                bool jobFails = UnityEngine.Random.value > 0.5f;
+                int jobID = AddJob(() => { fakeJob(seconds, jobFails); }, testCallback);
+                Debug.Log("Created job: " + jobID);
+            }
+        }
+
+        // Does absolutely nothing but test free CPU
+        void fakeJob(float seconds, bool jobFails)
+        {
+            // Busy-waits to keep one core loaded until the target time. Failing jobs invoke a null
+            // delegate to throw and exercise the Failure path.
+            bool stillRunning = true;
+            DateTime targetTime = DateTime.Now.AddSeconds(seconds);
+            Debug.Log("Started fake job: " + seconds + (jobFails ? " (job will fail)" : ""));
+            Action emptyRefThatThrowsNullReferenceError = null;
+            while (stillRunning)
+            {
+                DateTime time = DateTime.Now;
+
+                if (time > targetTime)
                 {
-                    toRemove.Add(busyThreads[i]);
+                    Debug.Log("error value: " + emptyRefThatThrowsNullReferenceError);
+                    if (jobFails)
+                        emptyRefThatThrowsNullReferenceError();
+
+                    stillRunning = false;
                 }
             }
 
-            for (int i = 0; i < toRemove.Count; i++)
-            {
-                busyThreads.Remove(toRemove[i]);
-                this.availableThreads++;
-            }
+            Debug.Log("DONE");
+        }
 
-            // Initialize jobs for available threads (counted down, as each start takes a slot)
-            for (int i = this.availableThreads; i > 0; i--)
-            {
-                dequeueJob();
-            }
+        void testCallback(int JobID, JobResult result)
+        {
+            Debug.Log("CALLBACK " + result + ": " + JobID);
         }
     }
 }
