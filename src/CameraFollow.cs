@@ -101,7 +101,7 @@ public class CameraFollow : MonoBehaviour
     bool m_cachedTransformSet = false;
     bool m_exploreModeActive = false;
     bool m_arcadeModeDelayActive = false;
-    float m_arcadeModeDelayTime = 0f;
+    float m_arcadeModeDelayStartTime = 0f;
 
     bool m_sharkDead = false;
     float m_sharkDeathSpeed = 0f;
@@ -335,8 +335,7 @@ public class CameraFollow : MonoBehaviour
             if (!m_pause)
             {
                 // Grab our head's horizontal angle
-                 Transform t_transform = m_turnTransform;
-                Quaternion headRotation = t_transform.localRotation;
+                Quaternion headRotation = m_turnTransform.localRotation;
                 headRotation = Quaternion.Euler(0.0f, headRotation.eulerAngles.y, 0.0f);
                 // Only the yaw part counts, so pitch and roll of the head do not slow forward
                 // motion.
@@ -432,7 +431,7 @@ public class CameraFollow : MonoBehaviour
                 // After a game starts outside explore mode, steering and forward motion are held
                 // off for 0.75 seconds.
                 const float k_arcadeModeDelayTime = 0.75f;
-                if (GameTime.time - m_arcadeModeDelayTime > k_arcadeModeDelayTime)
+                if (GameTime.time - m_arcadeModeDelayStartTime > k_arcadeModeDelayTime)
                 {
                     m_arcadeModeDelayActive = false;
                 }
@@ -446,14 +445,14 @@ public class CameraFollow : MonoBehaviour
         {
             Transform turnTransform = GameSingleton<CameraManager>.Instance.GetCurrentCameraTransform();
 
-            Quaternion cam = GvrController.Orientation;
+            Quaternion controllerOrientation = GvrController.Orientation;
             float scale = 1.0f;
 
             scale *= sk_pointerScale;
 
             // Pointer orientation relative to the camera root, so only the difference between
             // controller and head steers.
-            Quaternion delta = Quaternion.Inverse(turnTransform.localRotation) * cam;
+            Quaternion delta = Quaternion.Inverse(turnTransform.localRotation) * controllerOrientation;
 
             Quaternion rotation = Quaternion.Euler(delta.eulerAngles.x, delta.eulerAngles.y, 0.0f);
 
@@ -478,9 +477,9 @@ public class CameraFollow : MonoBehaviour
                 eulerRotation.y -= 360.0f;
             }
 
-            Vector3 eulerRotation2 = rotation.eulerAngles;
+            Vector3 newEulerRotation = rotation.eulerAngles;
 
-            eulerRotation.x = cam.eulerAngles.x;
+            eulerRotation.x = controllerOrientation.eulerAngles.x;
             eulerRotation.x += GvrArmModel.Instance.pointerTiltAngle;
 
             // Constrain the angles to +/-180
@@ -493,9 +492,9 @@ public class CameraFollow : MonoBehaviour
             {
                 eulerRotation.x = Mathf.Sign(eulerRotation.x) * sk_maxPointerAngle;
             }
-            eulerRotation2.x = eulerRotation.x;
+            newEulerRotation.x = eulerRotation.x;
 
-            eulerRotation.z = cam.eulerAngles.z;
+            eulerRotation.z = controllerOrientation.eulerAngles.z;
 
             // Constrain the angles to +/-180
             eulerRotation.z = eulerRotation.z > 180.0f ? eulerRotation.z - 360.0f : eulerRotation.z;
@@ -510,10 +509,10 @@ public class CameraFollow : MonoBehaviour
             eulerRotation.z *= Mathf.Sign(eulerRotation.z) * eulerRotation.z;
             eulerRotation.z = 0.0f;
 
-            eulerRotation2.z = 0.0f;
+            newEulerRotation.z = 0.0f;
 
             ControllerRotation = eulerRotation;
-            newRotation = Quaternion.Euler(eulerRotation2.x, eulerRotation2.y, eulerRotation2.z);
+            newRotation = Quaternion.Euler(newEulerRotation.x, newEulerRotation.y, newEulerRotation.z);
         }
 
         if (m_targetRotation != null)
@@ -622,22 +621,22 @@ public class CameraFollow : MonoBehaviour
         {
             // For joypad control the rig is reparented under a new object at the target, so joypad
             // or arrow input rotates the whole rig around that point.
-            GameObject temp = new GameObject(m_targetTransform.name);
+            GameObject movementPivot = new GameObject(m_targetTransform.name);
 
-            m_moveObject = temp.AddComponent<MovementObject>();
+            m_moveObject = movementPivot.AddComponent<MovementObject>();
             m_moveObject.ParentScript = this;
 
-            temp.transform.position = m_targetTransform.position;
-            temp.transform.rotation = m_targetTransform.rotation;
+            movementPivot.transform.position = m_targetTransform.position;
+            movementPivot.transform.rotation = m_targetTransform.rotation;
 
-            temp.transform.SetParent(transform.parent, true);
-            transform.SetParent(temp.transform, true);
+            movementPivot.transform.SetParent(transform.parent, true);
+            transform.SetParent(movementPivot.transform, true);
         }
 
         if (!m_exploreModeActive)
         {
             m_arcadeModeDelayActive = true;
-            m_arcadeModeDelayTime = GameTime.time;
+            m_arcadeModeDelayStartTime = GameTime.time;
         }
     }
 
