@@ -191,9 +191,9 @@ public class CameraColliderController : MonoBehaviour
     {
         if (GameSingleton<MainGame>.Instance.CurrentState == MainGame.GameState.InGame)
         {
-            Transform transform = m_transform.parent;
+            Transform parentTransform = m_transform.parent;
             Transform wayshrine = GameSingleton<Gameplay>.Instance.GetClosestReset();
-            transform.position = wayshrine.position;
+            parentTransform.position = wayshrine.position;
 
             Vector3 currentCameraRotation = GameSingleton<CameraManager>.Instance.GetCurrentCameraTransform().rotation.eulerAngles;
             CameraResetPosition cameraResetPosition = wayshrine.GetComponent<CameraResetPosition>();
@@ -203,18 +203,18 @@ public class CameraColliderController : MonoBehaviour
                 // looking down. Each range picks its own offset from the reset point.
                 if ((currentCameraRotation.x > 225) && (currentCameraRotation.x <= 315)) // Camera pointing mostly up
                 {
-                    var newCamPos = transform.position;
+                    var newCamPos = parentTransform.position;
                     newCamPos += cameraResetPosition.LowerReset;
-                    transform.position = newCamPos;
+                    parentTransform.position = newCamPos;
                 }
                 if ((currentCameraRotation.x > 45) && (currentCameraRotation.x <= 135)) // Camera pointing mostly down
                 {
-                    var newCamPos = transform.position;
+                    var newCamPos = parentTransform.position;
                     newCamPos += cameraResetPosition.UpperReset;
                     // Height is capped at 45 after the offset is added.
                     if (newCamPos.y > 45)
                         newCamPos.y = 45;
-                    transform.position = newCamPos;
+                    parentTransform.position = newCamPos;
                 }
             }
 
@@ -232,17 +232,17 @@ public class CameraColliderController : MonoBehaviour
     {
         if (GameSingleton<MainGame>.Instance.CurrentState == MainGame.GameState.InGame)
         {
-            Transform transform = base.transform.parent;
-            transform.position = position;
+            Transform parentTransform = transform.parent;
+            parentTransform.position = position;
 
             Vector3 currentCameraRotation = GameSingleton<CameraManager>.Instance.GetCurrentCameraTransform().rotation.eulerAngles;
             // Only the height cap applies here; no offset is added.
             if ((currentCameraRotation.x > 45) && (currentCameraRotation.x <= 135)) // Camera pointing mostly down
             {
-                var newCamPos = transform.position;
+                var newCamPos = parentTransform.position;
                 if (newCamPos.y > 45)
                     newCamPos.y = 45;
-                transform.position = newCamPos;
+                parentTransform.position = newCamPos;
             }
 
             // Move shark
