@@ -112,7 +112,7 @@ public class CameraFollow : MonoBehaviour
     const float sk_lookDeadzone = 10f;
 
     Camera m_camera;
-    float m_fovCache = 60f;
+    float m_fovCache = sk_nonVRFieldOfView;
     const float sk_nonVRFieldOfView = 60f;
 
 	const float sk_maxPointerAngle = 20f;
