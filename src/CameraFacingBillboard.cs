@@ -56,10 +56,10 @@ public class CameraFacingBillboard : MonoBehaviour
         }
 	}
 
-    public void SetUpdateXYZ(bool x, bool y, bool z, bool setInStart = true)
+    public void SetUpdateXYZ(bool noX, bool noY, bool noZ, bool setInStart = true)
     {
-        m_noX = x;
-        m_noY = y;
-        m_noZ = z;
+        m_noX = noX;
+        m_noY = noY;
+        m_noZ = noZ;
     }
 }
