@@ -69,7 +69,7 @@ public class CameraManager : GameSingleton<CameraManager>
     /// <summary>
     /// Returns true if the transform exists
     /// </summary>
-    public bool AttachToNewPlace(ref CameraPlacement camRoot)
+    public bool AttachToNewPlace(ref CameraPlacement placement)
     {
         if (GameCameraRoot == null)
         {
@@ -79,7 +79,7 @@ public class CameraManager : GameSingleton<CameraManager>
 
         // worldPositionStays is false so the camera root keeps its local pose and snaps onto the
         // new parent.
-        GameCameraRoot.transform.SetParent(camRoot.transform.parent, false);
+        GameCameraRoot.transform.SetParent(placement.transform.parent, false);
 
         return true;
     }

@@ -23,12 +23,12 @@ public class CameraPlacement : GameSingleton<CameraPlacement>
     /// <returns></returns>
     IEnumerator Start()
     {
-        CameraPlacement camRoot = this;
+        CameraPlacement placement = this;
         if (GameSingleton<CameraManager>.Instance)
         {
             // Retries each frame until the manager has a camera root to attach to this placement's
             // parent.
-            while (!GameSingleton<CameraManager>.Instance.AttachToNewPlace(ref camRoot))
+            while (!GameSingleton<CameraManager>.Instance.AttachToNewPlace(ref placement))
             {
                 yield return null;
             }
