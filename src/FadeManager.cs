@@ -201,9 +201,9 @@ public class FadeManager : MonoBehaviour
 
         if ( m_fadePlane  )
         {
-            Color newAlpha = m_material.color;
-            newAlpha.a = m_alpha;
-            m_material.color = newAlpha;
+            Color fadeColour = m_material.color;
+            fadeColour.a = m_alpha;
+            m_material.color = fadeColour;
             m_fadePlane.material = m_material;
 
             // The plane is disabled at zero alpha so a fully clear overlay is not drawn.
