@@ -21,9 +21,9 @@ public class MissionCameraManager : MonoBehaviour
     /// </summary>
     public void OnRepositionCamera(Message.ID message, Message.Payload payload)
     {
-        Message.Payload.RepositionCameraOnMission p_payload = (Message.Payload.RepositionCameraOnMission)payload;
-        GameSingleton<Gameplay>.Instance.ForceCameraToTransform(p_payload.sharkPlacement);
-        p_payload.manager.ShowMissionDescription(p_payload.panelPlacement.position);
+        Message.Payload.RepositionCameraOnMission repositionPayload = (Message.Payload.RepositionCameraOnMission)payload;
+        GameSingleton<Gameplay>.Instance.ForceCameraToTransform(repositionPayload.sharkPlacement);
+        repositionPayload.manager.ShowMissionDescription(repositionPayload.panelPlacement.position);
     }
 
     /// <summary>
