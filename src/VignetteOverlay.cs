@@ -52,14 +52,13 @@ public class VignetteOverlay : HUDItem
     {
         if(HealthData != null)
         {
-            float maxHealth = HealthData.Max * UpperLimit;
-            if(HealthData.Value < maxHealth)
+            float healthLimit = HealthData.Max * UpperLimit;
+            if(HealthData.Value < healthLimit)
             {
-                float eval      = maxHealth;
-                float remainder = maxHealth - HealthData.Value;
+                float remainder = healthLimit - HealthData.Value;
                 // The curve input is the fraction of missing health below that limit, 0 to 1; e.g.
                 // max 100, UpperLimit 0.5 and health 20 give 0.6.
-                m_opacityProgress = m_opacityCurve.Evaluate(((remainder * 100.0f) / eval) / 100.0f);
+                m_opacityProgress = m_opacityCurve.Evaluate(((remainder * 100.0f) / healthLimit) / 100.0f);
 
                 SwitchState(OverlayState.fadeIn);
             }
