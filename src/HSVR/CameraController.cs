@@ -73,15 +73,15 @@ namespace HSVR
         /// Maps 0..360 Euler degrees to signed degrees with the sign flipped: 30 becomes -30 and
         /// 330 becomes 30.
         /// </summary>
-        void CenterAngle(ref float _angle)
+        void CenterAngle(ref float angle)
         {
-            if (_angle >= 0 && _angle < 180)
+            if (angle >= 0 && angle < 180)
             {
-                _angle = -_angle;
+                angle = -angle;
             }
             else
             {
-                _angle = 360 - _angle;
+                angle = 360 - angle;
             }
         }
 
@@ -158,10 +158,9 @@ namespace HSVR
                     pitchAttenuation = pitchDownAttenuationCurve.Evaluate(pitchAbsNormalized);
                 }
 
-                var deltaTime = GameTime.deltaTime;
                 // Example: curve 0.5, max speed 100, attenuation 1 and deltaTime 0.02 turn the rig
                 // 1 degree this frame.
-                float rollDelta = rollSpeed * rollMaxSpeed * pitchAttenuation * deltaTime;
+                float rollDelta = rollSpeed * rollMaxSpeed * pitchAttenuation * GameTime.deltaTime;
 
                 m_transform.RotateAround(m_transform.position, m_transform.up, rollDelta);
             }
