@@ -40,7 +40,7 @@ public class MissionMarker2D : MissionMarker
             m_missionTypeImage.sprite = m_settings2D.GetMissionSprite(m_currentShark, m_missionType);
 
             //Text
-            int bestTime = 6000;
+            int bestTime = MissionBestTimes.NeverPlayedTime;
             MissionStatus status = MissionStatus.Locked;
 
             MissionBestTimes bestTimes = SaveData.Instance.GetBestTimes(m_currentShark);
@@ -54,12 +54,12 @@ public class MissionMarker2D : MissionMarker
                     // Treasure shows a time once it has one, and is unlocked only after both Eat
                     // and Race have times; otherwise it stays Locked and m_panelData is not
                     // changed.
-                    if (bestTime < 6000)
+                    if (bestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         status = MissionStatus.Completed;
                         m_panelData = m_stringsData.GetMissionPanelData(MissionPanelData.Types.TreasureToBestTime);
                     }
-                    else if (bestTimes.eatBestTime < 6000 && bestTimes.raceBestTime < 6000)
+                    else if (bestTimes.eatBestTime < MissionBestTimes.NeverPlayedTime && bestTimes.raceBestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         status = MissionStatus.Unlocked;
                         // Reads the shark from Gameplay, not m_currentShark, to pick the panel
@@ -80,7 +80,7 @@ public class MissionMarker2D : MissionMarker
                     m_missionHeader.text = "STR_Help_EatCaption";
                     bestTime = bestTimes.eatBestTime;
 
-                    if (bestTime < 6000)
+                    if (bestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         status = MissionStatus.Completed;
                         m_panelData = m_stringsData.GetMissionPanelData(MissionPanelData.Types.EatToBestTime);
@@ -98,7 +98,7 @@ public class MissionMarker2D : MissionMarker
                     m_missionHeader.text = "STR_Help_RaceCaption";
                     bestTime = bestTimes.raceBestTime;
                     
-                    if (bestTime < 6000)
+                    if (bestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         status = MissionStatus.Completed;
                         m_panelData = m_stringsData.GetMissionPanelData(MissionPanelData.Types.RaceToBestTime);
@@ -114,7 +114,7 @@ public class MissionMarker2D : MissionMarker
             }
 
             // Only exactly 6000 shows "no time"; a higher value would still be shown as a time.
-            if (bestTime == 6000)
+            if (bestTime == MissionBestTimes.NeverPlayedTime)
             {
                 m_bestTimeText.text = LocalisationSystem.Translate("STR_Mission_NoTime");
             }

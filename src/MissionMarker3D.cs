@@ -93,7 +93,7 @@ public class MissionMarker3D : MissionMarker
     /// </summary>
     private void SetPanelData()
     {
-        int bestTime = 6000;
+        int bestTime = MissionBestTimes.NeverPlayedTime;
 
         MissionBestTimes bestTimes = SaveData.Instance.GetBestTimes(m_currentShark);
 
@@ -102,11 +102,11 @@ public class MissionMarker3D : MissionMarker
             case MissionMarkerDataTypes.Collect:
                 {
                     bestTime = bestTimes.collectBestTime;
-                    if (bestTime < 6000)
+                    if (bestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         m_panelData = m_stringsData.GetMissionPanelData(MissionPanelData.Types.TreasureToBestTime);
                     }
-                    else if (bestTimes.eatBestTime < 6000 && bestTimes.raceBestTime < 6000)
+                    else if (bestTimes.eatBestTime < MissionBestTimes.NeverPlayedTime && bestTimes.raceBestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         if (GameSingleton<Gameplay>.Instance.currentShark == Shark.SharkType.GreatWhite)
                         {
@@ -123,7 +123,7 @@ public class MissionMarker3D : MissionMarker
                 {
                     bestTime = bestTimes.eatBestTime;
 
-                    if (bestTime < 6000)
+                    if (bestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         m_panelData = m_stringsData.GetMissionPanelData(MissionPanelData.Types.EatToBestTime);
                     }
@@ -138,7 +138,7 @@ public class MissionMarker3D : MissionMarker
                 {
                     bestTime = bestTimes.raceBestTime;
 
-                    if (bestTime < 6000)
+                    if (bestTime < MissionBestTimes.NeverPlayedTime)
                     {
                         m_panelData = m_stringsData.GetMissionPanelData(MissionPanelData.Types.RaceToBestTime);
                     }

@@ -59,7 +59,7 @@ public class MissionTrackerCollect : MissionTracker
     {
         // A best time under 6000 seconds means the mission was completed before; unbeaten missions
         // keep the higher value, making time attack active only after a first clear.
-        return m_bestTimes.collectBestTime < 6000;
+        return m_bestTimes.collectBestTime < MissionBestTimes.NeverPlayedTime;
     }
 
     protected override void StartInternal()

@@ -74,7 +74,7 @@ public class MissionTrackerEat : MissionTracker
 
     public override bool IsTimeAttackMission()
     {
-        return m_bestTimes.eatBestTime < 6000;
+        return m_bestTimes.eatBestTime < MissionBestTimes.NeverPlayedTime;
     }
 
     protected override void StartInternal()

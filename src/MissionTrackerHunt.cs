@@ -134,7 +134,7 @@ public class MissionTrackerHunt : MissionTracker
 
     public override bool IsTimeAttackMission()
     {
-        return m_bestTimes.collectBestTime < 6000;
+        return m_bestTimes.collectBestTime < MissionBestTimes.NeverPlayedTime;
     }
 
     protected override void StartInternal()

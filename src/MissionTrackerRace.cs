@@ -91,7 +91,7 @@ public class MissionTrackerRace : MissionTracker
     /// </summary>
     public override bool IsTimeAttackMission()
     {
-        return m_bestTimes.raceBestTime < 6000;
+        return m_bestTimes.raceBestTime < MissionBestTimes.NeverPlayedTime;
     }
 
     protected override void StartInternal()

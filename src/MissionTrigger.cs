@@ -105,7 +105,7 @@ public class MissionTrigger : Collidable
         // Collect and Hunt open only after both Eat and Race have best times below 6000.
         if (m_tracker is MissionTrackerCollect || m_tracker is MissionTrackerHunt)
         {
-            m_collider.enabled = m_bestTimes.eatBestTime < 6000 && m_bestTimes.raceBestTime < 6000;
+            m_collider.enabled = m_bestTimes.eatBestTime < MissionBestTimes.NeverPlayedTime && m_bestTimes.raceBestTime < MissionBestTimes.NeverPlayedTime;
         }
         else if (m_tracker is MissionTrackerEat)
         {

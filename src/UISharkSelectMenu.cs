@@ -282,12 +282,12 @@ public class UISharkSelectMenu : UIMenu
 
                 var times = SaveData.Instance.GetBestTimes(shark);
                 // A best time of 6000 marks a mission as never completed.
-                m_missionEatCompleted.SetActive(times.eatBestTime != 6000);
-                m_missionRaceCompleted.SetActive(times.raceBestTime != 6000);
-                m_missionHuntCompleted.SetActive(times.collectBestTime != 6000);
+                m_missionEatCompleted.SetActive(times.eatBestTime != MissionBestTimes.NeverPlayedTime);
+                m_missionRaceCompleted.SetActive(times.raceBestTime != MissionBestTimes.NeverPlayedTime);
+                m_missionHuntCompleted.SetActive(times.collectBestTime != MissionBestTimes.NeverPlayedTime);
 
                 // The hunt lock shows until both the eat and race missions have a recorded time.
-                m_missionHuntLock.SetActive(times.eatBestTime == 6000 || times.raceBestTime == 6000);
+                m_missionHuntLock.SetActive(times.eatBestTime == MissionBestTimes.NeverPlayedTime || times.raceBestTime == MissionBestTimes.NeverPlayedTime);
 
                 m_highscoreText.text = SaveData.Instance.GetHighscore(shark).ToString();
             }
