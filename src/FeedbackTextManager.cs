@@ -66,7 +66,7 @@ public class FeedbackTextManager : MonoBehaviour
                 foreach (var loc in location)
                 {
                     // The string is a localisation key, not display text.
-                    loc.text = m_feedbackString.ToString();
+                    loc.text = m_feedbackString;
                 }
             }
 

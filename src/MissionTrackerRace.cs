@@ -123,7 +123,7 @@ public class MissionTrackerRace : MissionTracker
 
         // Only a faster completion replaces the stored best time.
         if (cpletionTime < m_bestTimes.raceBestTime)
-            m_bestTimes.raceBestTime = Mathf.RoundToInt(cpletionTime);
+            m_bestTimes.raceBestTime = cpletionTime;
     }
 
     public override string[] GetDetails(string detailsID, string timeID)

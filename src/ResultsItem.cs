@@ -110,8 +110,8 @@ public class ResultsItem : MonoBehaviour
                 if (m_formatTime)
                 {
                     // Time values are whole seconds: 125.7 shows as 02:05.
-                    int minutes = (int)Mathf.FloorToInt(maxScore) / 60;
-                    int seconds = (int)Mathf.FloorToInt(maxScore) % 60;
+                    int minutes = Mathf.FloorToInt(maxScore) / 60;
+                    int seconds = Mathf.FloorToInt(maxScore) % 60;
                     m_text.text = string.Format("{0:D2}:{1:D2}", minutes, seconds);
                 }
                 else
@@ -126,8 +126,8 @@ public class ResultsItem : MonoBehaviour
             {
                 if (m_formatTime)
                 {
-                    int minutes = (int)Mathf.FloorToInt(m_minScore) / 60;
-                    int seconds = (int)Mathf.FloorToInt(m_minScore) % 60;
+                    int minutes = Mathf.FloorToInt(m_minScore) / 60;
+                    int seconds = Mathf.FloorToInt(m_minScore) % 60;
                     m_text.text = string.Format("{0:D2}:{1:D2}", minutes, seconds);
                 }
                 else
@@ -175,8 +175,8 @@ public class ResultsItem : MonoBehaviour
             {
                 if (m_formatTime)
                 {
-                    int minutes = (int)Mathf.FloorToInt(maxScore) / 60;
-                    int seconds = (int)Mathf.FloorToInt(maxScore) % 60;
+                    int minutes = Mathf.FloorToInt(maxScore) / 60;
+                    int seconds = Mathf.FloorToInt(maxScore) % 60;
                     m_text.text = string.Format("{0:D2}:{1:D2}", minutes, seconds);
                 }
                 else
@@ -191,8 +191,8 @@ public class ResultsItem : MonoBehaviour
             {
                 if (m_formatTime)
                 {
-                    int minutes = (int)Mathf.FloorToInt(m_minScore) / 60;
-                    int seconds = (int)Mathf.FloorToInt(m_minScore) % 60;
+                    int minutes = Mathf.FloorToInt(m_minScore) / 60;
+                    int seconds = Mathf.FloorToInt(m_minScore) % 60;
                     m_text.text = string.Format("{0:D2}:{1:D2}", minutes, seconds);
                 }
                 else
@@ -236,8 +236,8 @@ public class ResultsItem : MonoBehaviour
             {
                 if (m_formatTime)
                 {
-                    int minutes = (int)Mathf.FloorToInt(maxScore) / 60;
-                    int seconds = (int)Mathf.FloorToInt(maxScore) % 60;
+                    int minutes = Mathf.FloorToInt(maxScore) / 60;
+                    int seconds = Mathf.FloorToInt(maxScore) % 60;
                     m_text.text = string.Format("{0:D2}:{1:D2}", minutes, seconds);
                 }
                 else
@@ -252,8 +252,8 @@ public class ResultsItem : MonoBehaviour
             {
                 if (m_formatTime)
                 {
-                    int minutes = (int)Mathf.FloorToInt(m_minScore) / 60;
-                    int seconds = (int)Mathf.FloorToInt(m_minScore) % 60;
+                    int minutes = Mathf.FloorToInt(m_minScore) / 60;
+                    int seconds = Mathf.FloorToInt(m_minScore) % 60;
                     m_text.text = string.Format("{0:D2}:{1:D2}", minutes, seconds);
                 }
                 else
@@ -343,8 +343,8 @@ public class ResultsItem : MonoBehaviour
         {
             if (m_formatTime)
             {
-                int minutes = (int)Mathf.FloorToInt(m_currentScore) / 60;
-                int seconds = (int)Mathf.FloorToInt(m_currentScore) % 60;
+                int minutes = Mathf.FloorToInt(m_currentScore) / 60;
+                int seconds = Mathf.FloorToInt(m_currentScore) % 60;
                 m_text.text = string.Format("{0:D2}:{1:D2}", minutes, seconds);
             }
             else

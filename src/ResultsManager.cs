@@ -365,7 +365,7 @@ public class ResultsManager : GameSingleton<ResultsManager>
             float countingUpCurrentDuration = GameTime.time - m_countingUpStartTime;
 
             // Calculate how our lerp value for the seconds will be used to count up the seconds.
-            float lerp = (float)(countingUpCurrentDuration / m_countingUpDurationInterval);
+            float lerp = countingUpCurrentDuration / m_countingUpDurationInterval;
 
             // If we've reached the upper limit of what it takes to count up the float.
             if (lerp >= 1.05f || !m_resultsItemList[m_countingUpIndex].CountUp)
