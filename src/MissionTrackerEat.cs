@@ -14,25 +14,25 @@ public class MissionTrackerEat : MissionTracker
     {
         if (m_isTracking)
         {
-            var check = false;
+            var matches = false;
 
             var edibleEaten = ((Message.Payload.EdibleEaten)payload).edible;
 
             switch (m_eatData.type)
             {
                 case EatMissionData.MissionTypes.All:
-                    check = true;
+                    matches = true;
                     break;
                 case EatMissionData.MissionTypes.SpecificEdible:
                     if(edibleEaten == m_eatData.target)
                     {
-                        check = true;
+                        matches = true;
                     }
                     
                     break;
             }
 
-            if(check)
+            if(matches)
             {
                 ++m_eaten;
 
@@ -141,7 +141,7 @@ public class MissionTrackerEat : MissionTracker
 
     public override string[] GetDetails(string detailsID, string timeID)
     {
-        var edible = LocalisationSystem.Translate(detailsID);
+        var details = LocalisationSystem.Translate(detailsID);
         string target = string.Empty;
 
         switch (m_eatData.type)
@@ -156,10 +156,10 @@ public class MissionTrackerEat : MissionTracker
         }
 
         // The details string takes the amount as {0} and the target name as {1}.
-        edible = string.Format(edible, m_eatData.amount, target);
+        details = string.Format(details, m_eatData.amount, target);
 
         var time = string.Format(LocalisationSystem.Translate(timeID), IsTimeAttackMission() ? ConvertTimeToString(m_bestTimes.eatBestTime) : ConvertTimeToString(m_eatData.timeLimit));
 
-        return new string[] { edible, time };
+        return new string[] { details, time };
     }
 }

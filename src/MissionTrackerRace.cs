@@ -119,11 +119,11 @@ public class MissionTrackerRace : MissionTracker
         else
             GameSingleton<FGOLHUDManager>.Instance.ShowMessage(HUDMessageData.Types.MissionCompleted);
 
-        int cpletionTime = ConvertTimeToInt(m_timeElapsed);
+        int completionTime = ConvertTimeToInt(m_timeElapsed);
 
         // Only a faster completion replaces the stored best time.
-        if (cpletionTime < m_bestTimes.raceBestTime)
-            m_bestTimes.raceBestTime = cpletionTime;
+        if (completionTime < m_bestTimes.raceBestTime)
+            m_bestTimes.raceBestTime = completionTime;
     }
 
     public override string[] GetDetails(string detailsID, string timeID)

@@ -71,9 +71,9 @@ public class MissionTreasure : Collectible
         // earlier collect.
         if (m_collectParticles != null)
         {
-            Transform ps = m_collectParticles.transform;
-            ps.position = m_transform.position;
-            ps.rotation = m_transform.rotation;
+            Transform particlesTransform = m_collectParticles.transform;
+            particlesTransform.position = m_transform.position;
+            particlesTransform.rotation = m_transform.rotation;
             m_collectParticles.Stop();
             m_collectParticles.Play();
         }
@@ -94,9 +94,9 @@ public class MissionTreasure : Collectible
     {
         if (m_destroyParticles != null)
         {
-            Transform ps = m_destroyParticles.transform;
-            ps.position = m_transform.position;
-            ps.rotation = m_transform.rotation;
+            Transform particlesTransform = m_destroyParticles.transform;
+            particlesTransform.position = m_transform.position;
+            particlesTransform.rotation = m_transform.rotation;
             m_destroyParticles.Stop();
             m_destroyParticles.Play();
         }

@@ -27,36 +27,36 @@ public class MissionTreasureCage : MissionTreasure
     /// </summary>
     protected override void Initialize()
     {
-        bool isGW = GameSingleton<Gameplay>.Instance.currentShark == Shark.SharkType.GreatWhite;
+        bool isGreatWhite = GameSingleton<Gameplay>.Instance.currentShark == Shark.SharkType.GreatWhite;
 
         m_cageKey.SetActive(false);
         Transform selfTransform = transform;
-        if (m_tracker.IsTimeAttackMission() || isGW)
+        if (m_tracker.IsTimeAttackMission() || isGreatWhite)
         {
-            m_cageContent = Instantiate(isGW ? m_prefabs[m_prefabs.Length -2] : m_prefabs[m_prefabs.Length - 1]);
-            Transform trs = m_cageContent.transform;
-            trs.SetParent(selfTransform, true);
-            trs.localPosition = Vector3.zero;
+            m_cageContent = Instantiate(isGreatWhite ? m_prefabs[m_prefabs.Length -2] : m_prefabs[m_prefabs.Length - 1]);
+            Transform contentTransform = m_cageContent.transform;
+            contentTransform.SetParent(selfTransform, true);
+            contentTransform.localPosition = Vector3.zero;
 
-            var pPosAnim = trs.GetComponent<PingPongPositionAnimation>();
-            pPosAnim.m_speed = m_positionAnimation.m_speed;
-            pPosAnim.m_amplitudePerAxis = m_positionAnimation.m_amplitudePerAxis;
-            var rotAnim = trs.GetComponent<RotationAnimation>();
-            rotAnim.m_rotationSpeedPerAxis = m_rotationAnimation.m_rotationSpeedPerAxis;
+            var positionAnimation = contentTransform.GetComponent<PingPongPositionAnimation>();
+            positionAnimation.m_speed = m_positionAnimation.m_speed;
+            positionAnimation.m_amplitudePerAxis = m_positionAnimation.m_amplitudePerAxis;
+            var rotationAnimation = contentTransform.GetComponent<RotationAnimation>();
+            rotationAnimation.m_rotationSpeedPerAxis = m_rotationAnimation.m_rotationSpeedPerAxis;
         }
         
         else
         {
             m_cageContent = Instantiate(m_prefabs[(int)GameSingleton<Gameplay>.Instance.currentShark-3]);
-            Transform trs = m_cageContent.transform;
-            trs.SetParent(selfTransform, true);
-            trs.localPosition = Vector3.zero;
-            trs.localRotation = Quaternion.Euler(0, 90, 0);
+            Transform contentTransform = m_cageContent.transform;
+            contentTransform.SetParent(selfTransform, true);
+            contentTransform.localPosition = Vector3.zero;
+            contentTransform.localRotation = Quaternion.Euler(0, 90, 0);
             // Animation clip names are built from the next SharkType value after the current
             // shark, so clip names must match that enum naming.
             string sharkType = ((Shark.SharkType)((int)GameSingleton<Gameplay>.Instance.currentShark + 1)).ToString();
             m_cageAnim.Play( string.Format(CageLoopAnimName, sharkType));
-            trs.GetComponent<Animation>().Play(sharkType + SharkLoopAnimName);
+            contentTransform.GetComponent<Animation>().Play(sharkType + SharkLoopAnimName);
         }
     }
 

@@ -26,7 +26,7 @@ public class MissionTrigger : Collidable
     /// Availability is set before the marker is built, and the marker type comes from the kind of
     /// tracker.
     /// </summary>
-    public void Initialize(MissionsManager manager, MissionData data, Shark.SharkType currentShark, UIStringDataScriptable m_stringsData)
+    public void Initialize(MissionsManager manager, MissionData data, Shark.SharkType currentShark, UIStringDataScriptable stringsData)
     {
         m_manager = manager;
         m_data = data;
@@ -39,16 +39,16 @@ public class MissionTrigger : Collidable
         MissionMarkerDataTypes missionType = GetMissionMarkerType();
         // Always passes the 2D settings, so a 3D marker's cast to Marker3DSettings depends on what
         // data returns.
-        m_marker.Initialize(m_currentShark, missionType, data.GetMarker2DSettings(m_currentShark, missionType), m_stringsData);
+        m_marker.Initialize(m_currentShark, missionType, data.GetMarker2DSettings(m_currentShark, missionType), stringsData);
     }
 
     /// <summary>
     /// Showing the marker re-arms the trigger and checks availability again; hiding it turns the
     /// collider off.
     /// </summary>
-    public void ToggleMarker(bool enabled)
+    public void ToggleMarker(bool show)
     {
-        if (enabled)
+        if (show)
         {
             m_triggered = false;
             ApplyMissionAvailability();
@@ -58,7 +58,7 @@ public class MissionTrigger : Collidable
             m_collider.enabled = false;
         }
 
-        m_marker.gameObject.SetActive(enabled);
+        m_marker.gameObject.SetActive(show);
     }
 
     public void InitializeTracker()

@@ -92,17 +92,17 @@ public class MissionsManager : MonoBehaviour
 
         // Re-initialises every mission so finished or failed ones get fresh content for another
         // attempt.
-        InitilizeMissions();
+        InitializeMissions();
     }
 
     public void ShowMissionDescription(Vector3 position)
     {
         m_descriptionPanel.Toggle(true);
         
-        var detailsData = m_activatedTrigger.GetPanelData();
+        var panelData = m_activatedTrigger.GetPanelData();
         // The panel data supplies the localisation keys that GetDetails formats into the two
         // detail strings.
-        m_descriptionPanel.Configure(position, detailsData, m_activatedTrigger.GetDetails(detailsData.detailsID, detailsData.timeID));
+        m_descriptionPanel.Configure(position, panelData, m_activatedTrigger.GetDetails(panelData.detailsID, panelData.timeID));
     }
 
     private void OnEndGame(Message.ID message, Message.Payload payload)
@@ -142,7 +142,7 @@ public class MissionsManager : MonoBehaviour
             m_currentMissionsObj = Instantiate(m_currentMissionsData.startLocations2DPrefab);
             m_missionContainer = m_currentMissionsObj.GetComponent<MissionTriggersHelper>();
 
-            InitilizeMissions();
+            InitializeMissions();
          }
     }
 
@@ -200,7 +200,7 @@ public class MissionsManager : MonoBehaviour
         }
     }
 
-    private void InitilizeMissions()
+    private void InitializeMissions()
     {
         m_missionContainer.m_missionEat.Initialize(this, m_currentMissionsData.eatMissionData, m_currentShark, m_stringsData);
         m_missionContainer.m_missionRace.Initialize(this, m_currentMissionsData.raceMissionData, m_currentShark, m_stringsData);
