@@ -149,9 +149,9 @@ public class FGOLHUDManager : GameSingleton<FGOLHUDManager>
     private void OnUpdateHealthBar(Message.ID message, Message.Payload payload)
     {
         // Expects the first float to be a 0 to 1 fill fraction.
-        Message.Payload.ReceiveFloatParams fpload = (Message.Payload.ReceiveFloatParams)payload;
+        Message.Payload.ReceiveFloatParams floatParams = (Message.Payload.ReceiveFloatParams)payload;
 
-        m_healthFill.fillAmount = fpload.floats[0];
+        m_healthFill.fillAmount = floatParams.floats[0];
     }
 
 

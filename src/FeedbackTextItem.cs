@@ -28,16 +28,16 @@ public class FeedbackTextItem : MonoBehaviour
     /// </summary>
     private void OnDepooled()
     {
-        LockHUDToShark l = GetComponent<LockHUDToShark>();
+        LockHUDToShark lockToShark = GetComponent<LockHUDToShark>();
 
-        if (l != null)
+        if (lockToShark != null)
         {
-            l.enabled = true;
+            lockToShark.enabled = true;
         }
 
         //Sets the opacity to zero on the text.
-        Color c = m_textAsset.color;
-        m_textAsset.color = new Color(c.r, c.g, c.b, 0.0f);
+        Color color = m_textAsset.color;
+        m_textAsset.color = new Color(color.r, color.g, color.b, 0.0f);
 
         // The three timers run independently from the moment of depooling, so appear, detach and
         // despawn delays are all measured from the same start.
@@ -56,11 +56,11 @@ public class FeedbackTextItem : MonoBehaviour
     {
         yield return new WaitForSeconds(m_detachDelay);
 
-        LockHUDToShark l = GetComponent<LockHUDToShark>();
+        LockHUDToShark lockToShark = GetComponent<LockHUDToShark>();
 
-        if (l != null)
+        if (lockToShark != null)
         {
-            l.enabled = false;
+            lockToShark.enabled = false;
         }
     }
 

@@ -59,14 +59,14 @@ public class FeedbackTextManager : MonoBehaviour
 
         if (g)
         {
-            LocaliseText[] location = g.GetComponentsInChildren<LocaliseText>();
+            LocaliseText[] localiseTexts = g.GetComponentsInChildren<LocaliseText>();
 
-            if (location.Length > 0)
+            if (localiseTexts.Length > 0)
             {
-                foreach (var loc in location)
+                foreach (var localiseText in localiseTexts)
                 {
                     // The string is a localisation key, not display text.
-                    loc.text = m_feedbackString;
+                    localiseText.text = m_feedbackString;
                 }
             }
 

@@ -315,7 +315,7 @@ public abstract class HUDItem : MonoBehaviour
     }
 
     //Iterates for each item and resets the loop count.
-    public void ResetLookCountCollective()
+    public void ResetLoopCountCollective()
     {
         ResetLoopCount();
         foreach (HUDItem item in m_collectiveList)

@@ -218,7 +218,7 @@ public class HealthBar : HUDItem
 	{
 		if (OneShot)
 		{
-			ResetLookCountCollective();
+			ResetLoopCountCollective();
 		}
 		if (FadeOnInactivity)
 		{

@@ -205,7 +205,7 @@ public class ProgressBar : HUDItem
 	{
 		if (OneShot)
 		{
-			ResetLookCountCollective();
+			ResetLoopCountCollective();
 		}
 		if (FadeOnInactivity)
 		{

@@ -93,28 +93,28 @@ public class ScoreDisplay : MonoBehaviour
                 m_cameraPlacement = CameraManager.Instance.GetCurrentCameraTransform();
             }
 
-	        // With several pickups the bubble goes to the one nearest the shark, despite the
-	        // variable name. Without a shark it goes to the first pickup.
+	        // With several pickups the bubble goes to the one nearest the shark. Without a
+	        // shark it goes to the first pickup.
 	        if (m_cachedPosList.Count > 1)
 	        {
-	            Vector3 furthestPoint = m_cachedPosList[0];
+	            Vector3 nearestPoint = m_cachedPosList[0];
 	            if (m_shark.IsValid)
                 {
 	                for (int i = 0; i < m_cachedPosList.Count; ++i)
 	                {
-	                    Vector3 fMagStore = m_cachedPosList[i] - m_shark.Data.transform.position;
-	                    float fMag = fMagStore.magnitude;
+	                    Vector3 offset = m_cachedPosList[i] - m_shark.Data.transform.position;
+	                    float distance = offset.magnitude;
 	                    
-                        Vector3 furthestMagStore = furthestPoint - m_shark.Data.transform.position;
-	                    float furthestMag = furthestMagStore.magnitude;	
+                        Vector3 nearestOffset = nearestPoint - m_shark.Data.transform.position;
+	                    float nearestDistance = nearestOffset.magnitude;	
 	                    
-                        if(fMag < furthestMag)
-                                furthestPoint = m_cachedPosList[i];
+                        if(distance < nearestDistance)
+                                nearestPoint = m_cachedPosList[i];
 	                }
                 }
                 
                 
-                displayTransform.position = furthestPoint;
+                displayTransform.position = nearestPoint;
 	        }
 	        else
 	        {

@@ -126,14 +126,14 @@ public class SharkProgressOverlay : HUDItem
             float difference    = Experience - MinExperience;
             // Progress in percent through the current range, e.g. Min 100, Max 300 and Experience
             // 250 give 75.
-            float remainder     = (difference / expDifference) * 100;
+            float progressPercent = (difference / expDifference) * 100;
 
             if(m_isProgressBar)
             {
                 if(OverlayImage != null)
                 {
                     // A full range resets the bar to empty, ready for the next size tier.
-                    if(remainder == 100)
+                    if(progressPercent == 100)
                     {
                         if(m_radialFill)
                         {
@@ -151,7 +151,7 @@ public class SharkProgressOverlay : HUDItem
                         if(m_radialFill)
                         {
                             // Clamp it n percentage of shark max size
-                            float percentage = ((remainder / 100.0f) * m_maxFill);
+                            float percentage = ((progressPercent / 100.0f) * m_maxFill);
                             OverlayImage.fillAmount = percentage;
                         }
                         else
@@ -160,7 +160,7 @@ public class SharkProgressOverlay : HUDItem
                             Vector2 sizeDelta = m_rectTransform.sizeDelta;
                             // The width is set to a 0 to 1 fraction, so the layout must be scaled
                             // so that one unit is the full bar.
-                            m_rectTransform.sizeDelta = new Vector2((remainder / 100.0f), sizeDelta.y);
+                            m_rectTransform.sizeDelta = new Vector2((progressPercent / 100.0f), sizeDelta.y);
                         }
                     }
                 }
@@ -168,7 +168,7 @@ public class SharkProgressOverlay : HUDItem
             else
             {
                 // Icon mode changes only when progress crosses the next 25 percent threshold.
-                if(remainder >= m_currentExperienceBound)
+                if(progressPercent >= m_currentExperienceBound)
                 {
                     if(WorldSpace)
                     {
@@ -179,20 +179,20 @@ public class SharkProgressOverlay : HUDItem
 
                     // Bound 25 maps to index 0 and 100 to index 3, so the list needs four sprites
                     // to cover every band.
-                    int listAccess = (int)((m_currentExperienceBound / 25.0f) - 1);
-                    if(listAccess < m_progressSpriteList.Length)
+                    int spriteIndex = (int)((m_currentExperienceBound / 25.0f) - 1);
+                    if(spriteIndex < m_progressSpriteList.Length)
                     {
                         if(OverlayImage != null)
                         {
-                            OverlayImage.sprite         = m_progressSpriteList[listAccess];
+                            OverlayImage.sprite         = m_progressSpriteList[spriteIndex];
                         }
                         else if(OverlaySprite != null)
                         {
-                            OverlaySprite.sprite        = m_progressSpriteList[listAccess];
+                            OverlaySprite.sprite        = m_progressSpriteList[spriteIndex];
                         }
 
                         // Reaching 100 wraps back to the first band for the next range.
-                        if(remainder >= 100)
+                        if(progressPercent >= 100)
                         {
                             m_currentExperienceBound    = 25;
                         }
@@ -200,7 +200,7 @@ public class SharkProgressOverlay : HUDItem
                         {
                             // This jumps past any skipped bands, e.g. 60 percent gives a next
                             // bound of 75.
-                            m_currentExperienceBound    = 25 * (Mathf.Floor(remainder / 25) + 1); 
+                            m_currentExperienceBound    = 25 * (Mathf.Floor(progressPercent / 25) + 1); 
                         }
 
                         m_opacityProgress = 1;
