@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System. Collections;
-using System. Collections.Generic;
+using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// Base for HUD overlays driven through inactive, fadeIn, active and fadeOut states; fades mesh,
