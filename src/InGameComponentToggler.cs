@@ -23,25 +23,25 @@ public class InGameComponentToggler : MonoBehaviour
     private void OnMessage(Message.ID message, Message.Payload payload)
     {
         // Any other message ID leaves this false and disables the components.
-        bool enabled = false;
+        bool enable = false;
 
         switch(message)
         {
             case Message.ID.StartGame:
             {
-                enabled = false;
+                enable = false;
                 break;
             }
             case Message.ID.EndGame:
             {
-                enabled = true;
+                enable = true;
                 break;
             }
         }
 
         for (int i = 0; i < m_components.Length; i++)
         {
-            m_components[i].enabled = enabled;
+            m_components[i].enabled = enable;
         }
     }
 }

@@ -7,7 +7,7 @@ public class UIMaterial : MonoBehaviour
     /// <summary>
     /// Format pattern: shader "UI/Default" looks up "UI/DefaultNoZ".
     /// </summary>
-    private const string sk_shaderName = "{0}NoZ";
+    private const string NoZShaderNameFormat = "{0}NoZ";
     /// <summary>
     /// Static cache shared by every instance and kept across scenes, so each source material is
     /// copied only once.
@@ -29,7 +29,7 @@ public class UIMaterial : MonoBehaviour
                 Material newMat = new Material(oldMat);
 
                 string shaderName = newMat.shader.name;
-                Shader newShader = Shader.Find(string.Format(sk_shaderName, shaderName));
+                Shader newShader = Shader.Find(string.Format(NoZShaderNameFormat, shaderName));
 
                 if (newShader != null)
                 {
