@@ -88,7 +88,7 @@ public class TabSelection : MonoBehaviour
         Vector3 forward = castTransform.forward;
         Ray ray = new Ray(castTransform.position, forward);
         // Only colliders on the FrontendSelection layer within 10000 units can be hit.
-        int layerMask = LayerMask.GetMask("FrontendSelection");
+        int layerMask = LayerMask.GetMask(OBROFENFrontEndManager.InteractableLayerName);
         
         if (Physics.Raycast(ray, out hit, 10000.0f, layerMask))
         {

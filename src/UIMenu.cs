@@ -47,7 +47,7 @@ public abstract class UIMenu : MonoBehaviour
     {
         m_uiHitLayer = LayerMask.GetMask(new string[] 
         {
-            "FrontendSelection"
+            OBROFENFrontEndManager.InteractableLayerName
         });
     }
 
