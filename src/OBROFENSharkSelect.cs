@@ -107,13 +107,13 @@ public class OBROFENSharkSelect : MonoBehaviour
         m_sharks = new List<Shark>();
 
         Vector3 vZero = Vector3.zero;
-        Quaternion quatZero = Quaternion.identity;
+        Quaternion noRotation = Quaternion.identity;
 
         // The loop spawns shark types 3 to 7, five in all. This count must match the five-shark
         // check in OnSharkSpawned.
         for (int i = 3; i < 8; i++)
         {
-            MessageSystem.Send(Message.ID.SpawnShark, new Message.Payload.SpawnSharkPlus((Shark.SharkType)i, false, vZero, quatZero), true);
+            MessageSystem.Send(Message.ID.SpawnShark, new Message.Payload.SpawnSharkPlus((Shark.SharkType)i, false, vZero, noRotation), true);
         }
 
         enabled = true;

@@ -82,10 +82,10 @@ public class RaceCheckpoint : MonoBehaviour
             {
                 // The particle systems are shared, so they are moved here and restarted rather
                 // than spawned.
-                var newParticleTransform = m_crossParticles.transform;
+                var particlesTransform = m_crossParticles.transform;
 
-                newParticleTransform.position = m_transform.position;
-                newParticleTransform.rotation = m_transform.rotation;
+                particlesTransform.position = m_transform.position;
+                particlesTransform.rotation = m_transform.rotation;
                 
                 m_crossParticles.Stop();
                 m_crossParticles.Play();
@@ -99,10 +99,10 @@ public class RaceCheckpoint : MonoBehaviour
     {
         if (m_destroyParticles != null)
         {
-            var newParticleTransform = m_destroyParticles.transform;
+            var particlesTransform = m_destroyParticles.transform;
 
-            newParticleTransform.position = m_transform.position;
-            newParticleTransform.rotation = m_transform.rotation;
+            particlesTransform.position = m_transform.position;
+            particlesTransform.rotation = m_transform.rotation;
 
             m_destroyParticles.Stop();
             m_destroyParticles.Play();
