@@ -38,7 +38,7 @@ public class FrontEndButton : MonoBehaviour
     private float m_timeFactor;
 
     private Vector3 m_originalScale;
-    private Vector3 m_otherScale;
+    private Vector3 m_highlightedScale;
     #endregion
 
     #region Properties
@@ -117,7 +117,7 @@ public class FrontEndButton : MonoBehaviour
                 }
                 else if (m_useIconScaleAnimation)
                 {
-                    m_animating = m_buttonRectTransform.localScale != m_otherScale;
+                    m_animating = m_buttonRectTransform.localScale != m_highlightedScale;
                 }
                 else if (m_useTextAnimation)
                 {
@@ -181,7 +181,7 @@ public class FrontEndButton : MonoBehaviour
             {
                 // Example: an original scale of 1 with a factor of 1.25 grows to 1.25 when
                 // highlighted and shrinks back to 1 when released.
-                m_buttonRectTransform.localScale = Vector3.Slerp(m_highlighted ? m_originalScale : m_otherScale, m_highlighted ? m_otherScale : m_originalScale, m_timeFactor);
+                m_buttonRectTransform.localScale = Vector3.Slerp(m_highlighted ? m_originalScale : m_highlightedScale, m_highlighted ? m_highlightedScale : m_originalScale, m_timeFactor);
             }
         }
     }
@@ -208,7 +208,7 @@ public class FrontEndButton : MonoBehaviour
             m_descriptionLabel.color = m_color;
         }
 
-        m_otherScale = m_originalScale * scaleModifierFactor;
+        m_highlightedScale = m_originalScale * scaleModifierFactor;
         m_animationsDuration = animationsDuration;
     }
 
