@@ -55,11 +55,11 @@ public class FeedbackTextManager : MonoBehaviour
 
     private void DisplayFeedback(FeedbackObject feedbackObj)
     {
-        GameObject g = ObjectPool.Instantiate(feedbackObj.Prefab);
+        GameObject feedback = ObjectPool.Instantiate(feedbackObj.Prefab);
 
-        if (g)
+        if (feedback)
         {
-            LocaliseText[] localiseTexts = g.GetComponentsInChildren<LocaliseText>();
+            LocaliseText[] localiseTexts = feedback.GetComponentsInChildren<LocaliseText>();
 
             if (localiseTexts.Length > 0)
             {
@@ -70,7 +70,7 @@ public class FeedbackTextManager : MonoBehaviour
                 }
             }
 
-            CameraFacingBillboard billboard = g.GetComponentInChildren<CameraFacingBillboard>();
+            CameraFacingBillboard billboard = feedback.GetComponentInChildren<CameraFacingBillboard>();
 
             if (billboard)
             {
