@@ -55,22 +55,22 @@ public class FeedbackTextManager : MonoBehaviour
 
     private void DisplayFeedback(FeedbackObject feedbackObj)
     {
-        GameObject g = ObjectPool.Instantiate(feedbackObj.Prefab);
+        GameObject feedback = ObjectPool.Instantiate(feedbackObj.Prefab);
 
-        if (g)
+        if (feedback)
         {
-            LocaliseText[] location = g.GetComponentsInChildren<LocaliseText>();
+            LocaliseText[] localiseTexts = feedback.GetComponentsInChildren<LocaliseText>();
 
-            if (location.Length > 0)
+            if (localiseTexts.Length > 0)
             {
-                foreach (var loc in location)
+                foreach (var localiseText in localiseTexts)
                 {
                     // The string is a localisation key, not display text.
-                    loc.text = m_feedbackString.ToString();
+                    localiseText.text = m_feedbackString;
                 }
             }
 
-            CameraFacingBillboard billboard = g.GetComponentInChildren<CameraFacingBillboard>();
+            CameraFacingBillboard billboard = feedback.GetComponentInChildren<CameraFacingBillboard>();
 
             if (billboard)
             {

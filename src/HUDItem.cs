@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System. Collections;
-using System. Collections.Generic;
+using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// Base for HUD overlays driven through inactive, fadeIn, active and fadeOut states; fades mesh,
@@ -315,7 +315,7 @@ public abstract class HUDItem : MonoBehaviour
     }
 
     //Iterates for each item and resets the loop count.
-    public void ResetLookCountCollective()
+    public void ResetLoopCountCollective()
     {
         ResetLoopCount();
         foreach (HUDItem item in m_collectiveList)

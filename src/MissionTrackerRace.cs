@@ -91,7 +91,7 @@ public class MissionTrackerRace : MissionTracker
     /// </summary>
     public override bool IsTimeAttackMission()
     {
-        return m_bestTimes.raceBestTime < 6000;
+        return m_bestTimes.raceBestTime < MissionBestTimes.NeverPlayedTime;
     }
 
     protected override void StartInternal()
@@ -119,11 +119,11 @@ public class MissionTrackerRace : MissionTracker
         else
             GameSingleton<FGOLHUDManager>.Instance.ShowMessage(HUDMessageData.Types.MissionCompleted);
 
-        int cpletionTime = ConvertTimeToInt(m_timeElapsed);
+        int completionTime = ConvertTimeToInt(m_timeElapsed);
 
         // Only a faster completion replaces the stored best time.
-        if (cpletionTime < m_bestTimes.raceBestTime)
-            m_bestTimes.raceBestTime = Mathf.RoundToInt(cpletionTime);
+        if (completionTime < m_bestTimes.raceBestTime)
+            m_bestTimes.raceBestTime = completionTime;
     }
 
     public override string[] GetDetails(string detailsID, string timeID)
