@@ -126,18 +126,18 @@ public class EatAnimationBehaviour : AnimationBehaviour<EatAnimationBehaviour>
     {
         // Whole flocks are filtered by their centre first, so fish of a flock whose centre is out
         // of range are never considered.
-        List<FishFlock> flock = FishManager.Instance.FishFlock;
+        List<FishFlock> flocks = FishManager.Instance.FishFlock;
 
         float radiusSq = sk_interestRadius * sk_interestRadius;
 
         List<FishFlock> flocksInRange = new List<FishFlock>();
-        for (int f = 0; f < flock.Count; f++)
+        for (int f = 0; f < flocks.Count; f++)
         {
-            Vector3 toFlock = flock[f].Position - m_shark.Data.CurrentPosition;
+            Vector3 toFlock = flocks[f].Position - m_shark.Data.CurrentPosition;
             bool inRange = toFlock.sqrMagnitude <= radiusSq;
             if (inRange)
             {
-                flocksInRange.Add(flock[f]);
+                flocksInRange.Add(flocks[f]);
             }
         }
 

@@ -179,14 +179,14 @@ public class FishFlock : MonoBehaviour
 		else
 		{
 			//	now check for cylindrical height
-			float heightD2 = position.y;
+			float positionY = position.y;
 			// Height is measured against the flock centre, e.g. height 10 allows 5 above and 5
 			// below.
-			float height = m_height / 2.0f;
+			float halfHeight = m_height / 2.0f;
 			if (m_height > 0)
 			{
-				if(heightD2 > Position.y + height ||
-					heightD2 < Position.y - height)
+				if(positionY > Position.y + halfHeight ||
+					positionY < Position.y - halfHeight)
 					ret = false;
 			}
 		}

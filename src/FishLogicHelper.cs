@@ -63,7 +63,7 @@ public class FishLogicHelper
 
         // The child count is read once. When reparenting, each move removes child 0 from the
         // flock, so index 0 always holds the next fish.
-        for( int i = m_flock.transform.childCount, j = 0; j < i; ++j )
+        for( int childCount = m_flock.transform.childCount, j = 0; j < childCount; ++j )
         {
             Transform child = m_flock.transform.GetChild(0);
 
@@ -74,16 +74,16 @@ public class FishLogicHelper
 
             // The trigger collider and rigidbody start disabled and kinematic, and SetState turns
             // them on for fleeing and attacking.
-            SphereCollider com = child.gameObject.AddComponent<SphereCollider>();
-            com.radius = terrainTriggerRadius;
-            com.enabled = false;
+            SphereCollider sphereCollider = child.gameObject.AddComponent<SphereCollider>();
+            sphereCollider.radius = terrainTriggerRadius;
+            sphereCollider.enabled = false;
             Rigidbody body = child.gameObject.AddComponent<Rigidbody>();
             body.useGravity = false;
             body.isKinematic = true;
             body.detectCollisions = false;
             FishCollisionDetector detector = child.gameObject.AddComponent<FishCollisionDetector>();
 
-            FishLogic fish = new FishLogic(cachedFish, m_flock, com, body);
+            FishLogic fish = new FishLogic(cachedFish, m_flock, sphereCollider, body);
             fish.RootTransform = child;
             // All fish share the same DataRef objects, so resetting the shark or camera in one
             // place updates every fish.

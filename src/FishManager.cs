@@ -64,10 +64,10 @@ public class FishManager : GameSingleton<FishManager>
             }
         }
 
-        Updatefish();
+        UpdateFish();
     }
 
-    private void Updatefish()
+    private void UpdateFish()
     {
         Camera camera = Camera.main;
 

@@ -18,9 +18,9 @@ class FishThread
 
     public bool ContainsFish(FishLogic fish)
     {
-        foreach (var _fish in m_fishLogicList)
+        foreach (var listedFish in m_fishLogicList)
         {
-            if (ReferenceEquals(_fish, fish ))
+            if (ReferenceEquals(listedFish, fish ))
             {
                 return true;
             }

@@ -151,16 +151,16 @@ public class LoopPath : MonoBehaviour {
 
         for (int index = 0; index < m_relativeLengths.Length; ++index)
         {
-            float pslPos = 0.0f;
-            float psSqrDist = 0.0f;
-            GetClosestPoint(index, pos, ref pslPos, ref psSqrDist);
+            float segmentPos = 0.0f;
+            float segmentSqrDist = 0.0f;
+            GetClosestPoint(index, pos, ref segmentPos, ref segmentSqrDist);
 
-            if (psSqrDist < closestDist)
+            if (segmentSqrDist < closestDist)
             {
-                closestDist = psSqrDist;
+                closestDist = segmentSqrDist;
                 // Converts the segment-local fraction into a normalized loop position, the same
                 // scale MoveForwards uses.
-                closestPos = accumulator + (m_relativeLengths[index] * pslPos);
+                closestPos = accumulator + (m_relativeLengths[index] * segmentPos);
             }
 
             accumulator += m_relativeLengths[index];

@@ -76,10 +76,10 @@ public class Shoot : FishBehaviour<Shoot>
 	private IEnumerator HandleWaitForShoot(float t)
 	{
 		yield return new WaitForSeconds(t);
-		var ps = fish.RootTransform.GetComponentInChildren<ProjectileSpawner>();
-		if (ps != null)
+		var spawner = fish.RootTransform.GetComponentInChildren<ProjectileSpawner>();
+		if (spawner != null)
 		{
-			ps.Fire();
+			spawner.Fire();
 		}
 	}
 

@@ -14,7 +14,7 @@ public class SwimBehaviour : AnimationBehaviour<SwimBehaviour>
     private float m_pendulumSpeed = 10;
     private float m_halfAmplitude = 15;
 
-    public override void Init(Transform myTransform, Quaternion startRotation, Vector3 rotationAxis, float halfAmplitude, float pendulumSpeed, float pendulumStartOffset)
+    public override void Init(Transform boneTransform, Quaternion startRotation, Vector3 rotationAxis, float halfAmplitude, float pendulumSpeed, float pendulumStartOffset)
     {
         m_pendulumSpeed = pendulumSpeed;
         m_startRotation = startRotation;
