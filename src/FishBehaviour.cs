@@ -27,7 +27,7 @@ public class FishBehaviour<TBehaviour> : IFishBehaviour where TBehaviour : IFish
 	{
 		// Requires a public parameterless constructor on TBehaviour, which the new() constraint
 		// enforces.
-		return (IFishBehaviour)Activator.CreateInstance<TBehaviour>();
+		return Activator.CreateInstance<TBehaviour>();
 	}
 	
 	//	sets up how to see all the serialisable fields in the classes so Unity will set them.

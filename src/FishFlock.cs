@@ -458,9 +458,7 @@ public class FishFlock : MonoBehaviour
 			{
 				//	copy local bounds
 				var bounds = mesh.localBounds;
-				// The old centre is read but unused; only the centre moves to the fish average,
-				// the size is kept.
-				Vector3 bounceCentre = bounds.center;
+				// Only the centre moves to the fish average; the size is kept.
 				Vector3 center = Vector3.zero;
 				if (mesh.rootBone != null)
 					center = mesh.rootBone.InverseTransformPoint((Vector3)m_flockAvgPos);

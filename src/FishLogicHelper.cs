@@ -136,7 +136,7 @@ public class FishLogicHelper
 
                 // A fish with no root transform stops the search and returns false, even if a
                 // later fish would match.
-                if (inBounds == (bool?)null)
+                if (inBounds == null)
                 {
                     return false;
                 }

@@ -80,12 +80,8 @@ public class FishManager : GameSingleton<FishManager>
 
                 if (fish.IsActive)
                 {
-                    float startTime = Time.realtimeSinceStartup;
-
                     fish.FishUpdate(Time.deltaTime);
                     fish.MainUpdate();
-
-                    float time = Time.realtimeSinceStartup - startTime;
 
                     // Eating is checked after MainUpdate. If it removes a fish, that shifts the
                     // list during this loop, so the following fish can be skipped for a frame.

@@ -31,8 +31,6 @@ class FishThread
 
     public void Update( float dt )
     {
-        int fishActiveCount = 0;
-
         for( int i = 0; i < m_fishLogicList.Count; ++i )
         {
             FishLogic fish = m_fishLogicList[i];

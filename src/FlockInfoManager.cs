@@ -298,7 +298,7 @@ public class FlockInfoManager : MonoBehaviour
             float dotProd = Vector3.Dot(m_cameraTransform.forward.normalized, flockToCameraDir.normalized);
             // fov is a cosine threshold; for example, 0.7 accepts directions within about 45
             // degrees of the camera forward.
-            if(Vector3.Dot(m_cameraTransform.forward.normalized, flockToCameraDir.normalized) > fov)
+            if(dotProd > fov)
             {
                 return true;
             }

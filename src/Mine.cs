@@ -13,7 +13,7 @@ public class Mine : MonoBehaviour
   }
   void Start()
   {
-    m_mineContext = gameObject as object;
+    m_mineContext = gameObject;
     // The EndGame subscription restores a mine that was deactivated by a hit, ready for the next
     // round.
     MessageSystem.Receive<Message.Action>( Message.ID.EndGame, OnEndGame );

@@ -186,9 +186,9 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
             int z = i / (m_occlusionExtentX * m_occlusionExtentY);
 
             // The position of the current object
-            Vector3 currentPos = m_occlusionCentrePos + new Vector3((float)(m_occlusionSize.x * x), 
-                                                                    (float) (m_occlusionSize.y * y), 
-                                                                    (float) (m_occlusionSize.z * z));
+            Vector3 currentPos = m_occlusionCentrePos + new Vector3(m_occlusionSize.x * x, 
+                                                                    m_occlusionSize.y * y, 
+                                                                    m_occlusionSize.z * z);
 
             // Centres the grid on m_occlusionCentrePos, so cell 0 sits at centre minus
             // halfOcclusionSize.
@@ -433,9 +433,9 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
             int z = i / (m_occlusionExtentX * m_occlusionExtentY);
 
             // The position of the current object
-            Vector3 currentPos = m_occlusionCentrePos + new Vector3((float)(m_occlusionSize.x * x), 
-                                                                    (float)(m_occlusionSize.y * y), 
-                                                                    (float)(m_occlusionSize.z * z));
+            Vector3 currentPos = m_occlusionCentrePos + new Vector3(m_occlusionSize.x * x, 
+                                                                    m_occlusionSize.y * y, 
+                                                                    m_occlusionSize.z * z);
             currentPos = currentPos - halfOcclusionSize;
 
 

@@ -36,7 +36,7 @@ public class PrefabSpawner : MonoBehaviour
   {
     if ( OBROFEN.Assert.Expect( m_instance == null, "PrefabSpawner in object " + gameObject.name + " has already spawned once! Something looks fishy...", null ) )
     {
-      m_instance = GameObject.Instantiate( m_prefabToSpawn ) as GameObject;
+      m_instance = GameObject.Instantiate( m_prefabToSpawn );
       m_instance.transform.parent = transform;
       m_instance.transform.localPosition = Vector3.zero;
       m_instance.transform.localRotation = Quaternion.identity;

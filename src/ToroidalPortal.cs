@@ -55,8 +55,6 @@ public class ToroidalPortal : MonoBehaviour
         if (z) 
             difference.z = 0;
 
-        Vector3 dist = m_exit.cachedTransform.position - difference - m_exitPosOffset;
-
-        return dist;
+        return m_exit.cachedTransform.position - difference - m_exitPosOffset;
     }
 }
