@@ -16,10 +16,9 @@ public class FishLogic
     #region Behaviours
     private IFishBehaviour[] m_currentBehaviours;
     /// <summary>
-    /// Indexed by (int)Fish.State, so the enum values must stay below 4; slots for states with no
-    /// behaviour list stay null.
+    /// Indexed by (int)Fish.State; slots for states with no behaviour list stay null.
     /// </summary>
-    private IFishBehaviour[][] m_behaviours = new IFishBehaviour[4][];
+    private IFishBehaviour[][] m_behaviours = new IFishBehaviour[(int)Fish.State.MAX][];
     private object m_behaviourLock = new object(); // this may not be necessary
     #endregion
     private bool m_initialised;
