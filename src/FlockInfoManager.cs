@@ -252,11 +252,11 @@ public class FlockInfoManager : MonoBehaviour
         {
             flock.DisplayingFlockInfo = true;
 
-            GameObject                  gameObject          = ObjectPool.Instantiate(m_prefab);
-            FlockInfoDisplay            flockInfoDisplay    = gameObject.GetComponent<FlockInfoDisplay>();
+            GameObject                  infoObject          = ObjectPool.Instantiate(m_prefab);
+            FlockInfoDisplay            flockInfoDisplay    = infoObject.GetComponent<FlockInfoDisplay>();
             if(flockInfoDisplay != null)
             {
-                SpawnedObject           spawnObject         = new SpawnedObject(gameObject, flockInfoDisplay, flock);
+                SpawnedObject           spawnObject         = new SpawnedObject(infoObject, flockInfoDisplay, flock);
 
                 // init with array of sprites
                 flockInfoDisplay.Initialize(flock, m_sizeIcons.Length > flock.EatLevel - 3 ? m_sizeIcons[flock.EatLevel - 3] : null);

@@ -25,12 +25,12 @@ public class LightProbeMerge : MonoBehaviour
         // Only the first group named exactly NameOfNewGroup is destroyed.
         if (RemoveExistingProbeGroup)
         {
-            LightProbeGroup[] gs = FindObjectsOfType<LightProbeGroup>();
-            for (int i = 0; i < gs.Length; ++i)
+            LightProbeGroup[] groups = FindObjectsOfType<LightProbeGroup>();
+            for (int i = 0; i < groups.Length; ++i)
             {
-                if (gs[i].name == NameOfNewGroup)
+                if (groups[i].name == NameOfNewGroup)
                 {
-                    DestroyImmediate(gs[i].gameObject);
+                    DestroyImmediate(groups[i].gameObject);
                     break;
                 }
             }
@@ -38,27 +38,27 @@ public class LightProbeMerge : MonoBehaviour
         else
         {
             // Tries "Name", then "Name_1", "Name_2" and so on until no existing group uses it.
-            bool validName = false;
+            bool nameTaken = false;
             do
             {
-                validName = false;
-                LightProbeGroup[] gs = FindObjectsOfType<LightProbeGroup>();
-                for (int i = 0; i < gs.Length; ++i)
+                nameTaken = false;
+                LightProbeGroup[] groups = FindObjectsOfType<LightProbeGroup>();
+                for (int i = 0; i < groups.Length; ++i)
                 {
-                    if (gs[i].name == newGroupName)
+                    if (groups[i].name == newGroupName)
                     {
                         newGroupName = NameOfNewGroup + "_" + nameRef.ToString();
                         ++nameRef;
-                        validName = true;
+                        nameTaken = true;
                         break;
                     }
                 }
-            } while (validName);
+            } while (nameTaken);
         }
         
 
         GameObject go = new GameObject();
-        LightProbeGroup lpd = go.AddComponent<LightProbeGroup>();
+        LightProbeGroup probeGroup = go.AddComponent<LightProbeGroup>();
         go.name = newGroupName;
 
         int probeTotal = 0;
@@ -84,6 +84,6 @@ public class LightProbeMerge : MonoBehaviour
 
         // The new group sits at the origin with identity rotation, so these world positions serve
         // as its local ones.
-        lpd.probePositions = probePositions;
+        probeGroup.probePositions = probePositions;
     }
 }

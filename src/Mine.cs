@@ -30,8 +30,8 @@ public class Mine : MonoBehaviour
   {
     if ( coll.gameObject.tag == "Shark" )
     {
-      GameObject prefab = ObjectPool.Instantiate( m_data.mineData.explosionPrefab );
-      prefab.transform.position = transform.position;
+      GameObject explosion = ObjectPool.Instantiate( m_data.mineData.explosionPrefab );
+      explosion.transform.position = transform.position;
       
       var payload = new Message.Payload.Explosion( transform.position, m_data.mineData.damageRadius, null, m_data.mineData.damageToApply, null );
       MessageSystem.Send( Message.ID.Explosion, payload );
@@ -44,16 +44,16 @@ public class Mine : MonoBehaviour
 
   private void OnExplosion( Message.ID message, Message.Payload payload )
   {
-    var explosionePayload = payload as Message.Payload.Explosion;
-    if ( explosionePayload == null ) return;
+    var explosionPayload = payload as Message.Payload.Explosion;
+    if ( explosionPayload == null ) return;
     
     // Reacts only to explosions whose context is this mine's own GameObject.
-    if ( explosionePayload.Context == m_mineContext )
+    if ( explosionPayload.Context == m_mineContext )
     {
-      GameObject prefab = ObjectPool.Instantiate( m_data.mineData.explosionPrefab );
-      prefab.transform.position = explosionePayload.Location;
+      GameObject explosion = ObjectPool.Instantiate( m_data.mineData.explosionPrefab );
+      explosion.transform.position = explosionPayload.Location;
 
-      if ( explosionePayload.Logic != null ) explosionePayload.Logic.Remove();
+      if ( explosionPayload.Logic != null ) explosionPayload.Logic.Remove();
       
       gameObject.SetActive( false );
     }

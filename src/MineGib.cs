@@ -85,11 +85,11 @@ public class MineGib : MonoBehaviour
     float timeElapsed = GameTime.time - m_startTime;
     // Normalised time along the dampening curve; a duration of 2 with 1 second elapsed evaluates
     // the curve at 0.5. A zero duration divides by zero.
-    float currentCurveTimePoisiton = timeElapsed / m_parent.DampeningDuration;
+    float currentCurveTimePosition = timeElapsed / m_parent.DampeningDuration;
     
-    m_rotationSpeed.x = m_cachedStartRotationSpeed.x * m_parent.DampeningCurve.Evaluate( currentCurveTimePoisiton );
-    m_rotationSpeed.y = m_cachedStartRotationSpeed.y * m_parent.DampeningCurve.Evaluate( currentCurveTimePoisiton );
-    m_rotationSpeed.z = m_cachedStartRotationSpeed.z * m_parent.DampeningCurve.Evaluate( currentCurveTimePoisiton );
+    m_rotationSpeed.x = m_cachedStartRotationSpeed.x * m_parent.DampeningCurve.Evaluate( currentCurveTimePosition );
+    m_rotationSpeed.y = m_cachedStartRotationSpeed.y * m_parent.DampeningCurve.Evaluate( currentCurveTimePosition );
+    m_rotationSpeed.z = m_cachedStartRotationSpeed.z * m_parent.DampeningCurve.Evaluate( currentCurveTimePosition );
     
     
     // check to kill myself

@@ -298,17 +298,17 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
 
                 // A limbo flock is released for disabling only when no active cell reports any
                 // fish for it; one hit keeps it waiting.
-                bool hasFishInAnyOcc = true;
+                bool noFishInActiveCells = true;
                 for (int a = 0; a < activeCells.Count; a++)
                 {
                     Bounds bounds = m_triggerColliders[activeCells[a]].bounds;
                     if (flock.IsAnyFishInsideOrOutsideBounds(bounds, true))
                     {
-                        hasFishInAnyOcc = false;
+                        noFishInActiveCells = false;
                         break;
                     }
                 }
-                if (hasFishInAnyOcc)
+                if (noFishInActiveCells)
                 {
                     flocksToRemoveFromLimbo.Add(flock);
                 }

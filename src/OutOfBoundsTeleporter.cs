@@ -46,8 +46,8 @@ public class OutOfBoundsTeleporter : MonoBehaviour
             // newCenterPos works out to this object's own position. The offset pulls it toward the
             // world origin by m_distanceFromCollision; for example, a position at (0,0,500) with
             // distance 100 gives (0,0,400).
-            Vector3 centerPostWorld = m_transform.position;
-            Vector3 diffPos = m_colliderPosition - centerPostWorld;
+            Vector3 centerPosWorld = m_transform.position;
+            Vector3 diffPos = m_colliderPosition - centerPosWorld;
             Vector3 newCenterPos = m_colliderPosition - diffPos;
             Vector3 offset = -newCenterPos.normalized * m_distanceFromCollision;
 

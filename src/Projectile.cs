@@ -15,7 +15,7 @@ public class Projectile : MonoBehaviour
   private float m_damage;
   
   private float m_sqrDistance;
-  private float m_spawnTime;
+  private float m_timeAlive;
   private Transform m_transform;
   private DataRef<Shark> m_shark = new DataRef<Shark>();
 
@@ -29,7 +29,7 @@ public class Projectile : MonoBehaviour
   /// </summary>
   void OnEnable()
   {
-    m_spawnTime = 0.0f;
+    m_timeAlive = 0.0f;
   }
   
   void Start()
@@ -53,8 +53,8 @@ public class Projectile : MonoBehaviour
       }
     }
 
-    m_spawnTime += GameTime.deltaTime;
-    if ( m_spawnTime > m_timeToLive )
+    m_timeAlive += GameTime.deltaTime;
+    if ( m_timeAlive > m_timeToLive )
     {
       ObjectPool.Destroy( gameObject );
     }

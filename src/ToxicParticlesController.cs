@@ -24,17 +24,17 @@ public class ToxicParticlesController : MonoBehaviour
         if(m_particleSystem)
         {
             // Squared distance, so it is compared against the squared range to skip a square root.
-            float distance = (Camera.main.transform.position - transform.position).sqrMagnitude;
+            float sqrDistance = (Camera.main.transform.position - transform.position).sqrMagnitude;
             // The flag makes Play and Stop run only on a change of side, not every frame.
             if(m_turnedOff)
             {
-                if(distance > (m_lowestRange * m_lowestRange))
+                if(sqrDistance > (m_lowestRange * m_lowestRange))
                 {
                     m_particleSystem.Play();
                     m_turnedOff = false;
                 }
             }
-            else if(distance < (m_lowestRange * m_lowestRange))
+            else if(sqrDistance < (m_lowestRange * m_lowestRange))
             {
                 m_particleSystem.Stop();
                 m_turnedOff = true;

@@ -194,12 +194,12 @@ public class Zone : MonoBehaviour
     {
         Gizmos.color = Color.red;
 
-        var temp = transform.position;
+        var surface = transform.position;
         // Line from a fixed height of 50 down to the seabed level.
-        temp.y = 50.0f; // Magic sea level
-        var floor = temp;
+        surface.y = 50.0f; // Magic sea level
+        var floor = surface;
         floor.y = SeaBedLevel;
 
-        Gizmos.DrawLine(temp, floor);
+        Gizmos.DrawLine(surface, floor);
     }
 }

@@ -326,11 +326,11 @@ public class ZoneDetector : MonoBehaviour
 					 // Depth is measured from y = 50. E.g. shark at y = 20 and sea bed at y = -50:
 					 // 30 / 100 gives ratio 0.3 on the fog gradient, clamped to 0..1.
 					 float sharkDepth = Mathf.Abs(50 - m_shark.Data.transform.position.y);
-					 float relitiveSeaBedLevel = Mathf.Abs(50 - m_currentZone.SeaBedLevel);
-					 float depthRatio = Mathf.Clamp01(sharkDepth / relitiveSeaBedLevel);
-					 Color fogFrade = m_currentZone.FogGradient.Evaluate(depthRatio);
+					 float relativeSeaBedLevel = Mathf.Abs(50 - m_currentZone.SeaBedLevel);
+					 float depthRatio = Mathf.Clamp01(sharkDepth / relativeSeaBedLevel);
+					 Color depthFogColour = m_currentZone.FogGradient.Evaluate(depthRatio);
 	
-					 fogColour = fogFrade;
+					 fogColour = depthFogColour;
 	
 					 m_fogColour.Set(fogColour, () =>
 					 {

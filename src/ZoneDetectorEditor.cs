@@ -201,11 +201,11 @@ public class ZoneDetectorEditor : MonoBehaviour
 			// Same depth tint as the runtime detector, but measured from the preview transform and
 			// applied every frame with no blend.
 			float sharkDepth = Mathf.Abs(50 - transform.position.y);
-			float relitiveSeaBedLevel = Mathf.Abs(50 - m_currentZone.SeaBedLevel);
-			float depthRatio = Mathf.Clamp01(sharkDepth / relitiveSeaBedLevel);
-			Color fogFrade = m_currentZone.FogGradient.Evaluate(depthRatio);
+			float relativeSeaBedLevel = Mathf.Abs(50 - m_currentZone.SeaBedLevel);
+			float depthRatio = Mathf.Clamp01(sharkDepth / relativeSeaBedLevel);
+			Color depthFogColour = m_currentZone.FogGradient.Evaluate(depthRatio);
 
-			fogColour = fogFrade;
+			fogColour = depthFogColour;
 
 			Fog.Color = fogColour;
 
