@@ -17,8 +17,8 @@ public class LoadingAudio : MonoBehaviour
 	[SerializeField] float m_fadeInTime = 0.5f;
 	[SerializeField] float m_fadeOutTime = 1.0f;
 
-	static LoadingAudio m_instance;
-	public static LoadingAudio Instance { get { return m_instance; } }
+	static LoadingAudio s_instance;
+	public static LoadingAudio Instance { get { return s_instance; } }
 
 	Action m_callback;
 	bool m_destroy, m_fading;
@@ -27,13 +27,13 @@ public class LoadingAudio : MonoBehaviour
 	protected void Awake()
 	{
 		// A second instance destroys itself so only the first survives.
-		if (m_instance != null)
+		if (s_instance != null)
 		{
 			Destroy(gameObject);
 			return;
 		}
 
-		m_instance = this;
+		s_instance = this;
 
 		// Starts silent so FadeIn controls the rise from zero.
 		m_audio.volume = 0.0f;
@@ -84,7 +84,7 @@ public class LoadingAudio : MonoBehaviour
 		if (m_destroy)
 		{
 			// Clear the instance
-			m_instance = null;
+			s_instance = null;
 
 			// Destory
 			Destroy(gameObject);

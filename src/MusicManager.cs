@@ -159,15 +159,15 @@ public class MusicManager : UnityEngine.MonoBehaviour
     //Plays a sting. If volume omitted, uses the sting's default values
     void PlaySting(Stings sting, float volume = -1f)
     {
-        UnityEngine.AudioClip se = null;
+        UnityEngine.AudioClip stingClip = null;
         switch (sting)
         {
             case Stings.GameReady:
-                se = m_gameReadySting;
+                stingClip = m_gameReadySting;
                 break;
 						
             case Stings.GameOver:
-                se = m_gameOverSting;
+                stingClip = m_gameOverSting;
                 // A game over also plays one random shark death clip at m_sharkDeathVolume
                 // alongside the sting. Random.Range with int bounds excludes the upper bound, so
                 // the index stays in range, but an empty array would throw.
@@ -177,11 +177,11 @@ public class MusicManager : UnityEngine.MonoBehaviour
                 break;
         }
         
-        if (se != null)
+        if (stingClip != null)
         {
             // Stings and death clips go through the same AudioSource as the music, so they still
             // play after OnSharkDeath stops the track.
-            m_audio.PlayOneShot(se, volume != -1f ? volume : m_stingsDefaultVolume);
+            m_audio.PlayOneShot(stingClip, volume != -1f ? volume : m_stingsDefaultVolume);
         }
     }
 

@@ -74,7 +74,7 @@ public class ParticleParentSpinner : MonoBehaviour {
 			StartCoroutine(UpdateSpinner());
 		}
 	}
-	private void OnHUDDisable(Message.ID message, Message.Payload payloa)
+	private void OnHUDDisable(Message.ID message, Message.Payload payload)
 	{
 		// Explore mode removes the spinner for good rather than hiding it.
 		Destroy(gameObject);

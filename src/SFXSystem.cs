@@ -158,18 +158,18 @@ public class SFXSystem : MonoBehaviour
         // dropped.
         if(!isPlaying)
         {
-            int lowestPriority = -1;
+            int lowestPriorityIndex = -1;
             for(int i = 0; i < m_audioSources.Length; ++i)
             {
-                if(lowestPriority < 0 || m_audioSources[lowestPriority].Value > m_audioSources[i].Value)
+                if(lowestPriorityIndex < 0 || m_audioSources[lowestPriorityIndex].Value > m_audioSources[i].Value)
                 {
-                    lowestPriority = i;
+                    lowestPriorityIndex = i;
                 }
             }
             
-            if(m_audioSources[lowestPriority].Value < priority)
+            if(m_audioSources[lowestPriorityIndex].Value < priority)
             {
-                PlayInternal(clip, pitchAdjustment, volume, priority, m_audioSources[lowestPriority], duration);
+                PlayInternal(clip, pitchAdjustment, volume, priority, m_audioSources[lowestPriorityIndex], duration);
             }
         }
     }
