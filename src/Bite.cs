@@ -38,8 +38,7 @@ public class Bite : FishBehaviour<Bite>
 	{
 		if(DebugDamageDisplay.Instance)
 		{
-			// Start the bite clip and queue the return to swimming once the clip's length has
-			// elapsed.
+			// The fish no longer shows as an attacker in the debug damage display.
 			DebugDamageDisplay.Instance.UnregisterAttacker(fish);
 		}
 	}
