@@ -18,9 +18,9 @@ class FishThread
 
     public bool ContainsFish(FishLogic fish)
     {
-        foreach (var _fish in m_fishLogicList)
+        foreach (var listedFish in m_fishLogicList)
         {
-            if (ReferenceEquals(_fish, fish ))
+            if (ReferenceEquals(listedFish, fish ))
             {
                 return true;
             }
@@ -31,8 +31,6 @@ class FishThread
 
     public void Update( float dt )
     {
-        int fishActiveCount = 0;
-
         for( int i = 0; i < m_fishLogicList.Count; ++i )
         {
             FishLogic fish = m_fishLogicList[i];

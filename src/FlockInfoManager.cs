@@ -252,11 +252,11 @@ public class FlockInfoManager : MonoBehaviour
         {
             flock.DisplayingFlockInfo = true;
 
-            GameObject                  gameObject          = ObjectPool.Instantiate(m_prefab);
-            FlockInfoDisplay            flockInfoDisplay    = gameObject.GetComponent<FlockInfoDisplay>();
+            GameObject                  infoObject          = ObjectPool.Instantiate(m_prefab);
+            FlockInfoDisplay            flockInfoDisplay    = infoObject.GetComponent<FlockInfoDisplay>();
             if(flockInfoDisplay != null)
             {
-                SpawnedObject           spawnObject         = new SpawnedObject(gameObject, flockInfoDisplay, flock);
+                SpawnedObject           spawnObject         = new SpawnedObject(infoObject, flockInfoDisplay, flock);
 
                 // init with array of sprites
                 flockInfoDisplay.Initialize(flock, m_sizeIcons.Length > flock.EatLevel - 3 ? m_sizeIcons[flock.EatLevel - 3] : null);
@@ -298,7 +298,7 @@ public class FlockInfoManager : MonoBehaviour
             float dotProd = Vector3.Dot(m_cameraTransform.forward.normalized, flockToCameraDir.normalized);
             // fov is a cosine threshold; for example, 0.7 accepts directions within about 45
             // degrees of the camera forward.
-            if(Vector3.Dot(m_cameraTransform.forward.normalized, flockToCameraDir.normalized) > fov)
+            if(dotProd > fov)
             {
                 return true;
             }

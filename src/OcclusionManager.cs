@@ -186,9 +186,9 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
             int z = i / (m_occlusionExtentX * m_occlusionExtentY);
 
             // The position of the current object
-            Vector3 currentPos = m_occlusionCentrePos + new Vector3((float)(m_occlusionSize.x * x), 
-                                                                    (float) (m_occlusionSize.y * y), 
-                                                                    (float) (m_occlusionSize.z * z));
+            Vector3 currentPos = m_occlusionCentrePos + new Vector3(m_occlusionSize.x * x, 
+                                                                    m_occlusionSize.y * y, 
+                                                                    m_occlusionSize.z * z);
 
             // Centres the grid on m_occlusionCentrePos, so cell 0 sits at centre minus
             // halfOcclusionSize.
@@ -298,17 +298,17 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
 
                 // A limbo flock is released for disabling only when no active cell reports any
                 // fish for it; one hit keeps it waiting.
-                bool hasFishInAnyOcc = true;
+                bool noFishInActiveCells = true;
                 for (int a = 0; a < activeCells.Count; a++)
                 {
                     Bounds bounds = m_triggerColliders[activeCells[a]].bounds;
                     if (flock.IsAnyFishInsideOrOutsideBounds(bounds, true))
                     {
-                        hasFishInAnyOcc = false;
+                        noFishInActiveCells = false;
                         break;
                     }
                 }
-                if (hasFishInAnyOcc)
+                if (noFishInActiveCells)
                 {
                     flocksToRemoveFromLimbo.Add(flock);
                 }
@@ -433,9 +433,9 @@ public class OcclusionManager : GameSingleton<OcclusionManager>
             int z = i / (m_occlusionExtentX * m_occlusionExtentY);
 
             // The position of the current object
-            Vector3 currentPos = m_occlusionCentrePos + new Vector3((float)(m_occlusionSize.x * x), 
-                                                                    (float)(m_occlusionSize.y * y), 
-                                                                    (float)(m_occlusionSize.z * z));
+            Vector3 currentPos = m_occlusionCentrePos + new Vector3(m_occlusionSize.x * x, 
+                                                                    m_occlusionSize.y * y, 
+                                                                    m_occlusionSize.z * z);
             currentPos = currentPos - halfOcclusionSize;
 
 
