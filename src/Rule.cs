@@ -96,7 +96,7 @@ public abstract class IRule
   /// </summary>
   public static bool HasFloatValue( Type type )
   {
-    bool rule = false;
+    bool hasFloat = false;
     
     if ( s_factories.ContainsKey( type ) )
     {
@@ -104,11 +104,11 @@ public abstract class IRule
       object[] attributes = ruleType.GetCustomAttributes( typeof( HasFloatAttribute ), true );
       if ( attributes.Length > 0 )
       {
-        rule = true;
+        hasFloat = true;
       }
     }
         
-    return rule;
+    return hasFloat;
   }
 
   /// <summary>

@@ -129,10 +129,10 @@ class RuleFishDamage : Rule<RuleFishDamage>
                     {
                         // Leftover poison is folded into the new duration: 2 dps with 3 s left
                         // gives 6, spread over a new 5 s adds 1.2 dps to the new rate.
-                        float remainingDamageTimeRemaining = 
+                        float damageTimeRemaining = 
                             m_damageDuration - (GameTime.time - m_damageOverTimeStart);
 
-                        float remainingDamageOverTime = m_damagePerSecond * remainingDamageTimeRemaining;
+                        float remainingDamageOverTime = m_damagePerSecond * damageTimeRemaining;
 
                         m_damagePerSecond = remainingDamageOverTime / poison.DamageDuration;
                         m_damagePerSecond += poison.TotalDamage / poison.DamageDuration;

@@ -104,20 +104,20 @@ public class RuleLogGameplay : Rule<RuleLogGameplay>
         }
 
         Camera cam = Camera.main;
-        var m_frame = new Frame();
-        m_frame.Time = GameTime.time;
-        if (cam) m_frame.Position = cam.transform.position;
+        var frame = new Frame();
+        frame.Time = GameTime.time;
+        if (cam) frame.Position = cam.transform.position;
         // Missing data leaves that column at its default of zero.
-        if (m_currentShark.IsValid) m_frame.Shark = m_currentShark.Data.Type;
-        if (m_experience.IsValid) m_frame.XP = m_experience.Data.Value;
+        if (m_currentShark.IsValid) frame.Shark = m_currentShark.Data.Type;
+        if (m_experience.IsValid) frame.XP = m_experience.Data.Value;
         if (m_health.IsValid)
         {
-            m_frame.Health = m_health.Data.Value;
-            m_frame.MaxHealth = m_health.Data.Max;
+            frame.Health = m_health.Data.Value;
+            frame.MaxHealth = m_health.Data.Max;
         }
-        if (m_score.IsValid) m_frame.Score = m_score.Data.Value;
-        if (m_fishCount.IsValid) m_frame.NoFish = m_fishCount.Data.Value;
+        if (m_score.IsValid) frame.Score = m_score.Data.Value;
+        if (m_fishCount.IsValid) frame.NoFish = m_fishCount.Data.Value;
 
-        m_thread.CommitFrame(m_frame);
+        m_thread.CommitFrame(frame);
     }
 }

@@ -47,11 +47,11 @@ class RuleUnlockSharkWithMissions : Rule<RuleUnlockSharkWithMissions>
             if (!SaveData.Instance.IsSharkUnlocked(m_nextSharks[0]))
             {
                 SFXSystem.Send(SFXSystem.AudioCue.LevelUp, null);
-                Message.Payload tmp = new Message.Payload.SpawnShark(m_nextSharks[0]);
+                Message.Payload spawnShark = new Message.Payload.SpawnShark(m_nextSharks[0]);
 
                 // One payload is used for both LevelUp, which saves the unlock, and SpawnShark.
-                MessageSystem.Send(Message.ID.LevelUp, tmp);
-                MessageSystem.Send(Message.ID.SpawnShark, tmp);
+                MessageSystem.Send(Message.ID.LevelUp, spawnShark);
+                MessageSystem.Send(Message.ID.SpawnShark, spawnShark);
                 GameSingleton<Gameplay>.Instance.currentShark = m_nextSharks[0];
                 m_nextSharks.RemoveAt(0);
             }
