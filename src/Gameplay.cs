@@ -262,7 +262,7 @@ public class Gameplay : GameSingleton<Gameplay>
     /// </summary>
     public Transform GetClosestReset()
     {
-        int closetIndex = 0;
+        int closestIndex = 0;
         
         if (m_shark.IsValid)
         {
@@ -277,11 +277,11 @@ public class Gameplay : GameSingleton<Gameplay>
                 if (checkDist < distance)
                 {
                     distance = checkDist;
-                    closetIndex = i;
+                    closestIndex = i;
                 }
             }
 
-            return m_outOfBoundsResets[closetIndex];
+            return m_outOfBoundsResets[closestIndex];
         }
         else
         {
@@ -296,7 +296,7 @@ public class Gameplay : GameSingleton<Gameplay>
     /// </summary>
     public Transform GetClosestResultsPosition()
     {
-        int closetIndex = 0;
+        int closestIndex = 0;
 
         if (m_resultsPoints.Length > 0)
         {
@@ -309,7 +309,7 @@ public class Gameplay : GameSingleton<Gameplay>
                 if (checkDist < distance)
                 {
                     distance = checkDist;
-                    closetIndex = i;
+                    closestIndex = i;
                 }
             }
         }
@@ -318,7 +318,7 @@ public class Gameplay : GameSingleton<Gameplay>
             return m_resultsTransform;
         }
 
-        return m_resultsPoints[closetIndex];
+        return m_resultsPoints[closestIndex];
     }
     
     private void Start()

@@ -195,14 +195,14 @@ public class PlayerInput : MonoBehaviour
                     case global::PlayerInput.Mapping.ButtonMode.AxisUp:
                         {
                             string axisName = mapping.Axis;
-                            float axisfloat = Input.GetAxis(axisName);
-                            bool AxisTooSmall = false;
+                            float axisValue = Input.GetAxis(axisName);
+                            bool axisPastThreshold = false;
                             // Passes only when the sign matches the chosen end and the magnitude
                             // is above 0.9. For example, -0.95 passes for a negative mapping and
                             // fails for a positive one.
-                            if (mapping.CheckNegative == axisfloat < 0 && Mathf.Abs(axisfloat) > 0.9f)
+                            if (mapping.CheckNegative == axisValue < 0 && Mathf.Abs(axisValue) > 0.9f)
                             {
-                                AxisTooSmall = true;
+                                axisPastThreshold = true;
                                 // Membership in m_axisDown makes Axis fire once per push past the
                                 // threshold, not on every frame.
                                 if (!m_axisDown.Contains(mapping))
@@ -216,7 +216,7 @@ public class PlayerInput : MonoBehaviour
                             }
 
                             //Axis under threshold
-                            if (!AxisTooSmall && m_axisDown.Contains(mapping))
+                            if (!axisPastThreshold && m_axisDown.Contains(mapping))
                             {
                                 m_axisDown.Remove(mapping);
                                 if (mapping.Mode == global::PlayerInput.Mapping.ButtonMode.AxisUp)
