@@ -63,10 +63,10 @@ public class LookBendBehaviour : AnimationBehaviour<LookBendBehaviour>
             Vector3 difference = prevRot - currentRot;
 
             // bendRigidity scales yaw and roll change since the previous frame independently.
-            float realValueToUse = (difference.y) * (bendRigidity.y);
-            float extraRot = (difference.z) * (bendRigidity.z);
+            float yawChange = (difference.y) * (bendRigidity.y);
+            float rollChange = (difference.z) * (bendRigidity.z);
 
-            Quaternion result = Quaternion.AngleAxis(extraRot, Vector3.forward) * Quaternion.AngleAxis(realValueToUse, rotationAxis);
+            Quaternion result = Quaternion.AngleAxis(rollChange, Vector3.forward) * Quaternion.AngleAxis(yawChange, rotationAxis);
 
 
         }

@@ -360,28 +360,28 @@ public class Shark : MonoBehaviour
             Vector3 lookatPosition = (LookatTransform.position - transform.position).normalized;
 
             //Avoid focusPosition dir which is close to lookatPosition dir
-            Quaternion uptoThis = Quaternion.identity;
-            uptoThis.SetLookRotation(lookatPosition, PlayerUp.up);
-            Quaternion all = Quaternion.identity;
+            Quaternion towardLookat = Quaternion.identity;
+            towardLookat.SetLookRotation(lookatPosition, PlayerUp.up);
+            Quaternion towardTarget = Quaternion.identity;
 
             // Within one unit of the target the direction is too short to give a stable look
             // rotation, so the target half stays at identity and the blend leans on the look point
             // instead.
             if (focusDistance > 1)
             {
-                all.SetLookRotation(focusPosition, PlayerUp.up);
+                towardTarget.SetLookRotation(focusPosition, PlayerUp.up);
             }
             // Blend weight grows with distance to the steering target: at 25 units the shark faces
             // a quarter of the way from the look point toward the target, and at 100 or more it
             // faces the target fully. Past 100 the weight exceeds 1, which Slerp clamps.
-            Quaternion final = Quaternion.Slerp(uptoThis, all, focusDistance / 100);
+            Quaternion facing = Quaternion.Slerp(towardLookat, towardTarget, focusDistance / 100);
 
             // Turn speed scales with how far away the target is: 0.1 at zero distance, 1.1 at 12
             // units, 2.1 at 24. Swim multiplies this into velocity, so the shark closes a distant
             // target faster.
             m_turnSpeedModifier = 0.1f + focusDistance / 12;
 
-            transform.rotation = Quaternion.Slerp(transform.rotation, final, m_lookSpeed);
+            transform.rotation = Quaternion.Slerp(transform.rotation, facing, m_lookSpeed);
 
             if (m_oversteerPivot.Pivot)
             {
@@ -615,9 +615,9 @@ public class Shark : MonoBehaviour
     {
         if (LookatTransform)
         {
-            Delegates.RetAction<float, float, float, Delegates.RetAction<bool>, float> functor = (angle, factor, max, test) =>
+            Delegates.RetAction<float, float, float, Delegates.RetAction<bool>, float> bendAngle = (angle, factor, max, isNegative) =>
               {
-                  if (test())
+                  if (isNegative())
                       angle = -angle;
                   angle = (angle * Mathf.Rad2Deg) * factor;
                   // Clamps the bend angle in degrees to plus or minus max while keeping its sign.
@@ -631,8 +631,8 @@ public class Shark : MonoBehaviour
             float x = Mathf.Atan(Mathf.Abs(relativePos.x) / relativePos.z);
             float y = Mathf.Atan(Mathf.Abs(relativePos.y) / relativePos.z);
 
-            x = functor(x, m_bendFactorHorizontal, m_bendMaxAmountHorizontal, () => relativePos.x < 0);
-            y = functor(y, m_bendFactorVertical, m_bendMaxAmountVertical, () => relativePos.y < 0);
+            x = bendAngle(x, m_bendFactorHorizontal, m_bendMaxAmountHorizontal, () => relativePos.x < 0);
+            y = bendAngle(y, m_bendFactorVertical, m_bendMaxAmountVertical, () => relativePos.y < 0);
 
             // Track them seperately so their axes don't interfere with each other.
             Quaternion rotY = Quaternion.AngleAxis(x, Vector3.up);
@@ -957,10 +957,10 @@ public class Shark : MonoBehaviour
         // Disabling movement freezes Swim's assignment of Speed, letting the coroutine reduce it.
         m_movementDisabled = true;
 
-        Message.Payload.SharkDeath obj = payload as Message.Payload.SharkDeath;
-        if (obj != null)
+        Message.Payload.SharkDeath sharkDeath = payload as Message.Payload.SharkDeath;
+        if (sharkDeath != null)
         {
-            if (obj.AttackerName == "Mine")
+            if (sharkDeath.AttackerName == "Mine")
             {
                 GameObject gibs = ObjectPool.Instantiate(m_gibParticleGO);
                 gibs.transform.position = this.transform.position;
@@ -969,7 +969,7 @@ public class Shark : MonoBehaviour
                 if (m_renderer != null)
                     m_renderer.enabled = false;
             }
-            else if (obj.AttackerName == "Killer Whale")
+            else if (sharkDeath.AttackerName == "Killer Whale")
             {
                 GameObject gibs = ObjectPool.Instantiate(m_gibParticleGO);
                 gibs.transform.position = this.transform.position;
@@ -978,7 +978,7 @@ public class Shark : MonoBehaviour
                 if (m_renderer != null)
                     m_renderer.enabled = false;
             }
-            else if(obj.AttackerName == "Shark")
+            else if(sharkDeath.AttackerName == "Shark")
             {
                 GameObject gibs = ObjectPool.Instantiate(m_gibParticleGO);
                 gibs.transform.position = this.transform.position;

@@ -422,10 +422,10 @@ public class SharkAnimationController : MonoBehaviour
 
                 // Absolute values decide the dominant axis; a perfect diagonal, such as (0.707,
                 // 0.707), counts as horizontal.
-                float posX = deltaDir.x < 0f ? deltaDir.x * -1f : deltaDir.x;
-                float posY = deltaDir.y < 0f ? deltaDir.y * -1f : deltaDir.y;
+                float absX = deltaDir.x < 0f ? deltaDir.x * -1f : deltaDir.x;
+                float absY = deltaDir.y < 0f ? deltaDir.y * -1f : deltaDir.y;
 
-                if (posX >= posY) // Swipe hoizontally
+                if (absX >= absY) // Swipe hoizontally
                 {
                     if (deltaDir.x > 0f)
                     {
@@ -488,7 +488,7 @@ public class SharkAnimationController : MonoBehaviour
         {
             if (GvrController.AppButtonUp || Input.GetKeyUp(KeyCode.N))
             {
-                bool fireRay = true;
+                bool pathClear = true;
 
                 if (m_shark.IsValid)
                 {
@@ -509,12 +509,12 @@ public class SharkAnimationController : MonoBehaviour
                         // clears it.
                         if (hit.collider.gameObject.tag == "OutOfBounds" || hit.collider.gameObject.tag == "Environment")
                         {
-                            fireRay = false;
+                            pathClear = false;
                         }
                     }
                 }
 
-                if (fireRay)
+                if (pathClear)
                 {
                     if (m_mechController && MechController.IsInIdle())
                     {
@@ -913,20 +913,20 @@ public class SharkAnimationController : MonoBehaviour
 
     private bool IsCloserToZero(float a, float b)
     {
-        float A = a;
-        float B = b;
+        float absA = a;
+        float absB = b;
 
-        if (A < 0f)
+        if (absA < 0f)
         {
-            A = A * -1f;
+            absA = absA * -1f;
         }
 
-        if (B < 0f)
+        if (absB < 0f)
         {
-            B = B * -1f;
+            absB = absB * -1f;
         }
 
-        if (A < B)
+        if (absA < absB)
         {
             return true;
         }

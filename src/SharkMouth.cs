@@ -15,15 +15,15 @@ public class SharkMouth : MonoBehaviour
             return;
         }
 
-        Edible shit = other.GetComponent<Edible>();
+        Edible edible = other.GetComponent<Edible>();
         // The shark decides through CanBeEaten, so an object it refuses passes through untouched.
-        if(shit && shit.CanBeEaten(m_parentShark))
+        if(edible && edible.CanBeEaten(m_parentShark))
         {
             // Shrinking to zero and disabling the collider keeps a single object from being eaten
             // again on a later trigger.
-            shit.transform.localScale = Vector3.zero;
+            edible.transform.localScale = Vector3.zero;
             other.enabled = false;
-            m_parentShark.Eat(shit.Values,transform.position, shit.edible);
+            m_parentShark.Eat(edible.Values,transform.position, edible.edible);
         }
     }
 }

@@ -44,11 +44,11 @@ void LateUpdate()
                 // the last frame set.
                 if (hit.collider.gameObject.tag == "OutOfBounds" || hit.collider.gameObject.tag == "Environment")
                 {
-                    Vector3 vec1 = hit.point - transform.position;
+                    Vector3 sharkToHit = hit.point - transform.position;
                     // Two cross products project the ray onto the hit plane: perp2 lies in the
                     // surface and points along the ray's direction across it. A ray straight along
                     // the normal gives a zero vector.
-                    Vector3 perp1 = Vector3.Cross(vec1, hit.normal);
+                    Vector3 perp1 = Vector3.Cross(sharkToHit, hit.normal);
                     Vector3 perp2 = Vector3.Cross(hit.normal, perp1);
                     m_tangentVec = perp2;
 
@@ -86,8 +86,8 @@ void LateUpdate()
         {
             if (hit.collider.gameObject.tag == "OutOfBounds" || hit.collider.gameObject.tag == "Environment")
             {
-                Vector3 vec1 = hit.point - transform.position;
-                Vector3 perp1 = Vector3.Cross(vec1, hit.normal);
+                Vector3 sharkToHit = hit.point - transform.position;
+                Vector3 perp1 = Vector3.Cross(sharkToHit, hit.normal);
                 Vector3 perp2 = Vector3.Cross(hit.normal, perp1);
                 
                 Gizmos.color = Color.red;

@@ -244,7 +244,7 @@ public class SharkSpawner : MonoBehaviour
         DataProvider.Provide<Shark>(m_shark);
     }
 
-    private void OnSpawnShark(Message.ID messge, Message.Payload payload)
+    private void OnSpawnShark(Message.ID message, Message.Payload payload)
     {
         if (payload != null)
         {
@@ -313,7 +313,7 @@ public class SharkSpawner : MonoBehaviour
         m_spawningShark = false;
     }
 
-    private void OnSetSpawnPoint(Message.ID messge, Message.Payload payload)
+    private void OnSetSpawnPoint(Message.ID message, Message.Payload payload)
     {
         // Any message without a transform clears the override, so spawns go back to this object's
         // own position.
@@ -326,7 +326,7 @@ public class SharkSpawner : MonoBehaviour
         }
     }
 
-    private void OnDespawnShark(Message.ID messge, Message.Payload payload)
+    private void OnDespawnShark(Message.ID message, Message.Payload payload)
     {
         Message.Payload.DespawnShark despawnRequest = payload as Message.Payload.DespawnShark;
         if (despawnRequest != null)
@@ -343,7 +343,7 @@ public class SharkSpawner : MonoBehaviour
         }
     }
 
-    private void OnRelinkShark(Message.ID messge, Message.Payload payload)
+    private void OnRelinkShark(Message.ID message, Message.Payload payload)
     {
         Message.Payload.NewShark relinkRequest = payload as Message.Payload.NewShark;
         if (relinkRequest != null)

@@ -26,7 +26,7 @@ namespace HSVR
 		public bool activateKeyboardControls = true;
 		List<Vector3> m_PrevPositions = new List<Vector3> ();
 		List<Vector3> m_NewPositions = new List<Vector3>  ();
-		List<Quaternion> m_StartPosisions;
+		List<Quaternion> m_startRotations;
 		// Use this for initialization
 		void Start ()
 		{
@@ -42,10 +42,10 @@ namespace HSVR
 				childTransform.Add (nextChild);
 			}
 
-			m_StartPosisions = new List<Quaternion>();
+			m_startRotations = new List<Quaternion>();
 			foreach (Transform child in childTransform)
 			{
-				m_StartPosisions.Add(child.localRotation);
+				m_startRotations.Add(child.localRotation);
 			}
 
 			// The sway and the attack pose are both applied on top of this rest rotation, so the
@@ -144,7 +144,7 @@ namespace HSVR
                     m_NewPositions[i] = m_NewPositions[i-1] + PrevDir * distToKeep;
 
                     // Update the local Rotations
-                    Quaternion preferredRotation = m_StartPosisions[i-1];
+                    Quaternion preferredRotation = m_startRotations[i-1];
 					Quaternion newRotation = Quaternion.LookRotation(m_NewPositions[i] - m_NewPositions[i-1], lastUp);
 				}
 			}
