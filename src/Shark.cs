@@ -423,8 +423,7 @@ public class Shark : MonoBehaviour
 
             // The curve is sampled with the absolute angle, so the same pivot response applies
             // when turning left or right. The sign comes only from the angle itself.
-            Quaternion q = Quaternion.Euler(Vector3.up * (angle * m_oversteerPivot.Factor.Evaluate(Mathf.Abs(angle))));
-            return q;
+            return Quaternion.Euler(Vector3.up * (angle * m_oversteerPivot.Factor.Evaluate(Mathf.Abs(angle))));
         
     }
 
@@ -444,8 +443,7 @@ public class Shark : MonoBehaviour
         {
             angle += m_controllerOversteerFactor * m_camera.Data.ControllerRotation.x;
         }
-        Quaternion q = Quaternion.Euler(Vector3.right * (angle * m_oversteerPivot.Factor.Evaluate(Mathf.Abs(angle))));
-        return q;
+        return Quaternion.Euler(Vector3.right * (angle * m_oversteerPivot.Factor.Evaluate(Mathf.Abs(angle))));
     }
 
     Quaternion OverRoll()
@@ -456,8 +454,7 @@ public class Shark : MonoBehaviour
             angle = m_controllerOversteerFactor * m_camera.Data.ControllerRotation.z;
         }
 
-        Quaternion q = Quaternion.Euler(Vector3.forward * (angle * m_oversteerPivot.Factor.Evaluate(Mathf.Abs(angle))));
-        return q;
+        return Quaternion.Euler(Vector3.forward * (angle * m_oversteerPivot.Factor.Evaluate(Mathf.Abs(angle))));
     }
 
     void Swim()
@@ -622,7 +619,7 @@ public class Shark : MonoBehaviour
                   angle = (angle * Mathf.Rad2Deg) * factor;
                   // Clamps the bend angle in degrees to plus or minus max while keeping its sign.
                   // For example 20 degrees times a factor of 2 gives 40, which is clamped to 30.
-                  angle = Mathf.Abs(angle) > max ? Mathf.Sign(angle) * (float)max : angle;
+                  angle = Mathf.Abs(angle) > max ? Mathf.Sign(angle) * max : angle;
                   return angle;
               };
 

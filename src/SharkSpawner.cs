@@ -203,8 +203,7 @@ public class SharkSpawner : MonoBehaviour
             if (prefab.Type == type)
             {
                 m_currentType = type;
-                Shark shark = SpawnShark(prefab.Prefab, type);
-                return shark;
+                return SpawnShark(prefab.Prefab, type);
             }
         }
 
@@ -217,8 +216,7 @@ public class SharkSpawner : MonoBehaviour
 			if (prefab.Type == type)
 			{
 				m_currentType = type;
-				Shark shark = SpawnShark(prefab.Prefab, type, position, rotation);
-				return shark;
+				return SpawnShark(prefab.Prefab, type, position, rotation);
 			}
 		}
 		
