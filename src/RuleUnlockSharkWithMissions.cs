@@ -13,7 +13,7 @@ class RuleUnlockSharkWithMissions : Rule<RuleUnlockSharkWithMissions>
     {
         // Candidates are the shark types with enum values 3 to 7 that are higher than the selected
         // shark, so the list is ordered from lowest to highest.
-        for(int i=3; i<8; ++i)
+        for(int i=(int)Shark.SharkType.START; i<(int)Shark.SharkType.MAX; ++i)
         {
             if(i > (int)GameSingleton<Gameplay>.Instance.selectedShark.Type)
                 m_nextSharks.Add((Shark.SharkType)(i));

@@ -857,7 +857,7 @@ public class Shark : MonoBehaviour
         List<FishFlock> allFishFlocks = GameSingleton<FishManager>.Instance.FishFlock;
 
         // Max distance the shark is able to see to.
-        float maxSqrDistance = 20.0f * 20.0f;
+        float maxSqrDistance = sk_interestRadius * sk_interestRadius;
 
         // First gather spheres that overlap with
         List<FishFlock> flocksInRadius = new List<FishFlock>();
