@@ -20,7 +20,7 @@ public class RuleOutOfBounds : Rule<RuleOutOfBounds>
     private float m_fadeinTimer;
     private float m_fadeoutTimer;
     /// <summary>
-    /// Written when a transition starts but never read in the shown code.
+    /// Written when a transition starts but never read.
     /// </summary>
     private float m_lastOutOfBounds;
     private float m_fadeDuration = 0.25f;
@@ -29,7 +29,7 @@ public class RuleOutOfBounds : Rule<RuleOutOfBounds>
     private DataRef<Shark> m_shark = new DataRef<Shark>();
 
     /// <summary>
-    /// Not read by the shown code; the transition starts as soon as the location message arrives.
+    /// Never read; the transition starts as soon as the location message arrives.
     /// </summary>
     private float m_outOfBoundsDelay = 3.0f;
 

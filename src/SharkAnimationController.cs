@@ -43,7 +43,7 @@ public class SharkAnimationController : MonoBehaviour
     private AnimationClip m_exitBoostAnim;
 
     /// <summary>
-    /// Assigned in Perform180Turn but never read in the shown code; the 180 interval delay is not
+    /// Assigned in Perform180Turn but never read; the 180 interval delay is not
     /// enforced here.
     /// </summary>
     private float m_180LastTime = 0f;
