@@ -461,8 +461,7 @@ public class Shark : MonoBehaviour
     {
         if (TargetTransform != null)
         {
-            Vector3 displacement = new Vector3();
-            displacement = (TargetTransform.position - transform.position);
+            Vector3 displacement = (TargetTransform.position - transform.position);
             float magnitude = displacement.magnitude;
 
             // Speed only follows the base speed while movement is enabled. While movement is
