@@ -70,11 +70,11 @@ public class PlayerInput : MonoBehaviour
 
         [SerializeField]
         [Tooltip("How the mapping is to be treated")]
-        private ButtonMode m_mode = global::PlayerInput.Mapping.ButtonMode.Down;
+        private ButtonMode m_mode = ButtonMode.Down;
 
         [SerializeField]
         [Tooltip("Give a name for the Inspector list (should be the same than the command)")]
-        private string m_name = global::PlayerInput.Command.Max.ToString();
+        private string m_name = Command.Max.ToString();
 
         [SerializeField]
         [Tooltip ("The command to call when the button is pressed")]
@@ -169,7 +169,7 @@ public class PlayerInput : MonoBehaviour
                 // Check if key is down
                 switch (mapping.Mode)
                 {
-                    case global::PlayerInput.Mapping.ButtonMode.Down:
+                    case Mapping.ButtonMode.Down:
                         // Call command
                         if (Input.GetKeyDown(mapping.KeyCode))
                         {
@@ -177,22 +177,22 @@ public class PlayerInput : MonoBehaviour
                         }
                         break;
 
-                    case global::PlayerInput.Mapping.ButtonMode.Hold:
+                    case Mapping.ButtonMode.Hold:
                         if (Input.GetKey(mapping.KeyCode))
                         {
                             Call(mapping.Command);
                         }
                         break;
 
-                    case global::PlayerInput.Mapping.ButtonMode.Up:
+                    case Mapping.ButtonMode.Up:
                         if (Input.GetKeyUp(mapping.KeyCode))
                         {
                             Call(mapping.Command);
                         }
                         break;
 
-                    case global::PlayerInput.Mapping.ButtonMode.Axis:
-                    case global::PlayerInput.Mapping.ButtonMode.AxisUp:
+                    case Mapping.ButtonMode.Axis:
+                    case Mapping.ButtonMode.AxisUp:
                         {
                             string axisName = mapping.Axis;
                             float axisValue = Input.GetAxis(axisName);
@@ -208,7 +208,7 @@ public class PlayerInput : MonoBehaviour
                                 if (!m_axisDown.Contains(mapping))
                                 {
                                     m_axisDown.Add(mapping);
-                                    if (mapping.Mode == global::PlayerInput.Mapping.ButtonMode.Axis)
+                                    if (mapping.Mode == Mapping.ButtonMode.Axis)
                                     {
                                         Call(mapping.Command);
                                     }
@@ -219,7 +219,7 @@ public class PlayerInput : MonoBehaviour
                             if (!axisPastThreshold && m_axisDown.Contains(mapping))
                             {
                                 m_axisDown.Remove(mapping);
-                                if (mapping.Mode == global::PlayerInput.Mapping.ButtonMode.AxisUp)
+                                if (mapping.Mode == Mapping.ButtonMode.AxisUp)
                                 {
                                     Call(mapping.Command);
                                 }
