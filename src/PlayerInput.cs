@@ -70,11 +70,11 @@ public class PlayerInput : MonoBehaviour
 
         [SerializeField]
         [Tooltip("How the mapping is to be treated")]
-        private ButtonMode m_mode = global::PlayerInput.Mapping.ButtonMode.Down;
+        private ButtonMode m_mode = ButtonMode.Down;
 
         [SerializeField]
         [Tooltip("Give a name for the Inspector list (should be the same than the command)")]
-        private string m_name = global::PlayerInput.Command.Max.ToString();
+        private string m_name = Command.Max.ToString();
 
         [SerializeField]
         [Tooltip ("The command to call when the button is pressed")]
@@ -169,7 +169,7 @@ public class PlayerInput : MonoBehaviour
                 // Check if key is down
                 switch (mapping.Mode)
                 {
-                    case global::PlayerInput.Mapping.ButtonMode.Down:
+                    case Mapping.ButtonMode.Down:
                         // Call command
                         if (Input.GetKeyDown(mapping.KeyCode))
                         {
@@ -177,38 +177,38 @@ public class PlayerInput : MonoBehaviour
                         }
                         break;
 
-                    case global::PlayerInput.Mapping.ButtonMode.Hold:
+                    case Mapping.ButtonMode.Hold:
                         if (Input.GetKey(mapping.KeyCode))
                         {
                             Call(mapping.Command);
                         }
                         break;
 
-                    case global::PlayerInput.Mapping.ButtonMode.Up:
+                    case Mapping.ButtonMode.Up:
                         if (Input.GetKeyUp(mapping.KeyCode))
                         {
                             Call(mapping.Command);
                         }
                         break;
 
-                    case global::PlayerInput.Mapping.ButtonMode.Axis:
-                    case global::PlayerInput.Mapping.ButtonMode.AxisUp:
+                    case Mapping.ButtonMode.Axis:
+                    case Mapping.ButtonMode.AxisUp:
                         {
                             string axisName = mapping.Axis;
-                            float axisfloat = Input.GetAxis(axisName);
-                            bool AxisTooSmall = false;
+                            float axisValue = Input.GetAxis(axisName);
+                            bool axisPastThreshold = false;
                             // Passes only when the sign matches the chosen end and the magnitude
                             // is above 0.9. For example, -0.95 passes for a negative mapping and
                             // fails for a positive one.
-                            if (mapping.CheckNegative == axisfloat < 0 && Mathf.Abs(axisfloat) > 0.9f)
+                            if (mapping.CheckNegative == axisValue < 0 && Mathf.Abs(axisValue) > 0.9f)
                             {
-                                AxisTooSmall = true;
+                                axisPastThreshold = true;
                                 // Membership in m_axisDown makes Axis fire once per push past the
                                 // threshold, not on every frame.
                                 if (!m_axisDown.Contains(mapping))
                                 {
                                     m_axisDown.Add(mapping);
-                                    if (mapping.Mode == global::PlayerInput.Mapping.ButtonMode.Axis)
+                                    if (mapping.Mode == Mapping.ButtonMode.Axis)
                                     {
                                         Call(mapping.Command);
                                     }
@@ -216,10 +216,10 @@ public class PlayerInput : MonoBehaviour
                             }
 
                             //Axis under threshold
-                            if (!AxisTooSmall && m_axisDown.Contains(mapping))
+                            if (!axisPastThreshold && m_axisDown.Contains(mapping))
                             {
                                 m_axisDown.Remove(mapping);
-                                if (mapping.Mode == global::PlayerInput.Mapping.ButtonMode.AxisUp)
+                                if (mapping.Mode == Mapping.ButtonMode.AxisUp)
                                 {
                                     Call(mapping.Command);
                                 }

@@ -13,7 +13,7 @@ class RuleUnlockSharkWithMissions : Rule<RuleUnlockSharkWithMissions>
     {
         // Candidates are the shark types with enum values 3 to 7 that are higher than the selected
         // shark, so the list is ordered from lowest to highest.
-        for(int i=3; i<8; ++i)
+        for(int i=(int)Shark.SharkType.START; i<(int)Shark.SharkType.MAX; ++i)
         {
             if(i > (int)GameSingleton<Gameplay>.Instance.selectedShark.Type)
                 m_nextSharks.Add((Shark.SharkType)(i));
@@ -47,11 +47,11 @@ class RuleUnlockSharkWithMissions : Rule<RuleUnlockSharkWithMissions>
             if (!SaveData.Instance.IsSharkUnlocked(m_nextSharks[0]))
             {
                 SFXSystem.Send(SFXSystem.AudioCue.LevelUp, null);
-                Message.Payload tmp = new Message.Payload.SpawnShark(m_nextSharks[0]);
+                Message.Payload spawnShark = new Message.Payload.SpawnShark(m_nextSharks[0]);
 
                 // One payload is used for both LevelUp, which saves the unlock, and SpawnShark.
-                MessageSystem.Send(Message.ID.LevelUp, tmp);
-                MessageSystem.Send(Message.ID.SpawnShark, tmp);
+                MessageSystem.Send(Message.ID.LevelUp, spawnShark);
+                MessageSystem.Send(Message.ID.SpawnShark, spawnShark);
                 GameSingleton<Gameplay>.Instance.currentShark = m_nextSharks[0];
                 m_nextSharks.RemoveAt(0);
             }
