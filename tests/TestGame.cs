@@ -31,6 +31,8 @@ public static class TestGame
         {
             ((System.Collections.IDictionary)typeof(MessageSystem).GetField(map, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         }
+        // A new process starts with an empty cheat list; the game loads its level, and so its CheatManager, once per process.
+        ((System.Collections.IList)typeof(CheatMenu).GetField("m_optionList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CheatMenu.Menu)).Clear();
         // A boundary turn that a game's end cut short leaves the colliders' shared flag set.
         foreach (Type type in new[] { typeof(OutOfBoundsCollider), typeof(OutOfBoundsOuterCollider) })
         {
